@@ -1,0 +1,39 @@
+using System.Web.Script.Serialization;
+
+namespace RenderClient.Module
+{
+    /// <summary>
+    /// All four values default to "" and are plain strings; nothing here validates type or checks
+    /// that filepath exists.
+    /// </summary>
+    public class ExePinworkM
+    {
+        private string _type = "";
+        public string type
+        {
+            get { return _type; }
+            set { _type = value; }
+        }
+
+        private string _username = "";
+        public string username
+        {
+            get { return _username; }
+            set { _username = value; }
+        }
+
+        private string _passowrd = "";
+        public string passowrd
+        {
+            get { return _passowrd; }
+            set { _passowrd = value; }
+        }
+
+        private string _filepath = "";
+        public string filepath
+        {
+            get { return _filepath; }
+            set { _filepath = value; }
+        }
+    }
+}

@@ -1,0 +1,416 @@
+using CustomControlLibrary.LabelTextBoxControl;
+using model;
+using model.APi;
+using Newtonsoft.Json;
+using RenderClient.Module;
+using RestSharp;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Reflection;
+using System.Runtime.Serialization.Json;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web.Script.Serialization;
+using System.Windows;
+using System.Windows.Controls;
+using ICSharpCode.SharpZipLib.Zip;
+
+namespace RenderClient
+{
+    public class ComMethods
+    {
+        public static bool fromisck { get; set; } = false;
+        public delegate void RushGrid(string tag);
+        public static List<RenderNodeModel> NodeTagList { get; set; }
+        public static string NodeTagState { get; set; }
+        public static string ZoneTagState { get; set; }
+
+        public static bool ExistAnalysis { get; set; }
+        public static string FileType { get; set; } = "0";
+        public static string keyframearr { get; set; } = string.Empty;
+        /// <summary>
+        /// 返回当前进程开启的数量
+        /// </summary>
+        /// <param name="processName"></param>
+        /// <returns></returns>
+        public int GetProcesses(string processName)
+        {
+            Process[] curPro = Process.GetProcessesByName(processName);
+            int count = 0;
+            if (curPro.Length > 0)
+                foreach (Process p in curPro)
+                {
+                    count++;
+                }
+            return count;
+        }
+        /// <summary>
+        /// 获得上传文件的路径  zone_tag  node_tag   正式登陆的时候获得
+        /// </summary>
+        public Hashtable uploadFilePath(UploadM wm)
+        {
+            ComMethods cm = new ComMethods();
+            //1获得上传文件的路径 连接云路径返回json 转换一下
+            var client = new RestSharp.RestClient(constValue.DedLine + constValue.uploadFile);
+            var request = new RestSharp.RestRequest(RestSharp.Method.POST);
+            Hashtable ht = new Hashtable();
+            ht.Add("zone_tag", wm.zonetag);
+            ht.Add("node_tag", wm.nodetag);
+            ht.Add("filename", wm.name);
+            ht.Add("pipeline", "draderia");
+            string json = cm.ScriptSerialize(ht);
+            request.AddParameter("sss", json, RestSharp.ParameterType.RequestBody);
+            request.AddHeader("token", UserMcs.token);
+            request.AddHeader("userid", UserMcs.userId);
+            RestSharp.IRestResponse response = client.Execute(request);
+            string str = response.Content;
+            return cm.ScriptDeserialize<Hashtable>(str);
+        }
+        /// <summary>
+        /// 底线入口文件上传
+        /// 1是渲染本地上传  0是任务接受后上传 
+        /// </summary>
+        /// <param name="wm"></param>
+        /// <param name="typeF"></param>
+        public void UpLoadFile(UploadM wm, int typeF)
+        {
+            FileUploadBu fub = new FileUploadBu();
+            Ef ef = new Ef();
+            FileModel fm = new FileModel();
+            fm.UpdateStart(wm.name, "1",wm.fxbegin);
+            fm.Filename = wm.name;
+            fm.fxbegin = wm.fxbegin;
+            DataTable dt = fm.SelectAllCol();
+            Hashtable path = uploadFilePath(wm);
+            if (dt.Rows.Count > 0)
+            {
+                if (!string.IsNullOrEmpty(Convert.ToString(dt.Rows[0]["uploadfilename"])))
+                {
+                    ef.uploadfilename = Convert.ToString(dt.Rows[0]["uploadfilename"]);
+                }
+                else
+                {
+
+                    string name = Convert.ToString(path["projectid"]);
+                    fm.UpdateUploadFileName(name, wm);
+                    ef.uploadfilename = name;
+                }
+                string dType = Convert.ToString(dt.Rows[0]["type"]);
+            }
+            string address = path["url"].ToString();
+            string log = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "log\\" + wm.name;
+            ef.Log = log;
+            ef.address = address + "/file";
+            ef.fileNamePath = wm.path;
+            ef.saveName = wm.name;
+            DateTime fxbegin = Convert.ToDateTime(wm.fxbegin);
+            ef.splitSavePath = wm.path.Substring(0, wm.path.Length - wm.name.Length - 1) + "\\" + "o";
+            ef.serverSavePath = ef.uploadfilename;
+            ef.serverType = "2";
+            ef.fromdir = ef.serverSavePath;
+            ef.PostMessage = address;
+            ef.fxbegin = wm.fxbegin;
+
+            fub.FileSplitUpload(ef);
+        }
+
+        /// <summary>
+        ///  读取注册表中的软件安装路径
+        /// </summary>
+        /// <returns></returns>
+        public static PluginsM RegistryKeyReadMaYa()
+        {
+            constValue.globleset.SoftwareSetting.Clear();
+
+            string registData;
+            PluginsM plm = new PluginsM();
+            //关键位置
+            Microsoft.Win32.RegistryKey hkml = Microsoft.Win32.Registry.LocalMachine;
+            for (int i = 0; i < constValue.SoftPaths.Length; i++)
+            {
+                SoftWareDetail swdMa = new SoftWareDetail();
+                swdMa.ischeck = false;
+                swdMa.name = constValue.SoftNames[i];
+                swdMa.path = constValue.SoftPaths[i];
+                constValue.RegistryKeyPaths.SoftWares.Add(swdMa);
+            }
+            foreach (SoftWareDetail swd in constValue.RegistryKeyPaths.SoftWares)
+            {
+                Microsoft.Win32.RegistryKey roles = hkml.OpenSubKey(swd.path, true);
+                if(roles != null)
+                {
+                    registData = Convert.ToString(roles.GetValue("MAYA_INSTALL_LOCATION"));
+                    if (constValue.globleset.SoftwareSetting.Where(s => s.name == swd.name && s.path == registData + constValue.SoftWare).ToList().Count == 0)
+                    {
+                        SoftwareSetting ss = new SoftwareSetting();
+                        ss.auto = swd.ischeck;
+                        ss.appType = 0;
+                        ss.name = swd.name;
+                        ss.app = swd.path.Split('\\').Length == 6 ? swd.path.Split('\\')[3] : "";
+                        ss.path = registData + "bin\\" + constValue.SoftWare;
+                        if (constValue.globleset.SoftwareSetting.Where(p => p.name == ss.name && p.path == ss.path).ToList().Count == 0)
+                        {
+                            constValue.globleset.SoftwareSetting.Add(ss);
+                        }
+                    }
+                }
+            }
+            for (int i = 0; i < constValue.SoftMaxPaths.Length; i++)
+            {
+                SoftWareDetail swdMax = new SoftWareDetail();
+                swdMax.ischeck = false;
+                swdMax.name = constValue.SoftMaxNames[i];
+                swdMax.path = constValue.SoftMaxPaths[i];
+                constValue.RegistryKeyPaths.SoftMaxWares.Add(swdMax);
+            }
+
+            foreach (SoftWareDetail swd in constValue.RegistryKeyPaths.SoftMaxWares)
+            {
+                Microsoft.Win32.RegistryKey aimeri = hkml.OpenSubKey(swd.path, true);
+                if (aimeri != null)
+                    foreach (string str in aimeri.GetSubKeyNames())
+                    {
+                        if (str.Contains("MAX"))
+                        {
+                            swd.path = swd.path + "\\" + str;
+                        }
+                    }
+                Microsoft.Win32.RegistryKey aimeriReal = hkml.OpenSubKey(swd.path, true);
+                if (aimeriReal != null)
+                {
+                    registData = Convert.ToString(aimeriReal.GetValue("Installdir"));
+                    if (constValue.globleset.SoftwareSetting.Where(s => s.name == swd.name && s.path == registData + constValue.SoftWare).ToList().Count == 0)
+                    {
+                        SoftwareSetting ss = new SoftwareSetting();
+                        ss.auto = swd.ischeck;
+                        ss.appType = 1;
+                        ss.name = swd.name;
+                        string year = "";
+                        string start = "20";
+                        int end = Convert.ToInt32(swd.path.Split('\\')[3].Substring(0, 2)) - 2;
+                        year = start + end;
+                        ss.app = year;
+                        ss.path = registData + constValue.SoftMaxWare;
+                        if (constValue.globleset.SoftwareSetting.Where(p => p.name == ss.name && p.path == ss.path).ToList().Count == 0)
+                        {
+                            constValue.globleset.SoftwareSetting.Add(ss);
+                        }
+                    }
+                }
+            }
+            return plm;
+        }
+        /// <summary>
+        /// 解析任务列表字符串
+        /// </summary>
+        /// <param name="str"></param>
+        /// <param name="rqtype"></param>
+        /// <returns></returns>
+        public static PagingGdM DedlineTaskCovnver(string str, int rqtype)
+        {
+            PagingGdM pm = new PagingGdM();
+            List<DedLineRM> dlm = new List<DedLineRM>();
+            if (!string.IsNullOrEmpty(str))
+            {
+                if (str != "timeOut")
+                {
+                    str = str.Replace(constValue.dedlineSplit, "&");
+                    var strs = System.Text.RegularExpressions.Regex.Split(str, "&", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    if (strs.Length > 3)
+                    {
+                        string tnum = strs[3];
+                        pm.Total = string.IsNullOrEmpty(tnum) ? 0 : Convert.ToInt32(tnum);
+                        if (!string.IsNullOrEmpty(strs[0]))
+                        {
+                            string[] taskfirst = strs[0].Split(constValue.jobSplit, StringSplitOptions.RemoveEmptyEntries);
+                            foreach (var first in taskfirst)
+                            {
+                                var seconds = first.Split(constValue.jobSplitTwo, StringSplitOptions.RemoveEmptyEntries);
+                                DedLineRM dlr = new DedLineRM();
+                                foreach (var item in seconds)
+                                {
+                                    var third = item.Split(constValue.jobSplitThree, StringSplitOptions.RemoveEmptyEntries);
+                                    foreach (PropertyInfo mesItem in dlr.GetType().GetProperties())
+                                    {
+                                        if (third[0].Equals(mesItem.Name))
+                                        {
+                                            if (third.Length <= 1)
+                                            {
+                                                break;
+                                            }
+                                            if (mesItem.Name.Equals("loadUrl"))
+                                            {
+                                                mesItem.SetValue(dlr, third[1] + ":" + third[2] + "=" + third[3]);
+                                                break;
+                                            }else if (mesItem.Name.Equals("start_time"))
+                                            {
+                                                mesItem.SetValue(dlr, third[1] + ":" + third[2] + ":" + third[3]);
+                                                break;
+                                            }
+                                            else
+                                            {
+                                                mesItem.SetValue(dlr, third[1]);
+                                                break;
+                                            }
+
+                                        }
+
+                                    }
+                                }
+                                dlm.Add(dlr);
+                            }
+                        }
+                        else
+                        {
+                            return new PagingGdM();
+                        }
+                    }
+                    pm.DedLineRM = new ObservableCollection<DedLineRM>(dlm);
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            return pm;
+        }
+
+
+
+        private static bool isDownVerify(string current, string[] tmp)
+        {
+            if (tmp.Contains(current))
+            {
+                return true;
+            }
+            return false;
+        }
+        private static bool isTaskVerify(string current, string[] tmp)
+        {
+            if (tmp.Contains(current))
+            {
+                return true;
+            }
+            return false;
+        }
+        /// <summary>
+        /// 查询时间
+        /// </summary>
+        /// <returns></returns>
+        public static int Time()
+        {
+            DateTime timeStampDate = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            int timeStamp = (int)(DateTime.Now - timeStampDate).TotalSeconds;
+            return timeStamp;
+        }
+
+        public string JsonSerialize(object o)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(o.GetType());
+                serializer.WriteObject(ms, o);
+                byte[] json = ms.ToArray();
+                return Encoding.UTF8.GetString(json);
+            }
+        }
+        public T ScriptDeserialize<T>(string strJson)
+        {
+            JavaScriptSerializer serializer = new JavaScriptSerializer(); //实例化序列化对象
+            try
+            {
+                T datadetail = serializer.Deserialize<T>(strJson);
+                return datadetail;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+                return default(T);
+            }
+        }
+
+        public string ScriptSerialize<T>(T t)
+        {
+            JavaScriptSerializer serializer = new JavaScriptSerializer(); //实例化序列化对象
+            string json = serializer.Serialize(t);
+            return json;
+        }
+        /// <summary>
+        /// JsonConvert.DeserializeObject<List<把数组里面的子类完全展开>>(jsonstr);
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="jsonstr"></param>
+        /// <returns></returns>
+        public static List<T> JsonDeserializeMethod<T>(string jsonstr)
+        {
+            return JsonConvert.DeserializeObject<List<T>>(jsonstr);
+        }
+        public T Deserialize<T>(string json)
+        {
+            JavaScriptSerializer serializer = new JavaScriptSerializer(); //实例化序列化对象
+            return serializer.Deserialize<T>(json);
+        }
+
+        /// <summary>  
+        /// 合并文件  
+        /// </summary>  
+        /// <param name="infileName">存放分块文件的名称的文件数组</param>  
+        /// <param name="outfileName">输出文件的名称</param>  
+
+        public void CombineFile(string[] infileName, string outfileName)
+
+
+        {
+            try
+            {
+                int len = infileName.Length;    //文件片数  
+                FileStream[] infileStream = new FileStream[len];//以打开  
+                using (FileStream outfileStream = new FileStream(outfileName, FileMode.OpenOrCreate))//打开outfileName文件  
+                {
+                    for (int i = 0; i < len; i++)
+                    {
+                        try
+                        {
+
+                            infileStream[i] = new FileStream(infileName[i], FileMode.Open);//依次打开存放分块文件名称的文件数组的文件  
+                            int fbyte = 0;
+
+
+                            while ((fbyte = infileStream[i].ReadByte()) != -1)
+                            {
+                                outfileStream.WriteByte((byte)fbyte);
+
+                            }
+
+                        }
+                        catch (Exception e)
+                        {
+
+                            MessageBox.Show(infileName[i] + e.Message);
+                            continue;
+                        }
+                        finally
+                        {
+                            infileStream[i]?.Close();
+                        }
+                    }
+
+                    outfileStream.Close();
+                    outfileStream.Dispose();
+                }
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(e.Message);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,81 @@
+#region using
+
+
+
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using System.Windows.Forms;
+using RenderClient.PublicClass;
+using UserControl = System.Windows.Controls.UserControl;
+
+#endregion
+
+namespace RenderClient.Control
+{
+    public partial class Setting2 : UserControl
+    {
+        #region MyRegion
+
+        public Setting2()
+        {
+            this.InitializeComponent();
+            this.DataContext = constValue.globleset ;
+            // Copies the constValue paths into the bound settings so the read-only text boxes show
+            // the current values on open.
+            constValue.globleset.TempPath = constValue.TempPath;
+            constValue.globleset.DownloadPath = constValue.DownloadPath;
+        }
+
+        #endregion
+
+        #region MyRegion
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            string path = string.Empty;
+            OpenFilePath(ref path);
+            constValue.globleset.TempPath = path;
+            // The bound setting and constValue are both updated so they stay in step.
+            constValue.TempPath = path;
+
+        }
+
+        #endregion
+
+        #region MyRegion
+
+        private void Button_Click_1(object sender, RoutedEventArgs e)
+        {
+            string path = string.Empty;
+            OpenFilePath(ref path);
+            constValue.globleset.DownloadPath = path;
+            constValue.DownloadPath = path;
+        }
+
+        #endregion
+
+        #region MyRegion
+
+        /// <summary>
+        /// 选择缓存安装路径
+        /// </summary>
+        private void OpenFilePath(ref string path)
+        {
+            // On cancel, path is set to the current TempPath whichever button opened the dialog.
+            FolderBrowserDialog dialog = new FolderBrowserDialog();
+            dialog.Description = "请选择文件路径";
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                path = dialog.SelectedPath;
+            }
+            else
+            {
+                path = constValue.globleset.TempPath;
+            }
+
+        }
+
+        #endregion
+    }
+}

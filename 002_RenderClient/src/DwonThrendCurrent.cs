@@ -1,0 +1,654 @@
+using RenderClient.com;
+using RenderClient.Module;
+using RenderClient.UserCtrilItems;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading;
+
+namespace RenderClient
+{
+    /// <summary>
+    /// 下载类
+    /// </summary>
+    public  class DwonThrendCurrent
+    {
+        #region 属性
+        /// <summary>
+        /// Read size per call in ThreadStart; Buffer falls back to 100 KiB (102400 bytes) only if
+        /// this is zero or negative.
+        /// </summary>
+        private int bufferSize = 1024;
+        private int readBytes = 1024 * 1000 * 100;
+
+        /// <summary>
+        /// byf数组
+        /// </summary>
+        byte[] Buffer
+        {
+            // Each get allocates a fresh array, so callers take it once and reuse it.
+            get { if (bufferSize <= 0) { bufferSize = 1024 * 100; } return new byte[bufferSize]; }
+        }
+
+        /// <summary>
+        /// 线程对象
+        /// </summary>   
+        System.Threading.Thread _CurrentThrend;
+        public System.Threading.Thread CurrentThrend
+        {
+            get { return _CurrentThrend; }
+            set { _CurrentThrend = value; }
+        }
+
+        private CancellationTokenSource _tokenSource;
+        public CancellationTokenSource tokenSource
+        {
+            get { return _tokenSource; }
+            set { _tokenSource = value; }
+        }
+
+        /// <summary>
+        /// 线程需要下载文件信息
+        /// </summary>
+        private EFDown fileinfo;
+
+        public EFDown Fileinfo
+        {
+            get { return fileinfo; }
+            set { fileinfo = value; }
+        }
+
+        /// <summary>
+        /// 是否正在下载
+        /// </summary>
+        bool _isDownloading;
+        public bool IsDownloading
+        {
+            get { return _isDownloading; }
+            set { _isDownloading = value; }
+        }
+
+        /// <summary>
+        /// 已经下载长度
+        /// </summary>
+        long _downloadBytes;
+        public long DownloadBytes
+        {
+            get { return _downloadBytes; }
+            set { _downloadBytes = value; }
+        }
+
+
+        /// <summary>
+        /// 总长度
+        /// </summary>
+        long _totalBytes;
+        public long TotalBytes
+        {
+            get { return _totalBytes; }
+            set { _totalBytes = value; }
+        }
+
+        private void showmessage(object message)
+        {
+            EFDown EF = (EFDown)message;
+            Console.WriteLine(message);
+        }
+        /// <summary>
+        /// 下载速度
+        /// </summary>
+        double _speed;
+
+        /// <summary>
+        /// 是否已经下载完成
+        /// </summary>
+        bool _isCompleted;
+        public bool IsCompleted
+        {
+            get { return _isCompleted; }
+            set { _isCompleted = value; }
+        }
+
+        /// <summary>
+        /// 线程名称
+        /// </summary>
+        string _threadName;
+        public string ThrendName
+        {
+            get { return _threadName; }
+            set { _threadName = value; }
+        }
+
+        /// <summary>
+        /// Reads the live state of the wrapped thread; a null CurrentThrend makes this throw.
+        /// </summary>
+        public ThreadState ThreadState
+        {
+            get { return _CurrentThrend.ThreadState; }
+        
+        }
+
+        List<DwonThrendCurrent> _ThreadCol = new List<DwonThrendCurrent>();
+        public List<DwonThrendCurrent> ThreadCol
+        {
+            get { return _ThreadCol; }
+            set { _ThreadCol = value; }
+        }
+
+        /// <summary>
+        ///线程返回状态数量
+        /// </summary>
+        public int RunControl()
+        {
+            int count = 0;
+
+            // Counts ThreadCol entries whose state equals Running exactly.
+            foreach (var item in _ThreadCol)
+            {
+                if (item.ThreadState == System.Threading.ThreadState.Running)
+                {
+                    count++;
+                }
+            }
+
+            return count;
+        }
+
+        /// <summary>
+        /// 挂起当前线程
+        /// </summary>
+        public void SuspendTread()
+        {
+            if (_CurrentThrend != null) { _CurrentThrend.Suspend(); }
+        }
+
+
+        /// <summary>
+        /// 恢复当前线程
+        /// </summary>
+        public void ResumeTread()
+        {
+            if (_CurrentThrend != null) { _CurrentThrend.Resume(); }
+        }
+
+        public void DeleteTread()
+        {
+            if (_CurrentThrend != null) {
+                // Abort raises ThreadAbortException inside the worker; Threadrun's catch blocks
+                // still run, so it can log and show a message while being aborted.
+                _CurrentThrend.Abort();
+                _CurrentThrend.DisableComObjectEagerCleanup();
+            }
+        }
+
+        /// <summary>
+        /// 构造函数，初始化线程
+        /// </summary>
+        /// <param name="name"></param>
+        public DwonThrendCurrent(string name, EFDown ef)
+        {
+            _threadName = name;
+            fileinfo = ef;
+            // The thread is always bound to Threadrun, so whatever StartThread passes reaches
+            // Threadrun; a Thread can be started only once, so each instance runs one download.
+            _CurrentThrend = new System.Threading.Thread(Threadrun);
+            _CurrentThrend.Name = _threadName;
+            // Background, so an unfinished download does not keep the process alive on exit.
+            _CurrentThrend.IsBackground = true;
+            _tokenSource = new CancellationTokenSource();
+        }
+
+
+        /// <summary>
+        /// 启动线程
+        /// </summary>
+        public void StartThread(model.ResultModel.ResultDataModel fi)
+        {
+            _CurrentThrend.Start(fi);        
+        }
+        /// <summary>
+        /// 启动线程
+        /// </summary>
+        public void StartThread(EFDown fi )
+        {
+            _CurrentThrend.Start(fi); 
+        }
+
+
+        /// <summary>
+        /// Single-stream download of one result file into saveDir, resuming from the length of any
+        /// existing file.
+        /// </summary>
+        public void ThreadStart(object message)
+        {
+
+           
+           
+                model.ResultModel.ResultDataModel downloadFile = (model.ResultModel.ResultDataModel)message;
+                long downloadLength = 0;//续传点
+                System.IO.FileStream writeFileStream = null;//写入FileStream
+                System.IO.Stream responseStream = null;//回应流信息
+                   string saveDir = System.IO.Path.GetDirectoryName(downloadFile.localpath);//生成指定的任务文件夹 
+                 //生成下载文件路径
+                string writeFilePath = System.IO.Path.Combine(saveDir, downloadFile.fileName);
+                string downloadUrl = downloadFile.loadUrl;
+                model.ResultModel.ResultDataLocalDBModel locald = new model.ResultModel.ResultDataLocalDBModel();
+
+                if (!System.IO.Directory.Exists(saveDir)) { System.IO.Directory.CreateDirectory(saveDir); }
+
+                if (new System.IO.FileInfo(writeFilePath).Exists)
+                {
+                    //如果已经存在开启续传
+                    writeFileStream = System.IO.File.OpenWrite(writeFilePath);
+                    // The resume point is the existing file's length; the stream opens at position
+                    // 0, so seeking that far from Current lands at the end. E.g. 4096 bytes on
+                    // disk means the request starts at byte 4096.
+                    downloadLength = writeFileStream.Length;
+                   writeFileStream .Seek(downloadLength, System.IO.SeekOrigin.Current);
+                }
+                else
+                {
+                    writeFileStream = new System.IO.FileStream(writeFilePath, System.IO.FileMode.Create);
+                    downloadLength = 0;
+                }
+
+            try
+            { 
+                System.Net.HttpWebRequest httpWebRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(downloadUrl);
+
+                if (downloadLength > 0)
+                {
+                    // The Range header asks only for bytes from downloadLength on, so the reply's
+                    // ContentLength covers just the remainder.
+                    httpWebRequest.AddRange((int)downloadLength);
+                    _downloadBytes = downloadLength;
+
+                    downloadFile.curentline = downloadLength.ToString();
+                }
+                else
+                {
+                    _downloadBytes = 0;
+
+                    downloadFile.curentline = "0";
+                }
+
+                // Total is remaining plus already held, e.g. 10000 remaining + 4096 on disk =
+                // 14096.
+                _totalBytes = httpWebRequest.GetResponse().ContentLength + _downloadBytes;
+                downloadFile.totalLength = _totalBytes.ToString();
+
+                responseStream = httpWebRequest.GetResponse().GetResponseStream();
+                byte[] btArray = new byte[bufferSize];
+
+                int contentSize = 0;
+
+                contentSize = responseStream.Read(btArray, 0, bufferSize);
+
+                _downloadBytes += contentSize;
+
+                while (contentSize > 0)
+                {
+                    writeFileStream.Write(btArray, 0, contentSize);
+                    contentSize = responseStream.Read(btArray, 0, bufferSize);
+
+                    _downloadBytes += contentSize;
+
+                    downloadFile.curentline = _downloadBytes.ToString ();
+                    // Integer percentage: 7048 × 100 / 14096 gives "50%".
+                    downloadFile.progress = (_downloadBytes * 100 / _totalBytes) + "%";
+                }
+
+                responseStream.Close();
+                // Completion is a string comparison of the byte counts; on a mismatch the status
+                // is left as it was, yet DownEnd still runs.
+                if (downloadFile.curentline == downloadFile.totalLength)
+                {
+                    downloadFile.statusValue = "2";
+                    downloadFile.status = Context.ConvertStatus("2");
+                    downloadFile.startBackground = Context.ConvertBackground("2");
+                }
+
+                locald.DownEnd(downloadFile,_totalBytes.ToString(), _downloadBytes.ToString());
+
+            }
+            catch (Exception ex)
+            {
+                // HTTP 416 is returned when the resume offset is at or past the end of the remote
+                // file, for example when the local copy is already complete.
+                if(ex.Message.Contains("416"))
+                {
+                    LogHelper.WriteLockLog("下载程序发生异常(416):" + ex.Message,true);
+                }
+                     
+                // Any failure, including 416, marks the file "0" and stores that state.
+                downloadFile.statusValue = "0";
+                downloadFile.status = Context.ConvertStatus("0");
+                downloadFile.startBackground = Context.ConvertBackground("0");
+                //开启网络异常标志模式
+                locald.UpdateStatus( downloadFile, "0");
+                Console.WriteLine(ex.Message);
+             
+            }
+            finally
+            {
+                if (responseStream != null)
+                    responseStream.Close();
+                // writeFileStream is opened before the try, so it is non-null here; a failure
+                // while opening it escapes the method.
+                writeFileStream.Close();
+            }
+
+        }
+       /// <summary>
+       /// 异步下载
+       /// </summary>
+       /// <param name="message"></param>
+        public void Threadrun(object message)
+        {
+            // Multi-part download: has the server split the result into .gz parts, fetches those
+            // after the last recorded one, joins them into a .tmp file and copies it to its final
+            // name.
+            string ipadd = "";
+            try
+            {
+                var rf = (EFDown)message;
+                LogHelper.WriteLockLog(string.Format("开始下载文件{0},开始时间[{1}]", rf.dfilename, System.DateTime.Now.ToLongTimeString()), !LogHelper.OpenLog);
+                //把远程文件名封装到 ResultFileM -> LocalFileName
+                string localpath = "";
+                // An empty dpath leaves localpath empty; FileInfo then throws and the outer catch
+                // logs and reports it.
+                if (!string.IsNullOrEmpty(rf.dpath))
+                { 
+                    //创建文件写入的目录。
+                    if (!System.IO.Directory.Exists(rf.dpath))
+                    {
+                        localpath = rf.dpath;
+                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(rf.dpath));
+                    }
+                    else
+                    {
+                        if (rf.start.Equals("完成"))
+                        {
+                            localpath = rf.dpath;
+                        }
+                        else
+                        {
+                            // Any ".zip" in the name is removed and one appended, so "shot" and
+                            // "shot.zip" both give "shot.zip", and localpath becomes dpath +
+                            // "shot.zip.tmp".
+                            rf.dfilename = rf.dfilename.Replace(".zip", "").ToString() + ".zip";
+                            localpath = string.Format(rf.dpath + "{0}.tmp", rf.dfilename);
+                        }
+                    }
+                }
+                System.IO.FileInfo fileinfo = new System.IO.FileInfo(localpath);
+
+                ResultFileM resultFile = new ResultFileM();
+                resultFile.filename = rf.dfilename;
+                resultFile.dpath = localpath;
+                resultFile.job_id = rf.job_id;
+                resultFile.begin = rf.begin;
+
+                HttpRequest ds = new HttpRequest();
+
+                var str_serviceUrl = rf.dDownloadUrl.Split('/').Where(a => !string.IsNullOrEmpty(a)).ToArray();
+                string str_Task_Id = "";
+                string str_Download_Url = "";
+                string path = string.Empty;//各个操作系统的路径基础
+                bool str_FlagPlugins = false;//插件找到标记
+                string parentPath = string.Empty;
+                if (str_serviceUrl.Length > 0)
+                {
+                    // Counts slashes after "output". For ".../output/123/a.zip" there are two, so
+                    // the task id is the second-last segment, "123"; for ".../123/output/a.zip"
+                    // there is one, so it is the third-last. A URL without "output" makes Remove
+                    // throw.
+                    if (System.Text.RegularExpressions.Regex.Matches(rf.dDownloadUrl.Remove(0, rf.dDownloadUrl.IndexOf("output")), "/").Count > 1)
+                    {
+                        str_Task_Id = str_serviceUrl[str_serviceUrl.Length - 2];
+                        str_FlagPlugins = false;
+                    }
+                    else
+                    {
+                        str_Task_Id = str_serviceUrl[str_serviceUrl.Length - 3];
+                        str_FlagPlugins = false;
+                    }
+                    // Drops "output/" (7 characters) and the next segment, e.g. "output/123/a.zip"
+                    // gives "a.zip"; with no further slash, Remove(0, 0) keeps the text.
+                    var purl = rf.dDownloadUrl.Remove(0, rf.dDownloadUrl.IndexOf("output") + 7);
+                    str_Download_Url = purl.Remove(0, purl.IndexOf("/") + 1);
+                }
+                ipadd = rf.dDownloadUrl.Substring(0, rf.dDownloadUrl.IndexOf('/', 7) + 1);
+                path = System.IO.Path.GetDirectoryName(rf.dDownloadUrl);
+                path = string.Empty;
+                string fileOne = "";
+                string fileTwo = "";
+                fileOne = str_Download_Url;
+                fileTwo = str_Task_Id + constValue.downSplit2;
+
+
+                var dict = new System.Collections.Specialized.NameValueCollection
+                {
+                    {"userId",constValue.usrm.LIST.People.id},
+                    {"zipFileFrom",fileOne},
+                    {"zipFileTo",fileTwo}
+                };
+
+                // Asks the server to split zipFileFrom into parts under taskId/downSplit; an empty
+                // reply stops the download.
+                string result = ds.PostMessage(ipadd + "downfile",dict);
+
+                if (!string.IsNullOrEmpty(result))
+                {
+                    //fileSum加倍
+                    var pv = result.Split(':');
+                    // The reply is read as "key:count"; the piece after the first colon is stored
+                    // as lenFile, e.g. "len:12" gives 12 parts. A reply without a colon is ignored
+                    // and the stored count is used.
+                    if (pv.Length > 1) { resultFile.lenFile = pv[1];resultFile.DownloadTask(resultFile); }
+                    
+                }
+                else
+                {
+                    resultFile.UpdateStart(resultFile ,"0");
+                    System.Windows.MessageBox.Show("服务器连接失败！");
+                    return;
+                }
+
+                var dtreq = resultFile.SelectDownloadTask(resultFile.job_id, resultFile.begin);
+               
+                string currentfile = "1";
+                //最大文件个数
+
+                string lenFile = "0";
+                // The resume point comes from the stored task row: last finished part + 1. E.g.
+                // stored 4 and lenFile 12 fetch parts 5 to 12; with no row, lenFile stays "0" and
+                // no part is fetched.
+                if (dtreq.Rows.Count > 0)
+                {
+                    string count = Convert.ToString(dtreq.Rows[0]["currentfile"]);
+                    if (!string.IsNullOrEmpty(count))
+                    {
+                        currentfile = Convert.ToString(Convert.ToInt32(count) + 1);
+                    }
+                    
+                    lenFile = Convert.ToString(dtreq.Rows[0]["lenFile"]);
+                }
+
+                for (int i = Convert.ToInt32(currentfile); i <= Convert.ToInt32(lenFile); i++)
+                {
+                    string url = "";
+                    // The URL uses currentfile rather than i; both advance together because
+                    // currentfile is only incremented after a part is saved.
+                    url = ipadd + "output/" + str_Task_Id + constValue.downSplitf + "/" + currentfile + ".gz";
+                    try
+                    {
+                        System.Net.HttpWebRequest r = (HttpWebRequest)WebRequest.Create(url);
+                        HttpWebResponse hr = (HttpWebResponse)r.GetResponse();
+                        r.Timeout = 7000;
+                        if (hr != null)
+                        {
+                            byte[] b = Buffer;
+                            using (var stream = hr.GetResponseStream())
+                            {
+                                int len = stream.Read(b, 0, b.Length);
+                                string dp = "";
+                                if (parentPath.Equals("output_pre"))
+                                {
+                                    dp = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "\\" + constValue.localhostprDown + str_Task_Id;
+                                }
+                                else
+                                {
+                                    //路径地址 C:/Temporary/Download/...任务号
+                                    dp = constValue.TempPath + "\\Download\\" + str_Task_Id;
+
+                                }
+                                if (!System.IO.Directory.Exists(dp))
+                                {
+                                    System.IO.Directory.CreateDirectory(dp);
+                                }
+                                dp = dp + "\\" + currentfile.PadLeft(constValue.PadLeftFile, '0') + ".gz";
+                                System.IO.FileStream read = new System.IO.FileStream(dp, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
+                                while (len > 0)
+                                {
+                                    read.Write(b, 0, len);
+                                    len = stream.Read(b, 0, b.Length);
+                                }
+                                //关闭文件流
+                                read.Close();
+                            }
+                        }
+
+                        // The part is recorded only after its file is closed, so a restart begins
+                        // with the next part.
+                        resultFile.curentline = currentfile; 
+                        resultFile.CurrentTask(resultFile, "1");
+                        currentfile = Convert.ToString(Convert.ToInt32(currentfile) + 1);
+
+                    }
+                    catch (Exception)
+                    {
+                          // One failed part stops the whole download; earlier parts stay on disk
+                          // for a later resume.
+                          resultFile.UpdateStart(resultFile, "0");
+                        System.Windows.MessageBox.Show("服务器连接失败，请重新下载。");
+                        return;
+                    }
+                }
+                try
+                {
+                    string dapath = "";
+                    if (parentPath.Equals("output_pre"))
+                    {
+                        if (str_FlagPlugins)
+                        {
+                            dapath = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + constValue.localhostDown + str_Task_Id + "\\" + str_Download_Url;
+                        }
+                        else
+                        {
+                            dapath = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "\\" + constValue.localhostprDown + str_Task_Id;
+                        }
+                    }
+                    else
+                    {
+                        //路径地址 C:/Temporary/Download/...任务号
+                        dapath = constValue.TempPath + "\\Download\\" + str_Task_Id;
+                    }
+
+                    System.IO.DirectoryInfo p = new System.IO.DirectoryInfo(dapath);
+                    // Every file in the part folder is joined into localpath, in the order
+                    // GetFiles returns them.
+                    string[] npath = new string[p.GetFiles().Length];
+                    int i = 0;
+                    foreach (System.IO.FileInfo fio in p.GetFiles())
+                    {
+                        npath[i] = fio.FullName;
+                        i++;
+                    }
+                    ComMethods com = new ComMethods();
+                    com.CombineFile(npath, localpath);
+
+                    System.IO.FileInfo ff = new System.IO.FileInfo(localpath);
+
+                    string prname = "";
+                    // Drops the last four characters, the ".tmp" suffix, e.g. "shot.zip.tmp"
+                    // becomes "shot.zip".
+                    if (parentPath.Equals("output_pre")) { prname = localpath.Substring(0, localpath.Length - 4) + ".zip"; }
+                    else { prname = localpath.Substring(0, localpath.Length - 4); }
+                    // The joined file is copied to a free name and the .tmp removed, so an
+                    // existing result is not overwritten.
+                    string result1 = GetValidFilePath(prname);
+                    System.IO.File.Copy(localpath, result1, true);
+                    System.IO.File.Delete(localpath);
+                    resultFile.DownEnd(resultFile) ;
+
+                    // Parts are removed only after the joined file is in place.
+                    if (System.IO.Directory.Exists(dapath))
+                    {
+                        DirFile.DeleteFile(dapath, true);
+                    }
+
+                }
+                catch (Exception) {
+                       resultFile.UpdateStart(resultFile, "0");
+                    System.Windows.MessageBox.Show("服务器连接失败！");
+                    return;
+                }
+            }
+            catch (Exception ex) {
+                LogHelper.WriteLockLog("下载线程操作发生异常: " + ex.Message, true);
+                System.Windows.MessageBox.Show("发生异常信息: " + ex.Message); }
+
+          
+        }
+
+
+        /// <summary>
+        /// Returns filepath trimmed if no file has that name; otherwise the first free
+        /// "name(n).ext", e.g. "a.zip" gives "a(1).zip", then "a(2).zip".
+        /// </summary>
+        private string GetValidFilePath(string filepath , int Recursive=0)
+        {
+   
+           String OutFilePathValid = filepath.Trim();
+            if (System.IO.File.Exists(filepath))
+            {
+                string prpath = System.IO.Path.GetDirectoryName(filepath);
+                string filename = System.IO.Path.GetFileNameWithoutExtension(filepath);
+                string filetype = System.IO.Path.GetExtension(filepath);
+                int i = 1;
+                do
+                {
+                    string newname = string.Format("{0}({1}){2}", filename, i, filetype);
+                    OutFilePathValid = System.IO.Path.Combine(prpath, newname);
+                    i++;
+                }
+                while (System.IO.File.Exists(OutFilePathValid));
+            }
+            return OutFilePathValid;
+        }
+
+        /// <summary>
+        /// 下载速度
+        /// </summary>
+        public double Speed
+        {
+            get { return _speed; }
+            set { _speed = value; }
+        }
+
+        /// <summary>
+        /// 线程完成退出
+        /// </summary>
+        public void Complete()
+        {
+            // Marks the download finished and zeroes Speed; the thread itself is not touched.
+            IsCompleted = true;
+            IsDownloading = false;
+            Speed = 0;
+        }
+
+        #endregion
+    }
+}

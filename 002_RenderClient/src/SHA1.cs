@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+
+namespace RenderClient
+{
+    /// <summary>
+    /// Inside RenderClient, this name hides System.Security.Cryptography.SHA1.
+    /// </summary>
+    class SHA1
+    {
+        public static string GetSHA1(string filePath)
+        {
+            string str = "";
+            FileStream stream = null;
+            SHA1CryptoServiceProvider sha = new SHA1CryptoServiceProvider();
+            try
+            {
+                // Quotes are stripped from the path. ReadWrite sharing lets a file that another
+                // process has open for writing still be hashed.
+                stream = new FileStream(filePath.Replace("\"", ""), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                byte[] buffer = sha.ComputeHash(stream);
+                stream.Close();
+                // The 20 hash bytes become 40 uppercase hex characters with no dashes.
+                str = BitConverter.ToString(buffer).Replace("-", "");
+            }
+            catch (Exception exception)
+            {
+                throw exception;
+            }
+            return str;
+        }
+    }
+}

@@ -1,0 +1,576 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Linq;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Controls;
+using RenderClient.Control;
+using RenderClient.Module;
+using RenderClient.Views;
+using System.Threading;
+using System.Timers;
+using System.Collections.Specialized;
+
+namespace RenderClient.Views
+{
+    /// <summary>
+    /// 文件上传
+    /// </summary>
+    public partial class FileUpload : UserControl, IDisposable
+    {
+        FileUploadM fum;
+
+        FileUploadBu fubsuess;
+
+        TaskManageBu tmg;
+        /// <summary>
+        /// 释放资源
+        /// </summary>
+        public void Dispose()
+        {
+            GC.SuppressFinalize(this);
+        }
+        public ScenariosAnalysisM Scenariosdata = new ScenariosAnalysisM();
+
+        public FileUpload(int typeF)
+        {
+            InitializeComponent();
+
+            if (fum == null)
+            {
+                fum = new FileUploadM();
+            }
+
+            if (fubsuess == null)
+            {
+                fubsuess = new FileUploadBu();
+            }
+            if (tmg == null)
+            {
+                tmg = new TaskManageBu();
+            }
+            if (Scenariosdata == null)
+            {
+                Scenariosdata = new ScenariosAnalysisM();
+            }
+            if (typeF == 0)
+            {
+                fubsuess.LoadInit(fum);
+                OrderByFum();
+                this.DataContext = fum;
+            }
+            constValue.aTimerFileUpload.Elapsed += new ElapsedEventHandler(OnTimedEvent);
+            constValue.aTimerFileUpload.Interval = 5000;
+            constValue.aTimerFileUpload.Start();
+            tblnodetag.Rush += Tblnodetag_Rush;
+        }
+
+        private void Tblnodetag_Rush(string tag)
+        {
+            FileUploadM temp = fubsuess.ReLoadInit();
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                if (this.DataContext == null || (this.DataContext as FileUploadM).FileUpload.Count == 0)
+                {
+                    this.dataGridTop.Columns[6].Width = 80;
+                    this.dataGridTop.Columns[7].Width = 80;
+
+                }
+                this.DataContext = temp;
+            }));
+        }
+        /// <summary>
+        /// 每隔5秒的时间刷新TOP的状态
+        /// </summary>
+        private int inTimer = 0;
+        private void OnTimedEvent(Object source, ElapsedEventArgs e)
+        {
+            if (Interlocked.Exchange(ref inTimer, 1) == 0)
+            {
+                FileUploadM temp = fubsuess.ReLoadInit();
+
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    if (this.DataContext == null || (this.DataContext as FileUploadM).FileUpload.Count == 0)
+                    {
+                        this.dataGridTop.Columns[6].Width = 80;
+                        this.dataGridTop.Columns[7].Width = 80;
+
+                    }
+                    this.DataContext = temp;
+                }));
+                Interlocked.Exchange(ref inTimer, 0);
+            }
+        }
+
+        private void DiffData(FileUploadM fumNew)
+        {
+            foreach (UploadM UploadM in fum.FileUpload)
+            {
+                //如果是当前上传位置进度没发生变化的话，将不做变更，如果发生变化刷新页面
+                string filename = UploadM.name;
+                List<UploadM> temp = fumNew.FileUpload.Where<UploadM>(p => p.name == filename && p.fxbegin == UploadM.fxbegin).ToList();
+                if (temp.Count > 0)
+                {
+                    int splitlen = Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(temp[0].splitlen)) ? Convert.ToString(temp[0].splitlen) : "0");
+
+                    int curentline = Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(temp[0].curentline)) ? Convert.ToString(temp[0].curentline) : "0");
+
+                    string start = Convert.ToString(temp[0].start);
+
+                    if (splitlen == 0)
+                    {
+                        UploadM.curentline = "0%";
+                    }
+                    else
+                    {
+                        double c = (Convert.ToDouble(curentline)) / Convert.ToDouble(splitlen);
+                        string r = c.ToString("0%");
+
+                        if (("2").Equals(start))
+                        {
+                            UploadM.curentline = "100%";
+                        }
+                        else if (r.Equals("100%"))
+                        {
+                            UploadM.curentline = "99%";
+                        }
+                        else
+                        {
+                            UploadM.curentline = r;
+                        }
+                    }
+                    UploadM.start = start;
+                    UploadM.startCode = start;
+
+                    string startime = Convert.ToString(temp[0].startime);
+                    UploadM.startime = startime;
+                    string endtime = Convert.ToString(temp[0].endtime);
+                    UploadM.endtime = endtime;
+                }
+            }
+        }
+
+        private void OrderByFum()
+        {
+            List<UploadM> list1 = fum.FileUpload.Where<UploadM>(a => a.startCode == constValue.UploadStart.UploadIng.ToString()).ToList<UploadM>();
+            List<UploadM> list2 = fum.FileUpload.Where<UploadM>(a => a.startCode != constValue.UploadStart.UploadIng.ToString()).OrderBy(a =>a.startCode).ThenByDescending(b => b.endtime).ToList<UploadM>();
+            list1.AddRange(list2);
+            fum.FileUpload = new ObservableCollection<UploadM>(list1);
+        }
+
+        /// <summary>
+        /// 暂停上传
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnStop_Click(object sender, RoutedEventArgs e)
+        {
+            UploadM wm = (UploadM)((Button)sender).CommandParameter;
+
+            if (wm == null)
+            {
+                return;
+            }
+
+            if (!wm.start.Equals("上传中"))
+            {
+                ShowMessageCurrent("只能对上传中的文件暂停！");
+                return;
+            }
+
+            try
+            {
+                FileModel fm = new FileModel() { Filename = wm.name, Start = 0, Md5 = "1aa", fxbegin = wm.fxbegin };
+                fm.SotpInster();
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            constValue.tpm.SuspendTread(wm.name + wm.fxbegin);
+        }
+
+        private void ShowMessageCurrent(string mess)
+        {
+            Window win = Window.GetWindow(this);
+            Point popPoint = gdCjfxBody.TransformToAncestor(win).Transform(new Point(0, 0));
+            MessageM mm = new MessageM();
+            mm.messagLbl = mess;
+            mm.timerCount = constValue.timerClose;
+            mm.autoClose = true;
+            Point startPoint = this.PointToScreen(new Point(0, 0));
+            MessageBoxWin wcs = new MessageBoxWin(mm);
+            wcs.Top = win.Top + popPoint.Y;
+            wcs.Left = win.Left + popPoint.X + (gdCjfxBody.ActualWidth - wcs.Width) / 2;
+            wcs.ShowDialog();
+        }
+
+        private bool ShowWarringCurrent(string mess)
+        {
+            Window win = Window.GetWindow(this);
+            Point popPoint = gdCjfxBody.TransformToAncestor(win).Transform(new Point(0, 0));
+            MessageM mm = new MessageM();
+            mm.messagLbl = mess;
+            mm.timerCount = constValue.timerClose;
+            mm.autoClose = false;
+            Point startPoint = this.PointToScreen(new Point(0, 0));
+            WarningWin wcs = new WarningWin(mm);
+            wcs.Left = win.Left + popPoint.X + (gdCjfxBody.ActualWidth - wcs.Width) / 2;
+            wcs.Top = win.Top + popPoint.Y + (gdCjfxBody.ActualHeight - wcs.Height) / 2;
+            wcs.ShowDialog();
+            return wcs.resultValue;
+        }
+
+        /// <summary>
+        /// 继续上传
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnReStart_Click(object sender, RoutedEventArgs e)
+        {
+            UploadM wm = (UploadM)((Button)sender).CommandParameter;
+
+            if (wm == null)
+            {
+                return;
+            }
+
+            if (wm.start.Equals("上传中"))
+            {
+                ShowMessageCurrent("文件已经在上传！");
+                return;
+            }
+
+            ThrendCurrent thr = constValue.tpm.ThrendList.Find(b =>
+            {
+                return b.ThrendName == wm.name + wm.fxbegin;
+            });
+
+            if (thr != null)
+            {
+                if (thr.ThreadState == (ThreadState.Background | ThreadState.Suspended) || thr.ThreadState == (ThreadState.Suspended))
+                {
+                    this.ShowMessageCurrent("文件上传已经恢复！");
+
+                    constValue.tpm.ResumeTread(wm.name + wm.fxbegin);
+                }
+                else if (thr.ThreadState == (ThreadState.Background | ThreadState.Stopped) || thr.ThreadState == (ThreadState.Stopped))
+                {
+                    //删除该线程，再开启一个线程
+                    thr.DeleteTread();
+                    constValue.tpm.ThrendList.Remove(thr);
+
+                    //重新开启一个线程
+
+                    UpLoadFile(wm, 1);
+                }
+            }
+            else
+            {
+                UpLoadFile(wm, 1);
+            }
+        }
+
+        public void UpLoadFile(UploadM wm, int typeF)
+        {
+            try
+            {
+                if (typeF == 1)
+                {
+                    if (wm == null)
+                    {
+                        return;
+                    }
+
+                    if (wm.start.Equals("完成"))
+                    {
+                        ShowMessageCurrent("已经上传完的文件无须再次上传！");
+                        return;
+                    }
+
+                    //如果文件上传中请放弃上传
+                    if (wm.start.Equals("上传中"))
+                    {
+                        ShowMessageCurrent("已经上传，请耐心等待！");
+                        return;
+                    }
+                }
+                Ef pm = new Ef();
+
+                FileModel fb = new FileModel();
+                fb.UpdateStart(wm.name, "1", wm.fxbegin);
+
+                if (typeF == 1)
+                    ShowMessageCurrent("文件开始上传！");
+
+                fb.Filename = wm.name;
+
+                fb.fxbegin = wm.fxbegin;
+
+                DataTable dtable = fb.SelectAllCol();
+
+                ComMethods cmm = new ComMethods();
+                Hashtable hst = cmm.uploadFilePath(wm);
+
+                if (dtable.Rows.Count > 0)
+                {
+                    if (!string.IsNullOrEmpty(Convert.ToString(dtable.Rows[0]["uploadfilename"])))
+                    {
+                        pm.uploadfilename = Convert.ToString(dtable.Rows[0]["uploadfilename"]);
+                    }
+                    else
+                    {
+                        string upload = Convert.ToString(hst["path"]);
+
+                        fb.UpdateUploadFileName(upload, wm);
+
+                        pm.uploadfilename = upload;
+                    }
+
+                    string type = Convert.ToString(dtable.Rows[0]["type"]);
+                }
+
+                string log = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "log\\" + wm.name;
+
+                pm.Log = log;
+
+                string taskId = hst["url"].ToString();
+
+                pm.address = taskId + "/file";
+                pm.fileNamePath = wm.path;
+                pm.saveName = wm.name;
+
+                
+                DateTime fxbeginDateTime = Convert.ToDateTime(wm.fxbegin);
+
+                pm.splitSavePath = wm.path.Substring(0, wm.path.Length - wm.name.Length - 1) + "\\o";
+                pm.serverSavePath = pm.uploadfilename;
+                pm.serverType = "2";
+                pm.fromdir = pm.serverSavePath;
+                pm.PostMessage = taskId;
+                pm.fxbegin = wm.fxbegin;
+                fubsuess.FileSplitUpload(pm);
+            }
+            catch (System.Exception )
+            {
+            }
+        }
+
+        /// <summary>
+        /// 删除
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnDelete_Click(object sender, RoutedEventArgs e)
+        {
+            UploadM wm = (UploadM)((Button)sender).CommandParameter;
+
+            if (wm == null)
+            {
+                return;
+            }
+
+            if (wm.start.Equals("上传中"))
+            {
+                ShowMessageCurrent("上传中的文件请暂停后再删除！");
+                return;
+            }
+            bool sureDelete = ShowWarringCurrent("您确定要删除该文件吗？");
+
+            if (sureDelete)
+            {
+
+                foreach (UploadM a in this.fum.FileUpload)
+                {
+                    if (a.name.Equals(wm.name) && a.fxbegin.Equals(wm.fxbegin))
+                    {
+                        this.fum.FileUpload.Remove(a);
+                        break;
+                    }
+                }
+
+                FileModel fm = new FileModel() { Filename = wm.name, fxbegin = wm.fxbegin };
+                DataTable dt1 = fm.SelectAllCol();
+                ComMethods cmm = new ComMethods();
+                Hashtable hst = cmm.uploadFilePath(wm);
+                if (dt1.Rows.Count > 0)
+                {
+                    string up = Convert.ToString(dt1.Rows[0]["uploadfilename"]);
+                    if (!string.IsNullOrEmpty(up))
+                    {
+                        var taskId = hst["url"];
+                        string page = taskId + "/dirDelete";
+                        HttpRequest dl = new HttpRequest();
+                        NameValueCollection nvc = new NameValueCollection()
+                        {
+                            { "src", up},
+                            { "userId",constValue.usrm.LIST.People.id},
+                        };
+                        dl.PostMessage(page, nvc);
+                    }
+                }
+                constValue.tpm.DeleteTread(wm.name, wm.fxbegin);
+                DirFile.DeleteFile(wm.path.Remove(wm.path.LastIndexOf('\\') - 2), true);//自动删除拆分文件
+                DirFile.DeleteFile(wm.path.Remove(wm.path.LastIndexOf('\\')), true);//删除拆分文件
+
+            }
+        }
+
+        /// <summary>
+        /// 渲染
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnDrawing_Click(object sender, RoutedEventArgs e)
+        {
+            UploadM wm = (UploadM)((Button)sender).CommandParameter;
+
+            if (wm == null)
+            {
+                return;
+            }
+
+            if (!wm.start.Equals("完成"))
+            {
+                ShowMessageCurrent("文件上传完毕后才能进行渲染！");
+                return;
+            }
+
+            Window win = Window.GetWindow(this);
+            Point popPoint = gdCjfxBody.TransformToAncestor(win).Transform(new Point(0, 0));
+            WCkjg wcs = new WCkjg(wm, Scenariosdata, 0);
+            Point startPoint = this.PointToScreen(new Point(0, 0));
+            wcs.Left = win.Left + popPoint.X + (gdCjfxBody.ActualWidth - wcs.Width) / 2;
+            wcs.Top = win.Top + popPoint.Y + (gdCjfxBody.ActualHeight - wcs.Height) / 2;
+
+
+            bool? result = wcs.ShowDialog();
+
+            if (result.HasValue && result.Value == false)
+            {
+                return;
+            }
+            else
+            {
+                string flag = "";
+                try
+                {
+                    //提交渲染任务
+                    flag = this.tmg.PostTask(wm);
+
+                    if (flag.Equals(constValue.PostTaskRequest))
+                    {
+                        this.fum.FileUpload.Remove(wm);
+                        ShowMessageCurrent("任务已转至任务管理队列!");
+                    }
+                    else if (flag.Equals(constValue.Pmanager.NoBalance))
+                    {
+                        ShowMessageCurrent("账户余额不足!");
+                    }
+                    else
+                    {
+                        ShowMessageCurrent("任务提交失败!");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ShowMessageCurrent("任务提交失败!");
+                }
+            }
+        }
+        /// <summary>
+        /// 预渲染
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void btnPrDrawing_Click(object sender, RoutedEventArgs e)
+        {
+            UploadM wm = (UploadM)((Button)sender).CommandParameter;
+
+            if (wm == null)
+            {
+                return;
+            }
+
+            if (!wm.start.Equals("完成"))
+            {
+                ShowMessageCurrent("文件上传完毕后才能进行预渲染！");
+                return;
+            }
+
+            Window win = Window.GetWindow(this);
+            Point popPoint = gdCjfxBody.TransformToAncestor(win).Transform(new Point(0, 0));
+            WCkjg wcs = new WCkjg(wm, Scenariosdata, 1);
+            Point startPoint = this.PointToScreen(new Point(0, 0));
+            wcs.Left = win.Left + popPoint.X + (gdCjfxBody.ActualWidth - wcs.Width) / 2;
+            wcs.Top = win.Top + popPoint.Y + (gdCjfxBody.ActualHeight - wcs.Height) / 2;
+
+
+            bool? result = wcs.ShowDialog();
+
+            if (result != null && result == false)
+            {
+                return;
+            }
+
+            if (result != null && wcs.StrPr != null)
+            {
+                if (result.Value)
+                {
+                    string[] getTabs = wcs.StrPr?.TrimEnd(',').Split(',');
+
+                    if (getTabs.Length == 1)
+                    {
+                        wm.prTop = getTabs[0];
+
+                    }
+                    else if (getTabs.Length == 2)
+                    {
+                        wm.prTop = getTabs[0];
+                        wm.pr = getTabs[1];
+                    }
+                    else if (getTabs.Length == 3)
+                    {
+                        wm.prTop = getTabs[0];
+                        wm.pr = getTabs[1];
+                        wm.prEnd = getTabs[2];
+                    }
+                }
+                else
+                {
+                    return;
+                } 
+            }
+
+            string flag = "";
+            try
+            {
+                //提交预渲染任务
+                flag = this.tmg.PostPrTask(wm);
+
+                if (flag.Equals(constValue.PostTaskRequest))
+                {
+                    ShowMessageCurrent("任务已转至任务管理队列!");
+                }
+                else if (flag.Equals(constValue.Pmanager.NoBalance))
+                {
+                    ShowMessageCurrent("账户余额不足!");
+                }
+                else
+                {
+                    ShowMessageCurrent("任务提交失败!");
+                }
+            }
+            catch (Exception ex)
+            {
+                ShowMessageCurrent("任务提交失败!");
+            }
+        }
+    }
+}

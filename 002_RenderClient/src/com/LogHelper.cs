@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.IO;
+using System.Windows.Forms;
+
+namespace RenderClient.com
+{
+    public class LogHelper
+    {
+        /// <summary>
+        /// 开启日志记录
+        /// </summary>
+        public static bool OpenLog = true;
+
+        static object obj = new object();
+
+        public static void WriteLockLog(object user, bool enable)
+        {
+            if (!enable)
+            {
+                return;
+            }
+            lock (obj)
+            {
+                var path = Application.StartupPath + "\\app\\";
+                if (!Directory.Exists(path))
+                {
+                    Directory.CreateDirectory(path);
+                }
+                path = path + "\\" + DateTime.Now.ToString("yyyyMMdd") + ".txt";
+                StringBuilder sb = new StringBuilder();
+                sb.AppendLine("----------------------------" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "--------------------------");
+                sb.AppendLine(user.ToString());
+                sb.AppendLine("---------------------------------------------------------------------------------");
+                sb.AppendLine();
+                if (!File.Exists(path))
+                {
+                    File.Create(path).Close();
+                }
+                FileStream stream = new FileStream(path, FileMode.Append, FileAccess.Write);
+                StreamWriter writer = new StreamWriter(stream, System.Text.Encoding.Default);
+                writer.Write(sb.ToString());
+                writer.Close();
+                writer.Dispose();
+                stream.Close();
+                stream.Dispose();
+            }
+        }
+    }
+}

@@ -1,0 +1,332 @@
+using RenderClient.Module;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.IO.MemoryMappedFiles;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web.Script.Serialization;
+
+namespace RenderClient
+{
+    public class getinfo
+    {
+        /// <summary>
+        /// Chunk alignment size (4 or 8) taken from the FOR4/FOR8 tag
+        /// </summary>
+        public int splitCount;
+
+        /// <summary>
+        /// Get application info by file type
+        /// </summary>
+        /// <param name="path"></param>
+        /// <param name="outpath"></param>
+        /// <returns></returns>
+        public ApplicationM getApplication(string path, string outpath)
+        {
+            FileInfo fileinfo = new FileInfo(path);
+            string fileExtension = fileinfo.Extension;
+
+            // Only the two known extensions are parsed; any other file gets an empty ApplicationM
+            // and no JSON file is written.
+            if (fileExtension == constValue.matype)   
+            {
+                return getMa(path, outpath);
+            }
+            else if (fileExtension == constValue.mbtype)
+            {
+                return getMb(path, outpath);
+            }
+            else
+            {
+                return new ApplicationM();
+            }
+        }
+
+
+        /// <summary>
+        /// Get Maya Ascii File
+        /// </summary>
+        /// <param name="path"></param>
+        /// <param name="outpath"></param>
+        /// <returns></returns>
+        private ApplicationM getMa(string path, string outpath)
+        {
+            ApplicationM application = new ApplicationM();
+            try
+            {
+                application.appTpye = 0;
+                List<Hashtable> plugins = new List<Hashtable>();
+                application.error = 0;
+                // OpenOrCreate does not truncate, so a shorter JSON text leaves the end of an
+                // older one in the file.
+                FileStream fs = new FileStream(outpath + "\\" + constValue.applications, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                StreamWriter sw = new StreamWriter(fs);
+                StreamReader sr = new StreamReader(path, Encoding.UTF8);
+                string fStr;
+                string regxStr = "fileInfo \"version\" \"(.+)\";";
+                string patternPlugin = "^requires.* \"(.+)\" \"(.+)\";$";
+                StringBuilder linetemp = new StringBuilder();
+                while ((fStr = sr.ReadLine()) != null)
+                {
+                    // Scanning stops at the first createNode, because version and requires
+                    // statements come before the node data; Substring throws on lines shorter than
+                    // 10 characters, and the catch below then ends the whole read.
+                    if (fStr.Substring(0, 10).Equals("createNode") || fStr.ToLower().IndexOf("createnode") > 0)
+                    {
+                        break;
+                    }
+                    // Comment lines are left out of the statement buffer.
+                    if (!fStr.Substring(0, 2).Equals("//"))
+                    {
+                        linetemp.Append(fStr);
+                        // The buffer holds the statement built so far, so a fileInfo or requires
+                        // statement spread over several lines can still match once complete.
+                        MatchCollection versions = Regex.Matches(Convert.ToString(linetemp), regxStr);
+                        for (int j = 0; j < versions.Count; j++)
+                        {
+                            application.appVersion = Convert.ToString(versions[j].Groups[1]);
+                        }
+                        MatchCollection m = Regex.Matches(Convert.ToString(linetemp), patternPlugin);
+
+                        for (int j = 0; j < m.Count; j++)
+                        {
+                            var key = Convert.ToString(m[j].Groups[1]);
+                            var value = Convert.ToString(m[j].Groups[2]);
+
+                            Hashtable hashtable = new Hashtable();
+                            hashtable.Add(key, value);
+                            plugins.Add(hashtable);
+                        }
+                        // A line ending in ';' completes the statement and clears the buffer;
+                        // otherwise the line is appended again, so the buffer holds it twice.
+                        if (fStr.Substring(fStr.Length - 1, 1).Equals(";"))
+                        {
+                            linetemp.Clear();
+                        }
+                        else {
+                            linetemp.Append(fStr);
+                        }
+                        fStr = "";
+                    }
+                }
+                application.plugins = plugins;
+
+                JavaScriptSerializer serializer = new JavaScriptSerializer();
+                var jsonStr = serializer.Serialize(application);
+
+                sw.WriteLine(jsonStr);
+                sr.Close();
+                sw.Close();
+                fs.Close();
+            }
+            catch (Exception) {}
+            return application;
+        }
+
+        /// <summary>
+        /// Get Maya Binary File
+        /// </summary>
+        /// <param name="path"></param>
+        /// <param name="outpath"></param>
+        /// <returns></returns>
+        private ApplicationM getMb(string path, string outpath)
+        {
+            ApplicationM application = new ApplicationM();
+            application.appTpye = 0;
+            application.error = 0;
+            FileStream fs = new FileStream(outpath + "\\" + constValue.applications, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            StreamWriter sw = new StreamWriter(fs);
+
+            int ioverflow = 4;
+            FileStream fscr = new FileStream(path, FileMode.Open);
+
+            byte[] bysCheck = new byte[ioverflow];
+            List<Hashtable> plugins = new List<Hashtable>();
+
+            int reallyLong = ioverflow;
+            while (reallyLong > 0)
+            {
+                // The loop ends when Read returns 0 at end of file; a short last read leaves old
+                // bytes in bysCheck.
+                reallyLong = fscr.Read(bysCheck, 0, ioverflow);
+                string bysStrT = Encoding.Default.GetString(bysCheck);
+                // FOR8 and FOR4 tags only set the alignment; the loop then reads the next tag, so
+                // splitCount must be set before any FINF or PLUG chunk is handled.
+                if (bysStrT.Equals("FOR8"))
+                {
+                    this.splitCount = 8;
+                }
+                else if (bysStrT.Equals("FOR4"))
+                {
+                    this.splitCount = 4;
+                }
+                else
+                {
+                    // Reading stops at the first XFRM chunk, so only the header chunks before it
+                    // are scanned.
+                    if (bysStrT.Equals("XFRM"))
+                    {
+                        break;
+                    }
+                    else if (bysStrT.Equals("FINF"))//文件信息
+                    {
+                        // In FOR8 files the length field is 8 bytes, so after the 4-byte tag this
+                        // skips the 4 extra header bytes; with FOR4 it skips nothing.
+                        fscr.Seek(this.splitCount - 4, SeekOrigin.Current);
+                        byte[] bisCC = new byte[this.splitCount];
+                        fscr.Read(bisCC, 0, this.splitCount);
+                        int bisStart = this.startLeng(bisCC);
+                        // Stops parsing when the declared length is negative or runs past the end
+                        // of the file, so no buffer is sized from a corrupt length.
+                        if (bisStart < 0 || bisStart > fscr.Length - fscr.Position)
+                        {
+                            break;
+                        }
+                        byte[] bysInfoBig = new byte[bisStart];
+                        fscr.Read(bysInfoBig, 0, bisStart);
+                        bysStrT = Encoding.Default.GetString(bysInfoBig);
+                        char[] splitChar = new char[1];
+                        // Payload fields are separated by NUL characters, since the one-element
+                        // char array holds '\0'; empty entries are dropped.
+                        string[] strTemp = bysStrT.Replace("/r", "").Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
+                        // Skips the padding after the payload so the next 4-byte read lands on a
+                        // tag; e.g. bisStart 13 with splitCount 8 rounds up to 16 and skips 3
+                        // bytes.
+                        fscr.Seek(Convert.ToInt32((Math.Ceiling(bisStart / Convert.ToDouble(this.splitCount)) * this.splitCount) - bisStart), SeekOrigin.Current);
+                        // The entry naming the application is passed over; only an entry whose
+                        // first field is "version" sets appVersion.
+                        if (!(strTemp[0].Equals("application") && strTemp[1].Equals("maya")))
+                        {
+                            if (strTemp[0].Equals("version"))
+                            {
+                                //strTemp[1] 是版本号 
+                                if (strTemp[1].IndexOf("x64") > 0 || strTemp[1].IndexOf("x86") > 0)
+                                {
+                                    application.appVersion = strTemp[1];
+                                }
+                                else
+                                {
+                                    // A version string without an "x64" or "x86" part after its
+                                    // first character gets " x64" appended.
+                                    application.appVersion = strTemp[1] + " x64";
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // Matches any 4-byte tag with "LUG" after its first character, which
+                        // includes "PLUG"; each match adds one key-value pair of plugin name and
+                        // version.
+                        if (bysStrT.IndexOf("LUG") > 0)
+                        {
+                            fscr.Seek(this.splitCount - 4, SeekOrigin.Current);
+                            byte[] bisCC = new byte[this.splitCount];
+                            fscr.Read(bisCC, 0, this.splitCount);//PLUG对应的长度
+                            int bisStart = this.startLeng(bisCC);//转换wei长度
+                            if (bisStart < 0 || bisStart > fscr.Length - fscr.Position)
+                            {
+                                break;
+                            }
+                            byte[] bysInfoBig = new byte[bisStart];
+                            fscr.Read(bysInfoBig, 0, bisStart);//pluginkey-pluginvalue
+                            bysStrT = Encoding.Default.GetString(bysInfoBig);
+                            char[] splitChar = new char[1];
+                            string[] strTemp = bysStrT.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
+                            Hashtable hashtable = new Hashtable();
+                            // The first two NUL-separated fields become the plugin name and
+                            // version, so each plugin is a separate single-entry table in the
+                            // list.
+                            hashtable.Add(strTemp[0], strTemp[1]);
+                            plugins.Add(hashtable);
+                            fscr.Seek(Convert.ToInt32((Math.Ceiling(bisStart / Convert.ToDouble(this.splitCount)) * this.splitCount) - bisStart), SeekOrigin.Current);
+                        }
+                    }
+                }
+            }
+            fscr.Close();
+            application.plugins = plugins;
+
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            var jsonStr = serializer.Serialize(application);
+
+            sw.WriteLine(jsonStr);
+            sw.Close();
+            fs.Close();
+            return application;
+        }
+
+        /// <summary>
+        /// Reads a big-endian chunk length
+        /// </summary>
+        /// <param name="byDatabig"></param>
+        /// <returns></returns>
+        public int startLeng(byte[] byDatabig)
+        {
+            // With a 4-byte field the value is big-endian, so it is reversed before BitConverter
+            // reads it on a little-endian machine; e.g. 00 00 00 0D gives 13.
+            if (byDatabig.Length < 8)
+            {
+                byte[] shortArray = new byte[] { byDatabig[0], byDatabig[1], byDatabig[2], byDatabig[3] };
+                Array.Reverse(shortArray);
+                return BitConverter.ToInt32(shortArray, 0);
+            }
+            byte b = byDatabig[0];
+            byte b2 = byDatabig[1];
+            byte b3 = byDatabig[2];
+            byte b4 = byDatabig[3];
+            byte b5 = byDatabig[4];
+            byte b6 = byDatabig[5];
+            byte b7 = byDatabig[6];
+            byte b8 = byDatabig[7];
+            byte[] array2 = new byte[]
+            {
+                b,
+                b2,
+                b3,
+                b4,
+                b5,
+                b6,
+                b7,
+                b8
+            };
+            // After reversing 8 bytes only the low four are read, so the length is the last four
+            // bytes of the field and must fit in an int.
+            Array.Reverse(array2);
+            return BitConverter.ToInt32(array2, 0);
+        }
+
+
+        /// <summary>
+        /// 获取文件夹下的文件，pattern可过滤文件格式，如pattern = "*.txt"，
+        /// 将会得到该文件下所有txt文件，注意：pattern最好不要写为"*.*" ，
+        /// 会包含系统文件，导致给pattern赋值 *.txt 始终得不到任何文件
+        /// </summary>
+        /// <param name="directory"></param>
+        /// <param name="pattern"></param>
+        /// <returns></returns>
+        public static string GetFiles(DirectoryInfo directory, string pattern)
+        {
+            string filenames = "";
+            // A missing folder or blank pattern gives an empty string and not an exception.
+            if (!directory.Exists || string.IsNullOrWhiteSpace(pattern))
+            {
+                return filenames;
+            }
+            foreach (FileInfo f in directory.GetFiles(pattern))
+            {
+                // Each full path ends with ';', and subfolders are searched recursively after the
+                // files in the current folder.
+                filenames += f.FullName.ToString() + ";";
+            }
+            foreach (DirectoryInfo d in directory.GetDirectories())
+            {
+                filenames += GetFiles(d, pattern);
+            }
+            return filenames;
+        }
+    }
+}
