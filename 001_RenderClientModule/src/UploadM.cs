@@ -1,4 +1,3 @@
-using RenderClient.Const;
 using System;
 using System.Collections.Generic;
 using System.Data;
