@@ -250,6 +250,7 @@ namespace RenderClient
             }
             else if (cmd.GetProcesses("RenderClient") > 1)
             {
+                ExitExeSend();
                 Environment.Exit(0);
             }
             else

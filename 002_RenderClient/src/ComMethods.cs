@@ -1,4 +1,3 @@
-using CustomControlLibrary.LabelTextBoxControl;
 using model;
 using model.APi;
 using Newtonsoft.Json;
@@ -412,5 +411,71 @@ namespace RenderClient
             }
         }
 
+        /// <summary>
+        /// Fills constValue.serverPlugins and constValue.pjm from the server's plugin list (the
+        /// reply of DedLine + jsonFile), e.g.
+        /// {"maya":{"vrayformaya":[{"version":"3.10.01","appVersion":"2016 x64"}]},"3dsMax":{...}}.
+        /// Each version becomes a PluginsNr whose appVersion reads "maya 2016" or "3dsMax 2014",
+        /// the text the task settings dialog lists; keys other than maya and 3dsMax are not listed.
+        /// Nothing changes when the reply is not a JSON object. DeserializeObject gives the nested
+        /// objects as Dictionary&lt;string, object&gt; and the arrays as object[], the shapes
+        /// WCkjg.InitialCombox reads.
+        /// </summary>
+        public static void LoadServerPlugins(string json)
+        {
+            IDictionary reply = null;
+            try
+            {
+                reply = new JavaScriptSerializer().DeserializeObject(json) as IDictionary;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+            }
+            if (reply == null)
+            {
+                return;
+            }
+            Hashtable plugins = new Hashtable(reply);
+            PluginsJsonM pjm = new PluginsJsonM();
+            foreach (DictionaryEntry item in plugins)
+            {
+                ObservableCollection<PluginsNr> list;
+                string appName;
+                if (item.Key.Equals("maya"))
+                {
+                    list = pjm.maya;
+                    appName = constValue.maya;
+                }
+                else if (item.Key.Equals("3dsMax"))
+                {
+                    list = pjm.dsMax;
+                    appName = constValue.dmax;
+                }
+                else
+                {
+                    continue;
+                }
+                foreach (KeyValuePair<string, object> plugin in (IDictionary<string, object>)item.Value)
+                {
+                    foreach (IDictionary<string, object> versiondict in (IEnumerable)plugin.Value)
+                    {
+                        PluginsNr plsi = new PluginsNr();
+                        plsi.name = plugin.Key;
+                        foreach (var itemv in versiondict)
+                        {
+                            if (itemv.Key.Equals("version"))
+                                plsi.version = Convert.ToString(itemv.Value);
+                            else if (itemv.Key.Equals("appVersion"))
+                                plsi.appVersion = Convert.ToString(itemv.Value).Replace("x64", "").Trim();
+                        }
+                        plsi.appVersion = appName + plsi.appVersion;
+                        list.Add(plsi);
+                    }
+                }
+            }
+            constValue.serverPlugins = plugins;
+            constValue.pjm = pjm;
+        }
     }
 }

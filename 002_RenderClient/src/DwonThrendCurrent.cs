@@ -1,6 +1,5 @@
 using RenderClient.com;
 using RenderClient.Module;
-using RenderClient.UserCtrilItems;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,6 @@ using System.Data;
 using System.IO;
 using System.Threading;
 using System.Windows;
-using System.Windows.Interactivity;
 
 namespace RenderClient
 {

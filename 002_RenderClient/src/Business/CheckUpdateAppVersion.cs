@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Windows.Controls;
 using System.IO;
-using RenderClient.common;
 using RenderClient.Module;
 using System.Net;
 using System.Threading;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using RenderClient.Data;
 using RenderClient.Module;
 using RenderClient.Views;
 using System;

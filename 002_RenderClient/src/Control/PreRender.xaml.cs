@@ -1,4 +1,3 @@
-using RenderClient.Data;
 using RenderClient.Module;
 using RenderClient.Views;
 using System;

@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Xml.Linq;
 using System.Windows.Forms;
-using RenderClient.PublicClass;
 using System.IO;
 using UserControl = System.Windows.Controls.UserControl;
 using Button = System.Windows.Controls.Button;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Forms;
-using RenderClient.PublicClass;
 using UserControl = System.Windows.Controls.UserControl;
 
 #endregion

@@ -36,6 +36,7 @@ namespace RenderClient.Control
                     constValue.clientSocket.Shutdown(System.Net.Sockets.SocketShutdown.Both);
                     constValue.clientSocket.Close();
                 }
+                SocketServer.Stop();
                 // Ends every process named "RenderClient", which may include this one, so
                 // Environment.Exit below is reached only if this process is not among them.
                 Process[] runProcess = Process.GetProcessesByName("RenderClient");
@@ -65,7 +66,7 @@ namespace RenderClient.Control
 
         }
 
-        private void Window_StateChanged(object sender, EventArgs e)
+        internal void Window_StateChanged(object sender, EventArgs e)
         {
             ws = WindowState.Normal;
         }

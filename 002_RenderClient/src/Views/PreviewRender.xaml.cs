@@ -132,8 +132,8 @@ namespace RenderClient.Views
             {
                 return;
             }
-            // Only a job with status "2" can be stopped from here; other states ignore the click.
-            if (this.TaskInfo.status != "2")
+            // Only a job that is rendering can be stopped from here; other states ignore the click.
+            if (this.TaskInfo.status != RenderClient.com.RenderTaskStatus.QTASK_STATUS_RENDERING.ToString())
             {
                 return;
             }

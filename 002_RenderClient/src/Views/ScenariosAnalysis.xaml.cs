@@ -20,7 +20,6 @@ using System.Web;
 using System.ComponentModel;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using RenderClient.com;
-using RenderClient.WinDoctor;
 using System.Timers;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 

@@ -1,18 +1,9 @@
-using CustomControlLibrary.View;
-using model.ApiLocalConfig;
 using model.APi;
-using model.LoginModel;
 using model.ResultModel;
 using model.TaskModel;
-using model.ToolItemModel;
 using RenderClient.Business;
-using RenderClient.common;
-using RenderClient.Control.Model;
-using RenderClient.DataBaseClass;
-using RenderClient.Model.Calc;
 using RenderClient.Module;
 using RenderClient.Views;
-using RenderClient.Views.PageView;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -154,19 +145,19 @@ namespace RenderClient.com
             string backgroundColor = string.Empty;
             if (newStatus.Equals("2") || newStatus.Equals("完成"))
             {
-                backgroundColor = constValue.start2;
+                backgroundColor = RenderClient.Module.constValue.start2;
             }
             else if (newStatus.Equals("1") || newStatus.Equals("下载中"))
             {
-                backgroundColor = constValue.start1;
+                backgroundColor = RenderClient.Module.constValue.start1;
             }
             else if (newStatus.Equals("0") || newStatus.Equals("暂停"))
             {
-                backgroundColor = constValue.startF1;
+                backgroundColor = RenderClient.Module.constValue.startF1;
             }
             else if (newStatus.Equals("-1") || newStatus.Equals("未下载"))
             {
-                backgroundColor = constValue.startF1;
+                backgroundColor = RenderClient.Module.constValue.startF1;
             }
             return backgroundColor;
 

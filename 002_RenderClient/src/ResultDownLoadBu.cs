@@ -1,0 +1,60 @@
+using model.APi;
+using RenderClient.Module;
+using System.Data;
+
+namespace RenderClient
+{
+    /// <summary>
+    /// 渲染结果下载业务
+    /// </summary>
+    public class ResultDownLoadBu
+    {
+        private ComMethods cm = new ComMethods();
+
+        /// <summary>
+        /// 查询任务的本地下载记录
+        /// </summary>
+        public DataTable SelectFile(DedLineRM dm)
+        {
+            ResultFileM rfm = new ResultFileM();
+            rfm.AddParameter("@job_id", dm.job_id);
+            return rfm.ExecuteQuery("SELECT * FROM downfile WHERE job_id = @job_id");
+        }
+
+        /// <summary>
+        /// 获取结果文件的下载地址
+        /// </summary>
+        public ResultFileUrl GetResultFileUrl(string userId, string jobId)
+        {
+            return cm.ScriptDeserialize<ResultFileUrl>(new Billing().GetResultFileURL(userId, jobId, UserMcs.token));
+        }
+
+        /// <summary>
+        /// 开始下载, registered in the download pool under the job id.
+        /// </summary>
+        public void FileDownUpload(EFDown efd, DedLineRM dm)
+        {
+            DwonThrendCurrent dtc = new DwonThrendCurrent(dm.job_id, efd);
+            constValue.dwonPoll.ThrendList.Add(dtc);
+            dtc.StartThread(efd);
+        }
+
+        /// <summary>
+        /// 删除任务的本地下载记录
+        /// </summary>
+        public void DeleteOldDownload(DedLineRM dm)
+        {
+            ResultFileM rfm = new ResultFileM();
+            rfm.AddParameter("@job_id", dm.job_id);
+            rfm.ExecuteNonQuery("DELETE FROM downfile WHERE job_id = @job_id");
+        }
+
+        /// <summary>
+        /// 删除服务器上的任务
+        /// </summary>
+        public string PostDropRendJob(string jobId, string userId, string token)
+        {
+            return new Billing().DeleteTaskbyFileID(jobId, userId, token);
+        }
+    }
+}
