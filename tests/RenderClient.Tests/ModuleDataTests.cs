@@ -40,7 +40,7 @@ namespace RenderClient.Tests
             Assert.Equal(@"C:\temp\Upload\1", fm.suopath);
             Assert.Equal(@"C:\temp\Upload\1un\shot.zip", fm.path);
             Assert.Equal("分析中", fm.start);
-            Assert.Equal(constValue.start1, fm.startBackground);
+            Assert.Equal(Module.constValue.start1, fm.startBackground);
 
             // A second start of the same row updates it instead of adding one.
             new ApplicationM().UpdateStart(ht, "2", begin);
@@ -59,11 +59,11 @@ namespace RenderClient.Tests
             FileM fm = new FileM();
             fm.start = "2";
             Assert.Equal("完成", fm.start);
-            Assert.Equal(constValue.start2, fm.startBackground);
+            Assert.Equal(Module.constValue.start2, fm.startBackground);
             fm.start = "3";
             Assert.Equal("完成", fm.start);
             fm.start = "-1";
-            Assert.Equal(constValue.startF1, fm.startBackground);
+            Assert.Equal(Module.constValue.startF1, fm.startBackground);
             Assert.NotEqual("完成", fm.start);
             fm.start = "-2";
             Assert.NotEqual("分析中", fm.start);

@@ -96,7 +96,7 @@ namespace RenderClient.Tests
 
             ResultFileM row = new ResultFileM().SelectAll().Single();
             Assert.Equal("暂停", row.start);
-            Assert.Equal(constValue.startF1, row.startBackground);
+            Assert.Equal(Module.constValue.startF1, row.startBackground);
             Assert.Equal("2", row.curentline);
             Assert.Equal("4", row.lenFile);
             Assert.False(string.IsNullOrEmpty(row.begin));
@@ -112,7 +112,7 @@ namespace RenderClient.Tests
 
             row = new ResultFileM().SelectAll().Single();
             Assert.Equal("完成", row.start);
-            Assert.Equal(constValue.start2, row.startBackground);
+            Assert.Equal(Module.constValue.start2, row.startBackground);
             Assert.Equal(@"D:\dl\shot.zip.tmp", row.dpath);
             Assert.False(string.IsNullOrEmpty(row.end));
         }
