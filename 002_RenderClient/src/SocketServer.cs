@@ -19,10 +19,10 @@ namespace RenderClient
         /// <summary>
         /// 开始监听, on constValue.serverSocket.
         /// </summary>
-        public static void Start(int port = 8885)
+        public static void Start()
         {
             constValue.serverSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            constValue.serverSocket.Bind(new IPEndPoint(IPAddress.Parse("127.0.0.1"), port));
+            constValue.serverSocket.Bind(new IPEndPoint(IPAddress.Parse("127.0.0.1"), 8885));
             constValue.serverSocket.Listen(10);
             Thread listen = new Thread(Listen);
             listen.IsBackground = true;
