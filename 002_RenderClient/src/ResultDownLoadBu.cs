@@ -16,9 +16,7 @@ namespace RenderClient
         /// </summary>
         public DataTable SelectFile(DedLineRM dm)
         {
-            ResultFileM rfm = new ResultFileM();
-            rfm.AddParameter("@job_id", dm.job_id);
-            return rfm.ExecuteQuery("SELECT * FROM downfile WHERE job_id = @job_id");
+            return new ResultFileM().SelectDownloadTask(dm.job_id, dm.begin);
         }
 
         /// <summary>

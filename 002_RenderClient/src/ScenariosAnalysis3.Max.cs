@@ -59,9 +59,9 @@ namespace RenderClient
                 return new string[] { firstCrestThreeFrame[0], end };
             }
             firstCrestThreeFrame[0] = begin;
-            // leng/2 is integer division, so Math.Ceiling has nothing to round. The middle entry
-            // is half the span and is not offset by begin: "10*20*1" gives 10, 5, 20.
-            firstCrestThreeFrame[1] = Math.Ceiling(Convert.ToDouble(leng/2)).ToString();
+            // leng/2 is integer division. The middle entry is half the span after begin:
+            // "10*20*1" gives 10, 15, 20.
+            firstCrestThreeFrame[1] = (Convert.ToInt32(begin) + leng / 2).ToString();
             firstCrestThreeFrame[2] = end;
             return firstCrestThreeFrame;
         }

@@ -6,9 +6,10 @@
 // configuration, makes jobs that "render" for a set time and then complete, builds each result
 // as a zip with one small text file per frame it was asked for, cuts that zip into parts for the
 // download protocol, exports the job list as a CSV file, and serves the update files for a
-// version it is given.
-// What it does not do: render, check tokens or passwords, bill (every user is unpaid until a
-// test calls GiveBalance), or serve the real analysis scripts (they are encrypted; any bytes
+// version it is given. A token that a test expired (ExpireToken) is refused as the farm refuses
+// an expired one: HTTP 401 with the body {}. A chunk for an upload it did not hand out is refused.
+// What it does not do: render, check other tokens or passwords, bill (every user is unpaid until
+// a test calls GiveBalance), or serve the real analysis scripts (they are encrypted; any bytes
 // stand for them).
 using System;
 using System.Collections;
@@ -73,6 +74,8 @@ namespace RenderFarmServer
         private readonly object sync = new object();
         private readonly double renderSeconds;
         private readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
+        private readonly HashSet<string> expired = new HashSet<string>();
+        private readonly HashSet<string> uploads = new HashSet<string>();
         private readonly Dictionary<string, double> balances = new Dictionary<string, double>();
         private readonly Dictionary<string, Dictionary<string, object>> configs = new Dictionary<string, Dictionary<string, object>>();
         private readonly List<Job> jobs = new List<Job>();
@@ -139,6 +142,22 @@ namespace RenderFarmServer
             lock (sync)
             {
                 balances[user] = cash;
+            }
+        }
+
+        /// <summary>
+        /// Expires the user's token: requests that carry it get 401 until the user fetches a new one.
+        /// </summary>
+        public void ExpireToken(string user)
+        {
+            lock (sync)
+            {
+                string token;
+                if (tokens.TryGetValue(user, out token))
+                {
+                    expired.Add(token);
+                    tokens.Remove(user);
+                }
             }
         }
 
@@ -216,6 +235,12 @@ namespace RenderFarmServer
                 {
                     args[raw[i]] = raw[i + 1];
                 }
+                if (expired.Contains(req.Headers["token"] ?? ""))
+                {
+                    Reply refused = Text("{}", "application/json");
+                    refused.Code = 401;
+                    return refused;
+                }
                 return Api(name, args, req.Headers["userid"], body);
             }
 
@@ -274,6 +299,7 @@ namespace RenderFarmServer
                     return PluginInfos();
                 case "storage/upload":
                     string id = Guid.NewGuid().ToString("N");
+                    uploads.Add(id);
                     return Json(new { url = BaseUrl + "upload", projectid = id, path = id });
                 case "scenarioanalysis/configex":
                     configs[Str(b, "fileid") ?? ""] = b;
@@ -462,6 +488,10 @@ namespace RenderFarmServer
             byte[] file;
             string fileName;
             NameValueCollection form = ReadForm(req, body, out file, out fileName);
+            if (!uploads.Contains(form["serverSavePath"] ?? ""))
+            {
+                return NotFound("no such upload: " + form["serverSavePath"]);
+            }
             string parts = Path.Combine(Folder, "upload", form["serverSavePath"], "parts");
             Directory.CreateDirectory(parts);
             File.WriteAllBytes(Path.Combine(parts, Path.GetFileName(fileName)), file);
