@@ -72,18 +72,10 @@ namespace model.ResultModel
         /// </summary>
         public void DownEnd(ResultDataModel data, string totalLength, string downloadLength)
         {
-            try
-            {
-                ClearParameters();
-                AddParameter("@job_id", data.job_id);
-                AddParameter("@start", data.statusValue);
-                AddParameter("@lenFile", totalLength);
-                AddParameter("@currentfile", downloadLength);
-                AddParameter("@end", DateTime.Now.ToString());
-                ExecuteNonQuery("UPDATE downfile SET start = @start,lenFile = @lenFile,currentfile = @currentfile,end = @end WHERE job_id = @job_id");
-            }
-            catch (Exception)
-            { }
+            data.totalLength = totalLength;
+            data.curentline = downloadLength;
+            data.end = DateTime.Now.ToString();
+            UpdateDownloadFileData(data);
         }
     }
 }
