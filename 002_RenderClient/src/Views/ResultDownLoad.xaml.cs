@@ -724,7 +724,7 @@ namespace RenderClient.Views
                 byte[] _bytes = response.RawBytes;
 
                 System.IO.File.WriteAllBytes(System.IO.Path.Combine(savePath, filename), _bytes);
-                ShowMessageCurrent("下载完成");
+                this.Dispatcher.BeginInvoke(new Action(() => ShowMessageCurrent("下载完成")));
             });
         }
 
