@@ -155,13 +155,13 @@ namespace RenderClient
             }
             else
             {
-                // Later starts only read. A key removed from the file comes back as "", and an
-                // empty TempPath or DownloadPath makes Directory.CreateDirectory throw
-                // ArgumentException.
+                // Later starts only read. The two paths resolve against the program folder, as
+                // the first run writes them; an absolute one stays as it is, and a key removed
+                // from the file comes back as "", which is the program folder itself.
                 Int32 MaxNodesNum;
                 constValue.MaxNodesNum = Int32.TryParse(OperateIniFile.ReadIniData("MaxNodesNum", "Num", "", "Config.ini"), out MaxNodesNum) ? MaxNodesNum : 0;
-                constValue.TempPath = OperateIniFile.ReadIniData("Path", "TempPath", "", "Config.ini");
-                constValue.DownloadPath = OperateIniFile.ReadIniData("Path", "DownloadPath", "", "Config.ini");
+                constValue.TempPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, OperateIniFile.ReadIniData("Path", "TempPath", "", "Config.ini"));
+                constValue.DownloadPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, OperateIniFile.ReadIniData("Path", "DownloadPath", "", "Config.ini"));
                 if (!Directory.Exists(constValue.TempPath))
                 {
                     Directory.CreateDirectory(constValue.TempPath);

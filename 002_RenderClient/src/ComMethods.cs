@@ -142,7 +142,7 @@ namespace RenderClient
             }
             foreach (SoftWareDetail swd in constValue.RegistryKeyPaths.SoftWares)
             {
-                Microsoft.Win32.RegistryKey roles = hkml.OpenSubKey(swd.path, true);
+                Microsoft.Win32.RegistryKey roles = hkml.OpenSubKey(swd.path);
                 if(roles != null)
                 {
                     registData = Convert.ToString(roles.GetValue("MAYA_INSTALL_LOCATION"));
@@ -172,7 +172,7 @@ namespace RenderClient
 
             foreach (SoftWareDetail swd in constValue.RegistryKeyPaths.SoftMaxWares)
             {
-                Microsoft.Win32.RegistryKey aimeri = hkml.OpenSubKey(swd.path, true);
+                Microsoft.Win32.RegistryKey aimeri = hkml.OpenSubKey(swd.path);
                 if (aimeri != null)
                     foreach (string str in aimeri.GetSubKeyNames())
                     {
@@ -181,7 +181,7 @@ namespace RenderClient
                             swd.path = swd.path + "\\" + str;
                         }
                     }
-                Microsoft.Win32.RegistryKey aimeriReal = hkml.OpenSubKey(swd.path, true);
+                Microsoft.Win32.RegistryKey aimeriReal = hkml.OpenSubKey(swd.path);
                 if (aimeriReal != null)
                 {
                     registData = Convert.ToString(aimeriReal.GetValue("Installdir"));

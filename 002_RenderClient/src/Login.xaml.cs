@@ -46,8 +46,8 @@ namespace RenderClient
             {
                 cbAutoPass.IsChecked = saved.UserSetting.autoPass;
                 cbAutoLogin.IsChecked = saved.UserSetting.autoLogin;
-                // 记住密码
-                if (saved.UserSetting.autoPass)
+                // 记住密码, or 自动登陆, which logs in with the saved password
+                if (saved.UserSetting.autoPass || saved.UserSetting.autoLogin)
                 {
                     txtPassword.Password = saved.UserSetting.passwd;
                 }
@@ -128,6 +128,15 @@ namespace RenderClient
             if (saved != null)
             {
                 constValue.globleset = saved;
+                // 保存过的缓存和下载路径 take the place of Config.ini's.
+                if (!string.IsNullOrEmpty(saved.TempPath))
+                {
+                    constValue.TempPath = saved.TempPath;
+                }
+                if (!string.IsNullOrEmpty(saved.DownloadPath))
+                {
+                    constValue.DownloadPath = saved.DownloadPath;
+                }
             }
             // "0" or empty is the local plugin environment, "maya" the one kept in PluginContent.
             constValue.Plug_select = constValue.globleset.UserSetting.pluginSelect ?? string.Empty;
@@ -137,11 +146,11 @@ namespace RenderClient
                 constValue.Plug_content = new SysSetting().GetPluginContent(constValue.Plug_select, ref isUpdate);
             }
 
-            // The password is kept only when 记住密码 is ticked.
+            // The password is kept only when 记住密码 or 自动登陆 is ticked.
             constValue.globleset.UserSetting.autoPass = autoPass;
             constValue.globleset.UserSetting.autoLogin = autoLogin;
             constValue.globleset.UserSetting.username = userName;
-            constValue.globleset.UserSetting.passwd = autoPass ? passWord : string.Empty;
+            constValue.globleset.UserSetting.passwd = autoPass || autoLogin ? passWord : string.Empty;
             new SysSetting().Inster(constValue.userKey, new ComMethods().ScriptSerialize<SysSetting>(constValue.globleset));
 
             lastUser.ReWriteFile(userName);

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using RenderClient.Module;
@@ -19,6 +20,28 @@ namespace RenderClient.Tests
 
             Assert.True(new loginM().CreateDataBase());
             Assert.Equal(1, new ApplicationM().Select("shot.ma", begin).Rows.Count);
+        }
+
+        [Fact]
+        public void LoginReadsBackTheChosenFoldersAndTheAutoLoginPassword()
+        {
+            TestDb.NewUser();
+            // Login.LoadUser saves the settings with the password when only 自动登陆 is ticked.
+            SysSetting settings = new SysSetting();
+            settings.TempPath = @"D:\渲染\cache";
+            settings.DownloadPath = @"D:\渲染\results";
+            settings.UserSetting.autoLogin = true;
+            settings.UserSetting.passwd = "secret";
+            new SysSetting().Inster(constValue.userKey, new ComMethods().ScriptSerialize(settings));
+
+            // Login.ReadSetting reads the row back at the next start; read as a table here, since
+            // Mono's JavaScriptSerializer can't fill SysSetting's collection.
+            Dictionary<string, object> saved = new ComMethods().ScriptDeserialize<Dictionary<string, object>>(System.Convert.ToString(new SysSetting().Select(constValue.userKey).Rows[0]["Value"]));
+            Assert.Equal(@"D:\渲染\cache", saved["TempPath"]);
+            Assert.Equal(@"D:\渲染\results", saved["DownloadPath"]);
+            IDictionary user = (IDictionary)saved["UserSetting"];
+            Assert.Equal(true, user["autoLogin"]);
+            Assert.Equal("secret", user["passwd"]);
         }
 
         [Fact]

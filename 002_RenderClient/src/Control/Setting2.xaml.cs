@@ -32,7 +32,7 @@ namespace RenderClient.Control
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            string path = string.Empty;
+            string path = constValue.globleset.TempPath;
             OpenFilePath(ref path);
             constValue.globleset.TempPath = path;
             // The bound setting and constValue are both updated so they stay in step.
@@ -46,7 +46,7 @@ namespace RenderClient.Control
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            string path = string.Empty;
+            string path = constValue.globleset.DownloadPath;
             OpenFilePath(ref path);
             constValue.globleset.DownloadPath = path;
             constValue.DownloadPath = path;
@@ -61,16 +61,12 @@ namespace RenderClient.Control
         /// </summary>
         private void OpenFilePath(ref string path)
         {
-            // On cancel, path is set to the current TempPath whichever button opened the dialog.
+            // On cancel, path keeps the folder that the button passed in.
             FolderBrowserDialog dialog = new FolderBrowserDialog();
             dialog.Description = "请选择文件路径";
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 path = dialog.SelectedPath;
-            }
-            else
-            {
-                path = constValue.globleset.TempPath;
             }
 
         }
