@@ -305,9 +305,10 @@ namespace RenderClient
             {
                 Thread.Sleep(1000);
                 // Fields are joined by single spaces, so a field that contains a space cannot be
-                // split back apart. Encoding.ASCII turns every non-ASCII character into '?'.
+                // split back apart. UTF-8 keeps a path with Chinese characters, as SocketServer
+                // reads it.
                 string msg = constValue.epm.type + " " + constValue.epm.username + " " + constValue.epm.passowrd + " " + constValue.epm.filepath;
-                constValue.clientSocket.Send(Encoding.ASCII.GetBytes(msg));
+                constValue.clientSocket.Send(Encoding.UTF8.GetBytes(msg));
             }
             catch
             {

@@ -64,7 +64,7 @@ namespace RenderClient
         public DwonThrendCurrent ResumeTread(string name)
         {
             DwonThrendCurrent tThrend = threndList.Find(b => b.ThrendName == name);
-            if (tThrend != null && tThrend.ThreadState== System.Threading.ThreadState.Stopped) { tThrend.ResumeTread(); }
+            if (tThrend != null && (tThrend.ThreadState & System.Threading.ThreadState.Suspended) != 0) { tThrend.ResumeTread(); }
 
             // Returns null when no entry has that name.
             return tThrend;

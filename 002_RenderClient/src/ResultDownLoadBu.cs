@@ -28,11 +28,18 @@ namespace RenderClient
         }
 
         /// <summary>
-        /// 开始下载, registered in the download pool under the job id.
+        /// 开始下载, registered in the download pool under the job id. A paused download resumes
+        /// its own thread; a thread that has ended is dropped from the pool and a new one starts.
         /// </summary>
         public void FileDownUpload(EFDown efd, DedLineRM dm)
         {
-            DwonThrendCurrent dtc = new DwonThrendCurrent(dm.job_id, efd);
+            DwonThrendCurrent dtc = constValue.dwonPoll.ResumeTread(dm.job_id);
+            if (dtc != null && dtc.CurrentThrend.IsAlive)
+            {
+                return;
+            }
+            constValue.dwonPoll.DeleteTread(dm.job_id);
+            dtc = new DwonThrendCurrent(dm.job_id, efd);
             constValue.dwonPoll.ThrendList.Add(dtc);
             dtc.StartThread(efd);
         }

@@ -67,7 +67,7 @@ namespace RenderClient
             client.Send(Encoding.ASCII.GetBytes("ok"));
             byte[] buffer = new byte[1024];
             int length = client.Receive(buffer);
-            string[] fields = Encoding.ASCII.GetString(buffer, 0, length).Split(new char[] { ' ' }, 4);
+            string[] fields = Encoding.UTF8.GetString(buffer, 0, length).Split(new char[] { ' ' }, 4);
             if (fields.Length == 4)
             {
                 Queue(fields[0], fields[3]);

@@ -36,6 +36,14 @@ namespace RenderClient
             //判断线程是否存在如果存在将线程从线程池的列表中删除
             if (tc != null)
             {
+                // A suspended thread must be resumed before it can be aborted; Join waits until it
+                // has let go of its part file, so the caller can remove the files.
+                if ((tc.ThreadState & System.Threading.ThreadState.Suspended) != 0)
+                {
+                    tc.ResumeTread();
+                }
+                tc.DeleteTread();
+                tc.CurrentThrend.Join();
                 //从列表中删除记录
                 threndList.Remove(tc);
             }

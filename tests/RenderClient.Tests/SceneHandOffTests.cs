@@ -19,7 +19,7 @@ namespace RenderClient.Tests
             {
                 NetworkStream stream = client.GetStream();
                 Assert.True(stream.Read(new byte[1024], 0, 1024) > 0);
-                byte[] bytes = Encoding.ASCII.GetBytes(message);
+                byte[] bytes = Encoding.UTF8.GetBytes(message);
                 stream.Write(bytes, 0, bytes.Length);
             }
         }
@@ -42,12 +42,12 @@ namespace RenderClient.Tests
             SocketServer.Start();
             try
             {
-                SendAsSecondStart("1 user secret /scenes/my shot.max");
+                SendAsSecondStart("1 user secret /scenes/镜头 my shot.max");
 
                 List<FileM> queued = WaitForQueue();
                 Assert.Single(queued);
-                Assert.Equal("/scenes/my shot.max", queued[0].fxfile);
-                Assert.Equal("my shot.max", queued[0].filename);
+                Assert.Equal("/scenes/镜头 my shot.max", queued[0].fxfile);
+                Assert.Equal("镜头 my shot.max", queued[0].filename);
                 Assert.Equal("1", queued[0].type);
 
                 // A start without a scene hands over nothing.

@@ -709,6 +709,8 @@ namespace RenderClient.Views
                     dataGridTop.Visibility = Visibility.Hidden;
                 }), new object[0]);
                 ComMethods cm = new ComMethods();
+                // The loop walks the list as it was submitted, whose checked rows stay checked.
+                ObservableCollection<FileM> olist = this.olist;
                 for (int i = 0; i < olist.Count; i++)
                 {
                     if (olist[i].ischeck.Equals("True"))
@@ -734,13 +736,13 @@ namespace RenderClient.Views
                                 zipFile(m_fileM);
                                 ScenariosAnalysisBu sb = new ScenariosAnalysisBu();
                                 sb.SubmitTask(m_fileM);
-                                // olist is replaced by a fresh reload while the loop still indexes
-                                // it, so later iterations read the new list.
+                                // The page's list is replaced by a fresh reload; the loop goes on
+                                // over the submitted one, so every checked scene is sent.
                                 this.olist = sabu.ReLoadFileStart();
                                 this.olist.Remove(m_fileM);
                                 dataGridTop.Dispatcher.BeginInvoke(new Action(() =>
                                 {
-                                    dataGridTop.ItemsSource = olist;
+                                    dataGridTop.ItemsSource = this.olist;
                                 }), new object[0]);
 
                                 //压缩之后进行文件上传
