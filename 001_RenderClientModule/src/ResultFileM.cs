@@ -244,7 +244,7 @@ namespace RenderClient.Module
             return ExecuteQuery("Select * from downfile where job_id = @job_id");
         }
 
-        private void SetStart(string job_id, string start)
+        internal void SetStart(string job_id, string start)
         {
             try
             {

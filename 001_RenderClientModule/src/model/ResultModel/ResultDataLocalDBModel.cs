@@ -36,15 +36,7 @@ namespace model.ResultModel
         /// </summary>
         public void UpdateStatus(ResultDataModel data, string status)
         {
-            try
-            {
-                ClearParameters();
-                AddParameter("@job_id", data.job_id);
-                AddParameter("@start", status);
-                ExecuteNonQuery("UPDATE downfile SET start = @start WHERE job_id = @job_id");
-            }
-            catch (Exception)
-            { }
+            new ResultFileM().SetStart(data.job_id, status);
         }
 
         /// <summary>
