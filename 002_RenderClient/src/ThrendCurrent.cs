@@ -219,7 +219,8 @@ namespace RenderClient
             {
                 FileModel fl = new FileModel();
                 fl.UpdateStart(ef.saveName, "0",ef.fxbegin);
-                MessageBox.Show(e.Message);
+                // 删除时 DeleteTread 中止线程，不是错误，不提示
+                if (!(e is ThreadAbortException)) MessageBox.Show(e.Message);
                 return false;
             }
         }
