@@ -10,7 +10,7 @@ namespace RenderClient.Module
     public class AnalysisM : BaseModle
     {
         /// <summary>
-        /// Stores the text of analysis.log in the row of the analysis. Errors are dropped.
+        /// Stores the text of analysis.log in the row of the analysis. Errors reach the caller.
         /// </summary>
         public void Inster(string filename, string analysis, string begin)
         {
@@ -23,7 +23,7 @@ namespace RenderClient.Module
                 ExecuteNonQuery("UPDATE scenariosanalysis SET analysis = @analysis WHERE filename = @filename and begin = @begin");
             }
             catch (Exception)
-            { }
+            { throw; }
         }
 
         /// <summary>

@@ -88,8 +88,8 @@ namespace RenderClient.Module
             try
             {
                 ClearParameters();
-                // Select filters on begin only, so any existing row with this begin leads to the
-                // update branch, whatever its filename.
+                // Select matches filename and begin, so only this file's own row leads to the
+                // update branch.
                 DataTable dt2 = Select(filename, begin);
                 int count = dt2.Rows.Count;
 
@@ -120,7 +120,7 @@ namespace RenderClient.Module
                   
                 }
             }
-            catch (System.Exception) { }
+            catch (System.Exception) { throw; }
         }
 
         /// <summary>
@@ -269,8 +269,9 @@ namespace RenderClient.Module
             DataTable dt = new DataTable();
             try
             {
+                AddParameter("@filename", filename);
                 AddParameter("@begin", begin);
-                dt = ExecuteQuery("Select * from  scenariosanalysis where begin=@begin");
+                dt = ExecuteQuery("Select * from  scenariosanalysis where filename =@filename and begin=@begin");
             }
             catch (System.Exception) { }
             return dt;

@@ -26,7 +26,7 @@ namespace RenderClient.Module
         /// </summary>
         public void Dispose()
         {
-            conn.Close();
+            Dispose(true);
         }
 
         /// <summary>
@@ -331,22 +331,27 @@ namespace RenderClient.Module
         public object ExecuteScalar(string queryStr)
         {
             object result;
-            open();
-
-            using (SQLiteCommand cmd = new SQLiteCommand(connection))
+            try
             {
-                cmd.CommandText = queryStr;
-                foreach (KeyValuePair<string, string> kvp in parameters)
+                open();
+
+                using (SQLiteCommand cmd = new SQLiteCommand(connection))
                 {
-                    cmd.Parameters.Add(new SQLiteParameter(kvp.Key, kvp.Value));
+                    cmd.CommandText = queryStr;
+                    foreach (KeyValuePair<string, string> kvp in parameters)
+                    {
+                        cmd.Parameters.Add(new SQLiteParameter(kvp.Key, kvp.Value));
+                    }
+
+                    // The result is null when the query yields no row.
+                    result = cmd.ExecuteScalar();
                 }
-
-                // The result is null when the query yields no row.
-                result = cmd.ExecuteScalar();
             }
-
-            close();
-            parameters.Clear();
+            finally
+            {
+                close();
+                parameters.Clear();
+            }
 
 
             return result;

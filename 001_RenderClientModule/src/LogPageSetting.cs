@@ -177,6 +177,7 @@ namespace RenderClient.Module
         {
             try
             {
+                ClearParameters();
                 AddParameter("@filename", this._filename);
                 AddParameter("@begin", this._begin);
                 AddParameter("@nodetag", this._nodetag);

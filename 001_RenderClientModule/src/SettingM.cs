@@ -101,8 +101,7 @@ namespace RenderClient.Module
         }
          
         /// <summary>
-        /// Any exception from either statement is caught and dropped, so the caller gets no sign of
-        /// failure.
+        /// Any exception from either statement reaches the caller.
         /// </summary>
         public void Inster(string filename,string settings,string begin)
         {
@@ -141,7 +140,7 @@ namespace RenderClient.Module
             }
             catch (System.Exception )
             {
-     
+                throw;
             }
         }
         public int Select(string filename,string begin)

@@ -147,7 +147,7 @@ namespace RenderClient.Module
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
 

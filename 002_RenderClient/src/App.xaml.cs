@@ -30,9 +30,12 @@ namespace RenderClient
             }
             var Test_PostMessage = OperateIniFile.ReadIniData("test", "PostMessage", "", "Config.ini");
             var Formal_PostMessage = OperateIniFile.ReadIniData("formal", "PostMessage", "", "Config.ini");
-            // First run is recognised only by both PostMessage keys being empty. Once either holds
+            var Test_DedLine = OperateIniFile.ReadIniData("test", "DedLine", "", "Config.ini");
+            var Formal_DedLine = OperateIniFile.ReadIniData("formal", "DedLine", "", "Config.ini");
+            // First run is recognised by both PostMessage keys and both DedLine keys being empty
+            // (environments "2" and "3" write DedLine but no PostMessage). Once any of them holds
             // a value, later starts only read the file and never rewrite the addresses.
-            if (string.IsNullOrEmpty(Test_PostMessage) && string.IsNullOrEmpty(Formal_PostMessage))
+            if (string.IsNullOrEmpty(Test_PostMessage) && string.IsNullOrEmpty(Formal_PostMessage) && string.IsNullOrEmpty(Test_DedLine) && string.IsNullOrEmpty(Formal_DedLine))
             {
 
                 //检测node个数
@@ -119,9 +122,8 @@ namespace RenderClient
                 else if (environment == "2")
                 {
                     // Environment "2" writes into the "formal" section and "3" into the "test"
-                    // section, but neither writes PostMessage. Both PostMessage keys therefore
-                    // stay empty, and this first-run block runs again, rewriting these keys, on
-                    // every start.
+                    // section, but neither writes PostMessage. The DedLine each writes ends the
+                    // first run, so later starts keep what the user edits in the file.
                     OperateIniFile.WriteIniData("formal", "jsonFile", "scenarioanalysis/plugininfos", "Config.ini");
                     OperateIniFile.WriteIniData("formal", "DedLine", "http://renderapi.company.example/api.php/qrender/", "Config.ini");
                     OperateIniFile.WriteIniData("formal", "uploadFile", "storage/upload", "Config.ini");
@@ -292,15 +294,18 @@ namespace RenderClient
                     constValue.clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     constValue.clientSocket.Connect(new IPEndPoint(ip, 8885));
                 }
+                // Blocks until the peer sends data or closes. Up to 1024 bytes are read, and their
+                // content is not used here.
+                constValue.clientSocket.Receive(ExitExeResult);
             }
             catch
             {
-                // If the connection fails, nothing is sent and no error is shown.
+                // If the connection or the wait fails, the socket is closed and dropped, so the
+                // next call connects anew. Nothing is sent and no error is shown.
+                constValue.clientSocket?.Close();
+                constValue.clientSocket = null;
                 return;
             }
-            // Blocks until the peer sends data or closes. Up to 1024 bytes are read, and their
-            // content is not used here.
-            constValue.clientSocket.Receive(ExitExeResult);
             try
             {
                 Thread.Sleep(1000);
@@ -312,10 +317,11 @@ namespace RenderClient
             }
             catch
             {
-                // The socket is shut down and closed only when the sleep or the send throws. After
-                // a successful send it stays open.
+                // The socket is shut down, closed and dropped only when the sleep or the send
+                // throws, so the next call connects anew. After a successful send it stays open.
                 constValue.clientSocket.Shutdown(SocketShutdown.Both);
                 constValue.clientSocket.Close();
+                constValue.clientSocket = null;
             }
         }
 

@@ -88,6 +88,12 @@ namespace RenderClient
             fm.fxbegin = wm.fxbegin;
             DataTable dt = fm.SelectAllCol();
             Hashtable path = uploadFilePath(wm);
+            if (path == null || path["url"] == null)
+            {
+                //未取得上传路径，不再标记为上传中
+                fm.UpdateStart(wm.name, "0", wm.fxbegin);
+                throw new Exception("服务器连接失败");
+            }
             if (dt.Rows.Count > 0)
             {
                 if (!string.IsNullOrEmpty(Convert.ToString(dt.Rows[0]["uploadfilename"])))
@@ -371,7 +377,7 @@ namespace RenderClient
             {
                 int len = infileName.Length;    //文件片数  
                 FileStream[] infileStream = new FileStream[len];//以打开  
-                using (FileStream outfileStream = new FileStream(outfileName, FileMode.OpenOrCreate))//打开outfileName文件  
+                using (FileStream outfileStream = new FileStream(outfileName, FileMode.Create))//打开outfileName文件  
                 {
                     for (int i = 0; i < len; i++)
                     {

@@ -33,19 +33,25 @@ namespace RenderClient
                 }
                 catch (Exception)
                 {
-                    //如果文件正在使用中，没有权限删除
-                    FileStream fs = new FileStream(d.FullName, FileMode.Open, FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
-                    // A failure in this retry is not caught, so it ends the loop and reaches the
-                    // caller.
-                    fs.Dispose();//释放文件流;
+                    try
+                    {
+                        //如果文件正在使用中，没有权限删除
+                        FileStream fs = new FileStream(d.FullName, FileMode.Open, FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+                        fs.Dispose();//释放文件流;
 
-                   DateTime d1 = new DateTime(2037, 1, 1, 0, 0, 0);
-                        File.SetCreationTime(d.FullName, d1);
-                        File.SetLastAccessTime(d.FullName, d1);
-                        File.SetLastWriteTime(d.FullName, d1);
-                  
+                       DateTime d1 = new DateTime(2037, 1, 1, 0, 0, 0);
+                            File.SetCreationTime(d.FullName, d1);
+                            File.SetLastAccessTime(d.FullName, d1);
+                            File.SetLastWriteTime(d.FullName, d1);
+                      
 
-                    File.Delete(d.FullName);//再删除
+                        File.Delete(d.FullName);//再删除
+                    }
+                    catch (Exception)
+                    {
+                        // A failure in this retry leaves the entry; the loop goes on with the
+                        // others.
+                    }
                 }
             }
         }

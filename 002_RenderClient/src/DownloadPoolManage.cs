@@ -40,7 +40,7 @@ namespace RenderClient
             try
             {
                 DwonThrendCurrent tThrend = threndList.Find(b => b.ThrendName == name);
-                tThrend.IsDownloading = false;
+                if (tThrend != null) { tThrend.IsDownloading = false; }
                 if (tThrend != null && tThrend.ThreadState !=  System.Threading.ThreadState.Stopped) { tThrend.SuspendTread(); }
             }
             catch (Exception ex)

@@ -142,10 +142,11 @@ namespace RenderClient
         {
             int count = 0;
 
-            // Counts ThreadCol entries whose state equals Running exactly.
+            // Counts ThreadCol entries that are running; the Background flag of the threads is
+            // left out of the comparison.
             foreach (var item in _ThreadCol)
             {
-                if (item.ThreadState == System.Threading.ThreadState.Running)
+                if ((item.ThreadState & ~System.Threading.ThreadState.Background) == System.Threading.ThreadState.Running)
                 {
                     count++;
                 }
@@ -260,7 +261,7 @@ namespace RenderClient
                 {
                     // The Range header asks only for bytes from downloadLength on, so the reply's
                     // ContentLength covers just the remainder.
-                    httpWebRequest.AddRange((int)downloadLength);
+                    httpWebRequest.AddRange(downloadLength);
                     _downloadBytes = downloadLength;
 
                     downloadFile.curentline = downloadLength.ToString();
@@ -318,9 +319,15 @@ namespace RenderClient
                 if(ex.Message.Contains("416"))
                 {
                     LogHelper.WriteLockLog("下载程序发生异常(416):" + ex.Message,true);
+                    // The local copy already holds the whole file, so the download is complete.
+                    downloadFile.statusValue = "2";
+                    downloadFile.status = Context.ConvertStatus("2");
+                    downloadFile.startBackground = Context.ConvertBackground("2");
+                    locald.DownEnd(downloadFile, downloadLength.ToString(), downloadLength.ToString());
+                    return;
                 }
                      
-                // Any failure, including 416, marks the file "0" and stores that state.
+                // Any other failure marks the file "0" and stores that state.
                 downloadFile.statusValue = "0";
                 downloadFile.status = Context.ConvertStatus("0");
                 downloadFile.startBackground = Context.ConvertBackground("0");
@@ -360,13 +367,16 @@ namespace RenderClient
                 if (!string.IsNullOrEmpty(rf.dpath))
                 { 
                     //创建文件写入的目录。
-                    if (!System.IO.Directory.Exists(rf.dpath))
+                    // A dpath ending in a backslash is a folder (created here when missing); the
+                    // file name is then made from dfilename below.
+                    if (!System.IO.Directory.Exists(rf.dpath) && !rf.dpath.EndsWith("\\"))
                     {
                         localpath = rf.dpath;
                         System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(rf.dpath));
                     }
                     else
                     {
+                        System.IO.Directory.CreateDirectory(rf.dpath);
                         if (rf.start.Equals("完成"))
                         {
                             localpath = rf.dpath;
@@ -418,7 +428,7 @@ namespace RenderClient
                     var purl = rf.dDownloadUrl.Remove(0, rf.dDownloadUrl.IndexOf("output") + 7);
                     str_Download_Url = purl.Remove(0, purl.IndexOf("/") + 1);
                 }
-                ipadd = rf.dDownloadUrl.Substring(0, rf.dDownloadUrl.IndexOf('/', 7) + 1);
+                ipadd = rf.dDownloadUrl.Substring(0, rf.dDownloadUrl.IndexOf('/', rf.dDownloadUrl.IndexOf("//") + 2) + 1);
                 path = System.IO.Path.GetDirectoryName(rf.dDownloadUrl);
                 path = string.Empty;
                 string fileOne = "";
@@ -484,8 +494,8 @@ namespace RenderClient
                     try
                     {
                         System.Net.HttpWebRequest r = (HttpWebRequest)WebRequest.Create(url);
-                        HttpWebResponse hr = (HttpWebResponse)r.GetResponse();
                         r.Timeout = 7000;
+                        HttpWebResponse hr = (HttpWebResponse)r.GetResponse();
                         if (hr != null)
                         {
                             byte[] b = Buffer;
@@ -508,14 +518,16 @@ namespace RenderClient
                                     System.IO.Directory.CreateDirectory(dp);
                                 }
                                 dp = dp + "\\" + currentfile.PadLeft(constValue.PadLeftFile, '0') + ".gz";
-                                System.IO.FileStream read = new System.IO.FileStream(dp, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
-                                while (len > 0)
+                                using (System.IO.FileStream read = new System.IO.FileStream(dp, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite))
                                 {
-                                    read.Write(b, 0, len);
-                                    len = stream.Read(b, 0, b.Length);
+                                    while (len > 0)
+                                    {
+                                        read.Write(b, 0, len);
+                                        len = stream.Read(b, 0, b.Length);
+                                    }
+                                    //关闭文件流
+                                    read.Close();
                                 }
-                                //关闭文件流
-                                read.Close();
                             }
                         }
 

@@ -20,7 +20,7 @@ namespace RenderClient
         /// <param name="filePath"></param>
         /// <returns></returns>
         [DllImport("kernel32")]
-        private static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
+        private static extern int WritePrivateProfileString(string section, string key, string val, string filePath);
 
         /// <summary>
         /// 读Ini类API函数

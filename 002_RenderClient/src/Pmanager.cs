@@ -289,8 +289,8 @@ namespace RenderClient
                 else
                 {
                     // With no stored page setting for this file and begin, nothing is sent and
-                    // null is returned.
-                    return null;
+                    // the empty failure string is returned.
+                    return "";
                 }
                 RestClient clientS = new RestClient(constValue.DedLine + constValue.Postscenarioanalysisg);
                 RestRequest requestS = new RestRequest(Method.POST);
@@ -464,8 +464,8 @@ namespace RenderClient
                     if (ComMethods.fromisck)
                     {
                         // The key-frame string is "start|step". Index 0 becomes startFrame and
-                        // index 1 becomes frameStep, so the string needs at least one '|'.
-                        if (ComMethods.keyframearr?.Split('|').Count() > 0)
+                        // index 1 becomes frameStep; a string without '|' sends no key frames.
+                        if (ComMethods.keyframearr?.Split('|').Count() > 1)
                         {
                             var arr = ComMethods.keyframearr?.Split('|');
                             string josnData = JsonConvert.SerializeObject(new { frameStep = arr[1], startFrame = arr[0] });

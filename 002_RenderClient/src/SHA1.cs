@@ -28,6 +28,10 @@ namespace RenderClient
             {
                 throw exception;
             }
+            finally
+            {
+                stream?.Close();
+            }
             return str;
         }
     }

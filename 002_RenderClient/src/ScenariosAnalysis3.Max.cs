@@ -327,7 +327,9 @@ namespace RenderClient
                 Process proc = new Process();
                 proc.StartInfo.UseShellExecute = false;
                 proc.StartInfo.RedirectStandardOutput = true;
-                proc.StartInfo.RedirectStandardError = true;
+                // Standard error is not redirected: nothing reads it, and a full pipe would
+                // block the child.
+                proc.StartInfo.RedirectStandardError = false;
                 proc.StartInfo.CreateNoWindow = true;
 
                 new PluginsM().SelectIsCheck();
@@ -540,7 +542,9 @@ namespace RenderClient
             Process proc = new Process();
             proc.StartInfo.UseShellExecute = false;
             proc.StartInfo.RedirectStandardOutput = true;
-            proc.StartInfo.RedirectStandardError = true;
+            // Standard error is not redirected: nothing reads it, and a full pipe would
+            // block the child.
+            proc.StartInfo.RedirectStandardError = false;
             proc.StartInfo.CreateNoWindow = true;
             StringBuilder sb = new StringBuilder();
 
@@ -644,7 +648,9 @@ namespace RenderClient
             Process proc = new Process();
             proc.StartInfo.UseShellExecute = false;
             proc.StartInfo.RedirectStandardOutput = true;
-            proc.StartInfo.RedirectStandardError = true;
+            // Standard error is not redirected: nothing reads it, and a full pipe would
+            // block the child.
+            proc.StartInfo.RedirectStandardError = false;
             proc.StartInfo.CreateNoWindow = true;
 
             new PluginsM().SelectIsCheck();

@@ -179,7 +179,7 @@ namespace RenderClient
                         bill.CreateToken();
                         strResult = bill.GetQueryTaskList(username, pageIndex, pageCount, zoneTag);
                         ++count;
-                        if (count <= 3) continue;
+                        if (count <= 3 || !string.IsNullOrEmpty(strResult)) continue;
                         _notify = null;
                     }
                     catch(Exception e)

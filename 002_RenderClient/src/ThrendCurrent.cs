@@ -101,7 +101,7 @@ namespace RenderClient
             int num = 0;
             foreach (ThrendCurrent item in threndparent)
             {
-                if (item.ThreadState == System.Threading.ThreadState.Running)
+                if ((item.ThreadState & ~System.Threading.ThreadState.Background) == System.Threading.ThreadState.Running)
                 {
                     num++;
                 }
@@ -212,6 +212,10 @@ namespace RenderClient
                             File.Delete(Convert.ToString(fmDt.Rows[0]["path"]));
                         }
                     }
+                }
+                else
+                {
+                    throw new Exception("服务器连接失败");
                 }
                 return true;
             }
@@ -325,7 +329,7 @@ namespace RenderClient
             Hashtable ht = new Hashtable();
             FileInfo file = new FileInfo(localPath);
             ht.Add("filename", file.Name);
-            ht.Add("filetype", file.Extension.Substring(1, file.Extension.Length - 1));
+            ht.Add("filetype", file.Extension.TrimStart('.'));
             ht.Add("filesize", file.Length);
             ht.Add("filesha1", hashResult);
             if (!string.IsNullOrEmpty(fileid))

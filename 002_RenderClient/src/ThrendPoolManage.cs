@@ -77,10 +77,10 @@ namespace RenderClient
             {
                 return _.ThrendName == name;
             });
-            //判断线程是否存在如果存在将线程从暂停线程
+            //判断线程是否存在如果存在将线程恢复
             if (tc != null && tc.ThreadState != System.Threading.ThreadState.Stopped)
             {
-                tc.SuspendTread();
+                tc.ResumeTread();
             }
         }
         /// <summary>

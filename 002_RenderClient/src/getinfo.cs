@@ -55,16 +55,18 @@ namespace RenderClient
         private ApplicationM getMa(string path, string outpath)
         {
             ApplicationM application = new ApplicationM();
+            FileStream fs = null;
+            StreamWriter sw = null;
+            StreamReader sr = null;
             try
             {
                 application.appTpye = 0;
                 List<Hashtable> plugins = new List<Hashtable>();
                 application.error = 0;
-                // OpenOrCreate does not truncate, so a shorter JSON text leaves the end of an
-                // older one in the file.
-                FileStream fs = new FileStream(outpath + "\\" + constValue.applications, FileMode.OpenOrCreate, FileAccess.ReadWrite);
-                StreamWriter sw = new StreamWriter(fs);
-                StreamReader sr = new StreamReader(path, Encoding.UTF8);
+                // Create truncates, so an older and longer JSON text leaves nothing behind.
+                fs = new FileStream(outpath + "\\" + constValue.applications, FileMode.Create, FileAccess.ReadWrite);
+                sw = new StreamWriter(fs);
+                sr = new StreamReader(path, Encoding.UTF8);
                 string fStr;
                 string regxStr = "fileInfo \"version\" \"(.+)\";";
                 string patternPlugin = "^requires.* \"(.+)\" \"(.+)\";$";
@@ -72,14 +74,13 @@ namespace RenderClient
                 while ((fStr = sr.ReadLine()) != null)
                 {
                     // Scanning stops at the first createNode, because version and requires
-                    // statements come before the node data; Substring throws on lines shorter than
-                    // 10 characters, and the catch below then ends the whole read.
-                    if (fStr.Substring(0, 10).Equals("createNode") || fStr.ToLower().IndexOf("createnode") > 0)
+                    // statements come before the node data; short and empty lines are read on.
+                    if (fStr.StartsWith("createNode") || fStr.ToLower().IndexOf("createnode") > 0)
                     {
                         break;
                     }
                     // Comment lines are left out of the statement buffer.
-                    if (!fStr.Substring(0, 2).Equals("//"))
+                    if (!fStr.StartsWith("//"))
                     {
                         linetemp.Append(fStr);
                         // The buffer holds the statement built so far, so a fileInfo or requires
@@ -102,7 +103,7 @@ namespace RenderClient
                         }
                         // A line ending in ';' completes the statement and clears the buffer;
                         // otherwise the line is appended again, so the buffer holds it twice.
-                        if (fStr.Substring(fStr.Length - 1, 1).Equals(";"))
+                        if (fStr.EndsWith(";"))
                         {
                             linetemp.Clear();
                         }
@@ -122,7 +123,18 @@ namespace RenderClient
                 sw.Close();
                 fs.Close();
             }
-            catch (Exception) {}
+            catch (Exception)
+            {
+                // The scan failed, so the application is reported as an error (1), not as read.
+                application.error = 1;
+            }
+            finally
+            {
+                // Closed here as well, so a failed scan leaves neither file open.
+                if (sr != null) sr.Close();
+                if (sw != null) sw.Close();
+                if (fs != null) fs.Close();
+            }
             return application;
         }
 
@@ -137,7 +149,7 @@ namespace RenderClient
             ApplicationM application = new ApplicationM();
             application.appTpye = 0;
             application.error = 0;
-            FileStream fs = new FileStream(outpath + "\\" + constValue.applications, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = new FileStream(outpath + "\\" + constValue.applications, FileMode.Create, FileAccess.ReadWrite);
             StreamWriter sw = new StreamWriter(fs);
 
             int ioverflow = 4;

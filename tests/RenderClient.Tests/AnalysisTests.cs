@@ -81,6 +81,7 @@ namespace RenderClient.Tests
             {
                 "//Maya ASCII 2016 scene",
                 "//Name: shot.ma",
+                "",
                 "requires maya \"2016\";",
                 "requires -nodeType \"VRaySettingsNode\" \"vrayformaya\" \"3.10.01\";",
                 "requires -nodeType \"aiOptions\"",
@@ -94,6 +95,8 @@ namespace RenderClient.Tests
             Hashtable ht;
             string begin = StartAnalysis(scene, "0", out ht);
             string outdir = (string)ht["outfile"];
+            // An earlier run's longer JSON is replaced whole.
+            File.WriteAllText(outdir + @"\" + constValue.applications, MayaApplications.Replace("]", ",{\"yeti\":\"2.0.17\"}]"));
 
             ApplicationM app = bu.mayaPython(scene, outdir, "shot.ma");
             Assert.Equal("2016", app.appVersion);
@@ -108,6 +111,11 @@ namespace RenderClient.Tests
             ApplicationM stored = new ComMethods().Deserialize<ApplicationM>(Convert.ToString(row["applications"]));
             Assert.Equal("2016", stored.appVersion);
             Assert.Equal("3.10.01", stored.plugins[0]["vrayformaya"]);
+
+            // A binary scene's shorter JSON replaces the ASCII one; a scene that can't be read is an error.
+            File.WriteAllText(Path.Combine(dir, "shot.mb"), "FOR4XFRM");
+            Assert.Empty(bu.mayaPython(Path.Combine(dir, "shot.mb"), outdir, "shot.mb").plugins);
+            Assert.Equal(1, new getinfo().getApplication(Path.Combine(dir, "gone.ma"), dir).error);
         }
 
         [Fact]

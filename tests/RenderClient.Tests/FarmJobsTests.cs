@@ -107,6 +107,16 @@ namespace RenderClient.Tests
             string frames = new HttpRequest().GetQueryList(constValue.DedLine + "/qtask/prerendercameraframes/file_uid/" + FileRow(wm).Rows[0]["uploadfilename"], RestSharp.Method.GET, "", UserMcs.token, UserMcs.userId);
             Assert.Contains("\"frames\":\"1,3\"", frames);
 
+            // Without the settings WCkjg stores, nothing is sent and the record stays.
+            LogPageSetting lps = new LogPageSetting();
+            lps.AddParameter("@filename", "unsaved.zip");
+            lps.ExecuteNonQuery("UPDATE LogPageSetting SET filename = @filename");
+            Assert.Equal("", tmb.PostTask(wm));
+            Assert.Equal("", tmb.PostPrTask(wm));
+            Assert.Equal(1, FileRow(wm).Rows.Count);
+            lps.AddParameter("@filename", "shot.zip");
+            lps.ExecuteNonQuery("UPDATE LogPageSetting SET filename = @filename");
+
             Assert.Equal(constValue.PostTaskRequest, tmb.PostTask(wm));
             List<TaskDataModel> jobs = Jobs(user);
             Assert.Equal(2, jobs.Count);
@@ -147,9 +157,9 @@ namespace RenderClient.Tests
         }
 
         [Fact]
-        public void UploadedChunksJoinIntoTheSameFileAndARefusedChunkIsAnError()
+        public void UploadedChunksJoinIntoTheSameFileAndARefusedChunkOrUploadIsAnError()
         {
-            LogIn();
+            string user = LogIn();
             UploadM wm = Scene(3, 5000);
             Ef ef = StartUpload(wm);
             FileInfo[] chunks = Split(ef);
@@ -166,6 +176,12 @@ namespace RenderClient.Tests
             ef.serverSavePath = Guid.NewGuid().ToString("N");
             Assert.Equal(constValue.err, SendChunk(ef, chunks[0], chunks.Length));
             Assert.Equal("5", Convert.ToString(FileRow(wm).Rows[0]["curentline"]));
+
+            // ComMethods.UpLoadFile when the farm refuses the upload path (an expired token): an
+            // error, and the record is not left uploading ("1").
+            farm.ExpireToken(user);
+            Assert.Throws<Exception>(() => new ComMethods().UpLoadFile(wm, 1));
+            Assert.Equal("0", Convert.ToString(FileRow(wm).Rows[0]["start"]));
         }
 
         [Fact]

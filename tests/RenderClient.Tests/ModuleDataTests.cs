@@ -16,7 +16,9 @@ namespace RenderClient.Tests
             string path = System.AppDomain.CurrentDomain.BaseDirectory + @"Db\" + BaseModle.username + @"\db.sql3";
             Assert.True(File.Exists(path));
             string begin = "";
-            new ApplicationM().Inster("shot.ma", "", "{}", ref begin);
+            ApplicationM am = new ApplicationM();
+            am.Inster("shot.ma", "", "{}", ref begin);
+            am.Dispose();
 
             Assert.True(new loginM().CreateDataBase());
             Assert.Equal(1, new ApplicationM().Select("shot.ma", begin).Rows.Count);
@@ -74,6 +76,10 @@ namespace RenderClient.Tests
             DataTable dt = new ApplicationM().Select("shot.max", begin);
             Assert.Equal(1, dt.Rows.Count);
             Assert.Equal("STORAGE_WUXI", dt.Rows[0]["zonetag"]);
+
+            // Another scene with the same begin gets a row of its own.
+            ht["fileName"] = "room.max";
+            Assert.Equal("room.max", new ApplicationM().LoadStart(ht, ref again, "STORAGE_WUXI").filename);
         }
 
         [Fact]

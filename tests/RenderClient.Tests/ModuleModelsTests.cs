@@ -29,14 +29,19 @@ namespace RenderClient.Tests
         [Fact]
         public void AnalysedSceneSubmittedForUploadIsFoundByItsZip()
         {
-            TestDb.NewUser();
+            BaseModle.username = "u" + System.Guid.NewGuid().ToString("N");
+            // Made before the user's database exists, so its lookup fails.
+            LogPageSetting lps = new LogPageSetting { filename = "shot.ma", nodetag = "NODE_1" };
+            lps.Select();
+            Assert.True(new loginM().CreateDataBase());
             Hashtable ht = Scene("shot.ma", "STORAGE_WUXI", "");
             ht["type"] = "0";
             string begin = "";
             new ApplicationM().LoadStart(ht, ref begin, "STORAGE_WUXI");
             new AnalysisM().Inster("shot.ma", "{\"global\":{}}", begin);
             new SettingM().Inster("shot.ma", "{\"frameRange\":\"1*10*1\"}", begin);
-            new LogPageSetting { filename = "shot.ma", begin = begin, nodetag = "NODE_1" }.Update();
+            lps.begin = begin;
+            lps.Update();
 
             FileM fm = new ScenariosAnalysisFileM().Select("shot.ma", begin);
             Assert.Equal("{\"global\":{}}", fm.analysis);

@@ -99,9 +99,9 @@ namespace RenderClient.Business
                             ms.Close();
                             this.StartUpdateApp(_updateInfo);
                         }
-                        catch (Exception)
+                        catch (Exception e)
                         {
-
+                            System.Windows.MessageBox.Show("在下载更新APP的时候发异常,错误消息为:" + e.Message);
                         }
                     };
                     clienUpdateFile.DownloadDataAsync(new Uri(updateFileUrl));

@@ -65,9 +65,9 @@ namespace RenderClient.Control
                         }
                     }
 
-                    // blr only becomes true from UpdatePluginContent in the server branch, and it
+                    // blr only becomes false from UpdatePluginContent in the server branch, and it
                     // alone picks the success or failure message.
-                    bool blr = false;
+                    bool blr = true;
                     ComMethods comMet = new ComMethods();
                     string seset = string.Empty;
                     // seset stays empty unless rbMya is checked, and Inster below is called either
@@ -126,6 +126,7 @@ namespace RenderClient.Control
                 }
                 catch (Exception ex)
                 {
+                    MessageBox.Show("保存数据失败!" + ex.Message);
                 }
             }
         }
@@ -140,9 +141,7 @@ namespace RenderClient.Control
                 openFileDialog.RestoreDirectory = true;
                 if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    // Remembering the path makes the next save write back to this file.
-                    _plugin_path = openFileDialog.FileName;
-                    using (System.IO.FileStream aFile = new System.IO.FileStream(_plugin_path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                    using (System.IO.FileStream aFile = new System.IO.FileStream(openFileDialog.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                     {
                         using (System.IO.StreamReader sr = new System.IO.StreamReader(aFile))
                         {
@@ -150,6 +149,9 @@ namespace RenderClient.Control
                         }
                     }
                     txt_Pulging.Text = filecontent;
+                    // Remembering the path, once the file was read, makes the next save write back
+                    // to this file.
+                    _plugin_path = openFileDialog.FileName;
 
                     // Passes a null event argument, which the handler does not read, to turn the
                     // imported text black.
@@ -158,6 +160,7 @@ namespace RenderClient.Control
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -195,7 +198,7 @@ namespace RenderClient.Control
             }
             catch (Exception ex)
             {
-                throw;
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -261,8 +264,8 @@ namespace RenderClient.Control
         }
 
         /// <summary>
-        /// Reports through meg: "success", or "error: " plus the exception message. It is still
-        /// "success" when rbMya is unchecked and nothing was saved.
+        /// Reports through meg: "success", or "error: " plus the exception message or the failed
+        /// content upload. It is still "success" when rbMya is unchecked and nothing was saved.
         /// </summary>
         public void SaveSetting(ref string meg)
         {
@@ -293,7 +296,11 @@ namespace RenderClient.Control
 
                         // The settings are stored before the content upload, so a failing upload
                         // still leaves pluginSelect switched to server.
-                        syssetting.UpdatePluginContent(constValue.maya.Trim(), txt_Pulging.Text);
+                        if (!syssetting.UpdatePluginContent(constValue.maya.Trim(), txt_Pulging.Text))
+                        {
+                            meg = "error: 插件内容保存失败";
+                            return;
+                        }
                     } 
                 }
                 meg =  "success";

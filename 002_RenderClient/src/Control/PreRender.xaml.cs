@@ -93,6 +93,7 @@ namespace RenderClient.Control
             catch (Exception ex)
             {
                 requestValue = "";
+                MessageBox.Show("任务提交失败！" + ex.Message);
             }
             // The window closes whether the post succeeded, lacked balance or threw.
             this.Close();

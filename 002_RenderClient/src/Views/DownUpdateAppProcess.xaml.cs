@@ -92,6 +92,11 @@ namespace RenderClient.Views
         {
             //1、保存并解压下载的文件
             //2、提示用更新完成
+            if (e.Error != null)
+            {
+                MessageBox.Show("下载更新文件发生异常:" + e.Error.Message);
+                return;
+            }
             btn_start.Content = "已完成";
             btn_start.IsEnabled = false;
 
@@ -119,13 +124,25 @@ namespace RenderClient.Views
                 {
                     Directory.CreateDirectory(tempDir);
                 }
-                UnZipFile(zipFilePath, tempDir);
-
-                CopyFile obj = new CopyFile(() =>
+                try
                 {
-                    CopyDirectory(tempDir, appDir);
-                });
-                obj();
+                    UnZipFile(zipFilePath, tempDir);
+
+                    CopyFile obj = new CopyFile(() =>
+                    {
+                        CopyDirectory(tempDir, appDir);
+                    });
+                    obj();
+                }
+                catch (Exception ex)
+                {
+                    action = () =>
+                    {
+                        this.txtProcess.Text = "更新失败:" + ex.Message;
+                    };
+                    this.Dispatcher.Invoke(action);
+                    return;
+                }
 
                 //提示更新完成
                 action = () =>
@@ -178,9 +195,14 @@ namespace RenderClient.Views
                     ZipEntry entry;
                     while ((entry = inputStream.GetNextEntry()) != null)
                     {
-                        //获取文件名
-                        string fileName = Path.GetFileName(entry.Name);
-                        using (FileStream fs = new FileStream(Path.Combine(targetDir, fileName), FileMode.Create, FileAccess.Write))
+                        //获取文件名,子目录保留在解压目录内
+                        string fileName = Path.GetFullPath(Path.Combine(targetDir, entry.Name));
+                        if (entry.IsDirectory || !fileName.StartsWith(Path.GetFullPath(targetDir) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                        {
+                            continue;
+                        }
+                        Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                        using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
                         {
                             //每次读取的字节大小
                             int readCount = 2048;
@@ -203,6 +225,7 @@ namespace RenderClient.Views
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("使用解压zip发生异常:" + ex.Message);
+                throw;
             }
         }
         /// <summary>
@@ -249,7 +272,7 @@ namespace RenderClient.Views
             catch (Exception ex)
             {
                 MessageBox.Show("CopyDirectory " + ex.Message);
-                throw new Exception("复制文件错误");
+                throw new Exception("复制文件错误", ex);
             }
         }
         private delegate void CopyFile();

@@ -32,6 +32,8 @@ namespace RenderClient.Views
         /// </summary>
         public void Dispose()
         {
+            constValue.aTimerFileUpload.Elapsed -= new ElapsedEventHandler(OnTimedEvent);
+            tblnodetag.Rush -= Tblnodetag_Rush;
             GC.SuppressFinalize(this);
         }
         public ScenariosAnalysisM Scenariosdata = new ScenariosAnalysisM();
@@ -91,19 +93,25 @@ namespace RenderClient.Views
         {
             if (Interlocked.Exchange(ref inTimer, 1) == 0)
             {
-                FileUploadM temp = fubsuess.ReLoadInit();
-
-                this.Dispatcher.Invoke(new Action(() =>
+                try
                 {
-                    if (this.DataContext == null || (this.DataContext as FileUploadM).FileUpload.Count == 0)
-                    {
-                        this.dataGridTop.Columns[6].Width = 80;
-                        this.dataGridTop.Columns[7].Width = 80;
+                    FileUploadM temp = fubsuess.ReLoadInit();
 
-                    }
-                    this.DataContext = temp;
-                }));
-                Interlocked.Exchange(ref inTimer, 0);
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        if (this.DataContext == null || (this.DataContext as FileUploadM).FileUpload.Count == 0)
+                        {
+                            this.dataGridTop.Columns[6].Width = 80;
+                            this.dataGridTop.Columns[7].Width = 80;
+
+                        }
+                        this.DataContext = temp;
+                    }));
+                }
+                finally
+                {
+                    Interlocked.Exchange(ref inTimer, 0);
+                }
             }
         }
 
@@ -359,6 +367,8 @@ namespace RenderClient.Views
             }
             catch (System.Exception )
             {
+                new FileModel().UpdateStart(wm.name, "0", wm.fxbegin);
+                ShowMessageCurrent("文件上传失败！");
             }
         }
 
@@ -404,7 +414,7 @@ namespace RenderClient.Views
                     string up = Convert.ToString(dt1.Rows[0]["uploadfilename"]);
                     if (!string.IsNullOrEmpty(up))
                     {
-                        var taskId = hst["url"];
+                        var taskId = hst?["url"];
                         string page = taskId + "/dirDelete";
                         HttpRequest dl = new HttpRequest();
                         NameValueCollection nvc = new NameValueCollection()

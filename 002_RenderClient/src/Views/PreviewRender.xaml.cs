@@ -123,6 +123,7 @@ namespace RenderClient.Views
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
+            timer?.Stop();
             this.Close();
         }
 

@@ -578,7 +578,11 @@ namespace RenderClient.Views
                 constValue.ResultDownLoad_timer.Interval = 5000;
                 constValue.ResultDownLoad_timer.Start();
             }
-
+            if (e.Error != null)
+            {
+                LogHelper.WriteLockLog("加载数据发生异常: " + e.Error.Message, true);
+                ShowMessageCurrent("加载数据发生异常!");
+            }
         }
         private static int timerLock = 0;
         private void OnTimedEventResultDownLoad(object source, ElapsedEventArgs e)
@@ -717,10 +721,15 @@ namespace RenderClient.Views
             string filename = System.IO.Path.GetFileName(url);
 
             RestRequest request = new RestRequest(Method.GET);
-            // The file is written to the chosen folder when the response arrives.
+            // The file is written to the chosen folder when a successful response arrives; a
+            // failed request or an error status saves nothing.
             _client.ExecuteAsync(request, (response) =>
             {
-
+                if (!response.IsSuccessful)
+                {
+                    this.Dispatcher.BeginInvoke(new Action(() => ShowMessageCurrent("下载失败！")));
+                    return;
+                }
                 byte[] _bytes = response.RawBytes;
 
                 System.IO.File.WriteAllBytes(System.IO.Path.Combine(savePath, filename), _bytes);

@@ -295,11 +295,14 @@ namespace RenderClient.Views
                 foreach (string s in fileList)
                 {
                     string fileName = Path.GetFileName(s);
-                    // Every file is flattened into the extraction root. Two files with the same
-                    // name in different folders make File.Move throw, because the target already
-                    // exists.
+                    // Every file is flattened into the extraction root. Of two files with the
+                    // same name in different folders the first is kept, and the other goes with
+                    // its folder.
                     string newPath = uploadpath + "\\" + fileName;
-                    File.Move(s, newPath);
+                    if (!File.Exists(newPath))
+                    {
+                        File.Move(s, newPath);
+                    }
                 }
                 if (Directory.Exists(Convert.ToString(item)))
                 {
@@ -312,12 +315,17 @@ namespace RenderClient.Views
             {
                 string filetype = Path.GetExtension(fileName);
                 // Only .ma and .mb are looked for, and the comparison is case-sensitive. If
-                // nothing matches, temp2 stays empty and FileAnalysis receives an empty path.
+                // nothing matches, temp2 stays empty and no analysis is started.
                 if (filetype.Equals(".ma") || filetype.Equals(".mb"))
                 {
                     temp2 = fileName;
                     break;
                 }
+            }
+            if (string.IsNullOrEmpty(temp2))
+            {
+                ShowMessageCurrent("压缩包中没有ma/mb场景文件！");
+                return;
             }
 
             string fileName2 = Path.GetFileName(temp2);
@@ -371,10 +379,10 @@ namespace RenderClient.Views
             }
             else
             {
-                // The folder name has 14 digits at one-second resolution. Two analyses started in
-                // the same second share one folder, and the delete below would wipe the first
-                // copy.
-                string date1 = DateTime.Now.ToString("yyyyMMddHHmmss");
+                // The folder name has 17 digits at millisecond resolution, so analyses started
+                // one after another in the same second (the pause below parts them) each get a
+                // folder of their own, and the delete below wipes no other row's copy.
+                string date1 = DateTime.Now.ToString("yyyyMMddHHmmssfff");
                 hs.Add("type", "0");
                 hs.Add("fileName", m_SafeFileName);
                 hs.Add("filepath", filepath);
@@ -709,8 +717,9 @@ namespace RenderClient.Views
                     dataGridTop.Visibility = Visibility.Hidden;
                 }), new object[0]);
                 ComMethods cm = new ComMethods();
-                // The loop walks the list as it was submitted, whose checked rows stay checked.
-                ObservableCollection<FileM> olist = this.olist;
+                // The loop walks a copy of the list as it was submitted, whose checked rows stay
+                // checked whatever the page then does to its own list.
+                List<FileM> olist = this.olist.ToList();
                 for (int i = 0; i < olist.Count; i++)
                 {
                     if (olist[i].ischeck.Equals("True"))
@@ -758,6 +767,7 @@ namespace RenderClient.Views
                             }
                             catch (Exception ex)
                             {
+                                ShowMessageCurrent("当前" + olist[i].filename + "文件提交失败：" + ex.Message);
                             }
                         }
                     }
@@ -806,8 +816,8 @@ namespace RenderClient.Views
             //重定向标准输出  
             p.StartInfo.RedirectStandardOutput = true;
 
-            //重定向错误输出
-            p.StartInfo.RedirectStandardError = true;
+            //不重定向错误输出：它没有被读取，管道写满会卡住压缩进程
+            p.StartInfo.RedirectStandardError = false;
 
             //设置不显示DOS窗口
             p.StartInfo.CreateNoWindow = true;

@@ -27,6 +27,7 @@ namespace RenderClient.Views
                 // Ticks every second from now on a pool thread; timer is only created when
                 // autoClose is set, so every Dispose below is guarded by that flag.
                 this.timer = new Timer(this.Excute, null, 0, 1000);
+                this.Closed += (s, e) => this.timer.Dispose();
             }
         }
 
@@ -37,10 +38,10 @@ namespace RenderClient.Views
         {
             // Decremented off the UI thread; closing happens on the dispatcher. A starting count
             // of zero or less never reaches zero, so the window would not auto-close.
-            messagLbl.timerCount--;
+            int count = --messagLbl.timerCount;
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
             {
-                if (messagLbl.timerCount == 0)
+                if (count == 0)
                 {
                     // Close runs before the timer is disposed, so one more tick may already be
                     // queued.

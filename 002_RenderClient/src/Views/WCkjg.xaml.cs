@@ -78,6 +78,10 @@ namespace RenderClient.Views
             gridTaskSet.Visibility = Visibility.Visible;
             btnSubmit.Visibility = Visibility.Collapsed;
 
+            // The checkbox for removing pre-rendered frames starts unticked, so a tick left by an
+            // earlier dialog is cleared before this file's job is set up.
+            ComMethods.fromisck = false;
+
             // titletype 0 opens task configuration and any other value opens pre-render. PreRender
             // records which one for btnSave_Click.
             if (titletype == 0)
@@ -118,10 +122,10 @@ namespace RenderClient.Views
                 if (response1.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     var listHr = cmds.ScriptDeserialize<Hashtable>(response1.Content);
-                    // The Split count is lifted through ?., so a missing "frames" entry compares
-                    // null < 3, which is false, and also enters this branch. Otherwise at least
-                    // three comma-separated frames are required, e.g. "1,50,100".
-                    if (!(listHr["frames"]?.ToString().Split(',').Count() < 3))
+                    // At least three comma-separated frames are required, e.g. "1,50,100". The
+                    // Split count is lifted through ?., so a missing "frames" entry compares
+                    // null >= 3, which is false, and leaves the checkbox disabled.
+                    if (listHr["frames"]?.ToString().Split(',').Count() >= 3)
                     {
                         // The static value is stored as frames, then "|", then camera, e.g.
                         // "1,50,100|" followed by the "carema" value. Code outside this window
@@ -1094,14 +1098,15 @@ namespace RenderClient.Views
             }
             else
             {
-                // tbNum accepts only digits when typed or pasted, but a value beyond the Int16
-                // range makes Convert.ToInt16 throw before the limit check.
-                if (Convert.ToInt16(tbNum.Text) > constValue.MaxNodesNum)
+                // tbNum accepts only digits when typed or pasted, so a value that does not parse
+                // as Int16 is beyond its range and counts as over the limit.
+                short num;
+                if (!Int16.TryParse(tbNum.Text, out num) || num > constValue.MaxNodesNum)
                 {
                     ShowMessageCurrent("节点数量超过限制");
                     return;
                 }
-                if (Convert.ToInt16(tbNum.Text) <= 0)
+                if (num <= 0)
                 {
                     ShowMessageCurrent("节点数量必须大于0");
                     return;

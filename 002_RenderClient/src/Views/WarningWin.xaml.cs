@@ -27,6 +27,7 @@ namespace RenderClient.Views
                 // The timer exists only when autoClose is set, which is why each Dispose call
                 // checks that flag.
                 this.timer = new Timer(this.Excute, null, 0, 1000);
+                this.Closed += (s, e) => this.timer.Dispose();
             }
         }
 
@@ -37,10 +38,10 @@ namespace RenderClient.Views
         {
             // Runs on a pool thread; only the close is marshalled to the dispatcher. A count that
             // starts at zero or below never triggers the close.
-            messagLbl.timerCount--;
+            int count = --messagLbl.timerCount;
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
             {
-                if (messagLbl.timerCount == 0)
+                if (count == 0)
                 {
                     // Closing before Dispose means one already-queued tick can still run
                     // afterwards.
