@@ -1,6 +1,6 @@
 // getInfo.exe: the program that the client starts as py\dist\getInfo.exe "<scene>" "<outdir>"
 // before it analyses a Maya scene. It hands the scene to the project's own getinfo class
-// (002_RenderClient\src\getinfo.cs, compiled in here), which reads the version and the required
+// (RenderClient\src\getinfo.cs, compiled in here), which reads the version and the required
 // plugins of a .ma or .mb file and writes <outdir>\applications.conf. It does nothing else.
 using System;
 
