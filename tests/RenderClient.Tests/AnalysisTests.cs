@@ -226,7 +226,7 @@ namespace RenderClient.Tests
         {
             Assert.Equal(new[] { "10" }, bu.FrameRange("10*10*1"));
             Assert.Equal(new[] { "10", "11" }, bu.FrameRange("10*11*1"));
-            // The middle frame lies in the range (fails: ScenariosAnalysis3.Max.cs:64 leaves
+            // The middle frame lies in the range (fails: FrameRange leaving
             // begin out of it and gives 5).
             Assert.Equal(new[] { "10", "15", "20" }, bu.FrameRange("10*20*1"));
         }

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 namespace RenderClient.Views
 {
     /// <summary>
-    /// MessageBoxWin..xaml 的交互逻辑
+    /// MessageBoxWin.xaml 的交互逻辑
     /// </summary>
     public partial class MessageBoxWin : System.Windows.Window
     {
