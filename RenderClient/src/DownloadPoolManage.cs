@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace RenderClient
 {
     /// <summary>
-    /// Download threads keyed by ThrendName; Find returns the first match, so with duplicate names
+    /// Download threads keyed by ThreadName; Find returns the first match, so with duplicate names
     /// only the first entry is acted on.
     /// </summary>
     public class DownloadPoolManage
@@ -13,35 +13,35 @@ namespace RenderClient
 
       
 
-        List<DwonThrendCurrent> threndList = new List<DwonThrendCurrent>();
-        public List<DwonThrendCurrent> ThrendList
+        List<DownThreadCurrent> threadList = new List<DownThreadCurrent>();
+        public List<DownThreadCurrent> ThreadList
         {
-            get { return threndList; }
-            set { threndList = value; }
+            get { return threadList; }
+            set { threadList = value; }
         }
 
         /// <summary>
         /// Only drops the entry from the list; the thread itself is not stopped.
         /// </summary>
-        public void DeleteTread(string name)
+        public void DeleteThread(string name)
         {
 
-            DwonThrendCurrent tThrend = threndList.Find(b => b.ThrendName == name);
-            if (tThrend != null)
-                threndList.Remove(tThrend);
+            DownThreadCurrent tThread = threadList.Find(b => b.ThreadName == name);
+            if (tThread != null)
+                threadList.Remove(tThread);
 
         }
 
         /// <summary>
         /// 挂起线程
         /// </summary>
-        public bool SuspendTread(string name)
+        public bool SuspendThread(string name)
         {
             try
             {
-                DwonThrendCurrent tThrend = threndList.Find(b => b.ThrendName == name);
-                if (tThrend != null) { tThrend.IsDownloading = false; }
-                if (tThrend != null && tThrend.ThreadState !=  System.Threading.ThreadState.Stopped) { tThrend.SuspendTread(); }
+                DownThreadCurrent tThread = threadList.Find(b => b.ThreadName == name);
+                if (tThread != null) { tThread.IsDownloading = false; }
+                if (tThread != null && tThread.ThreadState !=  System.Threading.ThreadState.Stopped) { tThread.SuspendThread(); }
             }
             catch (Exception ex)
             {
@@ -54,20 +54,20 @@ namespace RenderClient
         public string CheckThreadState(string name)
         {
 
-            DwonThrendCurrent tThrend = threndList.Find(b => b.ThrendName == name);
-            if (tThrend != null) { return tThrend.ThreadState.ToString ();  }
+            DownThreadCurrent tThread = threadList.Find(b => b.ThreadName == name);
+            if (tThread != null) { return tThread.ThreadState.ToString ();  }
 
             // An unknown name gives an empty string rather than a state name.
             return string.Empty;
         }
 
-        public DwonThrendCurrent ResumeTread(string name)
+        public DownThreadCurrent ResumeThread(string name)
         {
-            DwonThrendCurrent tThrend = threndList.Find(b => b.ThrendName == name);
-            if (tThrend != null && (tThrend.ThreadState & System.Threading.ThreadState.Suspended) != 0) { tThrend.ResumeTread(); }
+            DownThreadCurrent tThread = threadList.Find(b => b.ThreadName == name);
+            if (tThread != null && (tThread.ThreadState & System.Threading.ThreadState.Suspended) != 0) { tThread.ResumeThread(); }
 
             // Returns null when no entry has that name.
-            return tThrend;
+            return tThread;
         }
 
        

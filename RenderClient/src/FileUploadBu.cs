@@ -32,7 +32,7 @@ namespace RenderClient
         /// </summary>
         public void FileSplitUpload(Ef ef)
         {
-            constValue.tpm.ThrendList.Add(new ThrendCurrent(ef.saveName + ef.fxbegin, ef, constValue.tpm.ThrendList));
+            constValue.tpm.ThreadList.Add(new ThreadCurrent(ef.saveName + ef.fxbegin, ef, constValue.tpm.ThreadList));
         }
     }
 }

@@ -33,14 +33,14 @@ namespace RenderClient
         /// </summary>
         public void FileDownUpload(EFDown efd, DedLineRM dm)
         {
-            DwonThrendCurrent dtc = constValue.dwonPoll.ResumeTread(dm.job_id);
-            if (dtc != null && dtc.CurrentThrend.IsAlive)
+            DownThreadCurrent dtc = constValue.downPool.ResumeThread(dm.job_id);
+            if (dtc != null && dtc.CurrentThread.IsAlive)
             {
                 return;
             }
-            constValue.dwonPoll.DeleteTread(dm.job_id);
-            dtc = new DwonThrendCurrent(dm.job_id, efd);
-            constValue.dwonPoll.ThrendList.Add(dtc);
+            constValue.downPool.DeleteThread(dm.job_id);
+            dtc = new DownThreadCurrent(dm.job_id, efd);
+            constValue.downPool.ThreadList.Add(dtc);
             dtc.StartThread(efd);
         }
 

@@ -344,12 +344,12 @@ namespace RenderClient
 
         #region 线程池
 
-        public static ThrendPoolManage tpm = new ThrendPoolManage();
+        public static ThreadPoolManage tpm = new ThreadPoolManage();
 
         /// <summary>
         /// The one shared DownloadPoolManage; download threads are looked up in it by name.
         /// </summary>
-        public static DownloadPoolManage dwonPoll = new DownloadPoolManage();
+        public static DownloadPoolManage downPool = new DownloadPoolManage();
 
         #endregion 线程池
 

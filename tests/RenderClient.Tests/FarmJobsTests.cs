@@ -57,10 +57,10 @@ namespace RenderClient.Tests
         private const string Zone = "STORAGE_WUXI";
 
         /// <summary>
-        /// ThrendCurrent's constructor starts the upload thread, whose UpLoadFile names WPF's
+        /// ThreadCurrent's constructor starts the upload thread, whose UpLoadFile names WPF's
         /// MessageBox; the chunk sender it calls is reached on an instance made without it.
         /// </summary>
-        private static readonly MethodInfo UploadTornado = typeof(ThrendCurrent).GetMethod("Upload_Tornado", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly MethodInfo UploadTornado = typeof(ThreadCurrent).GetMethod("Upload_Tornado", BindingFlags.NonPublic | BindingFlags.Instance);
 
         private readonly FarmServer farm;
         private readonly Billing bill = new Billing();
@@ -198,7 +198,7 @@ namespace RenderClient.Tests
 
             ResultFileUrl result = new ResultDownLoadBu().GetResultFileUrl(UserMcs.userId, job.uid);
             Assert.Equal("shot.zip", result.name);
-            // ResultDownLoad decodes the url; DwonThrendCurrent.Threadrun takes it apart and has
+            // ResultDownLoad decodes the url; DownThreadCurrent.Threadrun takes it apart and has
             // the server cut the archive into parts.
             string url = WebUtility.UrlDecode(result.url);
             string ipadd = url.Substring(0, url.IndexOf('/', 7) + 1);
@@ -370,7 +370,7 @@ namespace RenderClient.Tests
         }
 
         /// <summary>
-        /// Cuts the file as ThrendCurrent.UpLoadFile does, into 0000000001.zip, 0000000002.zip…,
+        /// Cuts the file as ThreadCurrent.UpLoadFile does, into 0000000001.zip, 0000000002.zip…,
         /// with chunks of 1 KiB instead of constValue.filesize KiB; in name order, as Windows lists them.
         /// </summary>
         private static FileInfo[] Split(Ef ef)
@@ -386,7 +386,7 @@ namespace RenderClient.Tests
 
         private static string SendChunk(Ef ef, FileInfo chunk, int count)
         {
-            object thread = FormatterServices.GetUninitializedObject(typeof(ThrendCurrent));
+            object thread = FormatterServices.GetUninitializedObject(typeof(ThreadCurrent));
             return (string)UploadTornado.Invoke(thread, new object[] { ef, ef.address, chunk.FullName, chunk.Name, count });
         }
 

@@ -201,7 +201,7 @@ namespace RenderClient.Views
                 throw ex;
             }
 
-            constValue.tpm.SuspendTread(wm.name + wm.fxbegin);
+            constValue.tpm.SuspendThread(wm.name + wm.fxbegin);
         }
 
         private void ShowMessageCurrent(string mess)
@@ -255,9 +255,9 @@ namespace RenderClient.Views
                 return;
             }
 
-            ThrendCurrent thr = constValue.tpm.ThrendList.Find(b =>
+            ThreadCurrent thr = constValue.tpm.ThreadList.Find(b =>
             {
-                return b.ThrendName == wm.name + wm.fxbegin;
+                return b.ThreadName == wm.name + wm.fxbegin;
             });
 
             if (thr != null)
@@ -266,13 +266,13 @@ namespace RenderClient.Views
                 {
                     this.ShowMessageCurrent("文件上传已经恢复！");
 
-                    constValue.tpm.ResumeTread(wm.name + wm.fxbegin);
+                    constValue.tpm.ResumeThread(wm.name + wm.fxbegin);
                 }
                 else if (thr.ThreadState == (ThreadState.Background | ThreadState.Stopped) || thr.ThreadState == (ThreadState.Stopped))
                 {
                     //删除该线程，再开启一个线程
-                    thr.DeleteTread();
-                    constValue.tpm.ThrendList.Remove(thr);
+                    thr.DeleteThread();
+                    constValue.tpm.ThreadList.Remove(thr);
 
                     //重新开启一个线程
 
@@ -425,7 +425,7 @@ namespace RenderClient.Views
                         dl.PostMessage(page, nvc);
                     }
                 }
-                constValue.tpm.DeleteTread(wm.name, wm.fxbegin);
+                constValue.tpm.DeleteThread(wm.name, wm.fxbegin);
                 DirFile.DeleteFile(wm.path.Remove(wm.path.LastIndexOf('\\') - 2), true);//自动删除拆分文件
                 DirFile.DeleteFile(wm.path.Remove(wm.path.LastIndexOf('\\')), true);//删除拆分文件
 

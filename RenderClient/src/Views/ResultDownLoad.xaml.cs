@@ -159,8 +159,8 @@ namespace RenderClient.Views
                                 File.Delete(zipPath);
                             }
                             rdb.DeleteOldDownload(dm);
-                            DwonThrendCurrent trend = constValue.dwonPoll.ThrendList.Find(t => t.ThrendName == dm.job_id);
-                            constValue.dwonPoll.ThrendList.Remove(trend);
+                            DownThreadCurrent trend = constValue.downPool.ThreadList.Find(t => t.ThreadName == dm.job_id);
+                            constValue.downPool.ThreadList.Remove(trend);
                         }
                         else
                         {
@@ -341,7 +341,7 @@ namespace RenderClient.Views
                 {
                     // The pool thread for this job is suspended first, then the stop is recorded
                     // locally with the job's name and start time.
-                    constValue.dwonPoll.SuspendTread(select.job_id);
+                    constValue.downPool.SuspendThread(select.job_id);
                     ResultFileM entity = new ResultFileM();
                     entity.job_id = select.job_id;
                     entity.filename = select.jobName;

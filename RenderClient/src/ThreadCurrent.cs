@@ -10,42 +10,42 @@ using System.Windows;
 
 namespace RenderClient
 {
-    public class ThrendCurrent
+    public class ThreadCurrent
     {
-        private Thread currentThrend;
+        private Thread currentThread;
         private Ef fileinfo;
-        private string threndName;
+        private string threadName;
         private bool isStop = true;
         public bool IsStop { get => isStop; set => isStop = value; }
         /// <summary>
         /// 停止当前线程
         /// </summary>
-        public void DeleteTread()
+        public void DeleteThread()
         {
-            if (currentThrend != null)
+            if (currentThread != null)
             {
-                currentThrend.Abort();
-                currentThrend.DisableComObjectEagerCleanup();
+                currentThread.Abort();
+                currentThread.DisableComObjectEagerCleanup();
             }
         }
         /// <summary>
         /// 暂停线程
         /// </summary>
-        public void SuspendTread()
+        public void SuspendThread()
         {
-            if (currentThrend != null)
+            if (currentThread != null)
             {
-                currentThrend.Suspend();
+                currentThread.Suspend();
             }
         }
-        public void ResumeTread()
+        public void ResumeThread()
         {
-            if (currentThrend != null)
+            if (currentThread != null)
             {
-                currentThrend.Resume();
+                currentThread.Resume();
             }
         }
-        private List<ThrendCurrent> threndparent = new List<ThrendCurrent>();
+        private List<ThreadCurrent> threadparent = new List<ThreadCurrent>();
         public void Start()
         {
         }
@@ -55,15 +55,15 @@ namespace RenderClient
         /// <param name="name"></param>
         /// <param name="ef"></param>
         /// <param name="parent"></param>
-        public ThrendCurrent(string name, Ef ef, List<ThrendCurrent> parent)
+        public ThreadCurrent(string name, Ef ef, List<ThreadCurrent> parent)
         {
-            threndparent = parent;
+            threadparent = parent;
             fileinfo = ef;
-            currentThrend = new Thread(new ParameterizedThreadStart(Threadrun));
-            currentThrend.Name = name;
-            threndName = name;
-            currentThrend.IsBackground = true;
-            currentThrend.Start(ef);
+            currentThread = new Thread(new ParameterizedThreadStart(Threadrun));
+            currentThread.Name = name;
+            threadName = name;
+            currentThread.IsBackground = true;
+            currentThread.Start(ef);
         }
         /// <summary>
         /// 函数执行上传
@@ -82,24 +82,24 @@ namespace RenderClient
                 fl.UpdateStart(ef.saveName, "0",ef.fxbegin);
             }
         }
-        public Thread CurrentThrend { get => currentThrend; set => currentThrend = value; }
+        public Thread CurrentThread { get => currentThread; set => currentThread = value; }
         public Ef Fileinfo { get => fileinfo; set => fileinfo = value; }
         private void showmessage(object message)
         {
             Ef ef = (Ef)message;
             Console.WriteLine(message);
         }
-        public string ThrendName { get => threndName; set => threndName = value; }
+        public string ThreadName { get => threadName; set => threadName = value; }
         /// <summary>
         /// 线程状态
         /// </summary>
-        public System.Threading.ThreadState ThreadState { get => currentThrend.ThreadState; }
-        public List<ThrendCurrent> Threndparent { get => threndparent; set => threndparent = value; }
+        public System.Threading.ThreadState ThreadState { get => currentThread.ThreadState; }
+        public List<ThreadCurrent> Threadparent { get => threadparent; set => threadparent = value; }
 
         public int RunControl()
         {
             int num = 0;
-            foreach (ThrendCurrent item in threndparent)
+            foreach (ThreadCurrent item in threadparent)
             {
                 if ((item.ThreadState & ~System.Threading.ThreadState.Background) == System.Threading.ThreadState.Running)
                 {
@@ -223,7 +223,7 @@ namespace RenderClient
             {
                 FileModel fl = new FileModel();
                 fl.UpdateStart(ef.saveName, "0",ef.fxbegin);
-                // 删除时 DeleteTread 中止线程，不是错误，不提示
+                // 删除时 DeleteThread 中止线程，不是错误，不提示
                 if (!(e is ThreadAbortException)) MessageBox.Show(e.Message);
                 return false;
             }

@@ -11,7 +11,7 @@ namespace RenderClient
     /// <summary>
     /// 下载类
     /// </summary>
-    public  class DwonThrendCurrent
+    public  class DownThreadCurrent
     {
         #region 属性
         /// <summary>
@@ -33,11 +33,11 @@ namespace RenderClient
         /// <summary>
         /// 线程对象
         /// </summary>   
-        System.Threading.Thread _CurrentThrend;
-        public System.Threading.Thread CurrentThrend
+        System.Threading.Thread _CurrentThread;
+        public System.Threading.Thread CurrentThread
         {
-            get { return _CurrentThrend; }
-            set { _CurrentThrend = value; }
+            get { return _CurrentThread; }
+            set { _CurrentThread = value; }
         }
 
         private CancellationTokenSource _tokenSource;
@@ -113,23 +113,23 @@ namespace RenderClient
         /// 线程名称
         /// </summary>
         string _threadName;
-        public string ThrendName
+        public string ThreadName
         {
             get { return _threadName; }
             set { _threadName = value; }
         }
 
         /// <summary>
-        /// Reads the live state of the wrapped thread; a null CurrentThrend makes this throw.
+        /// Reads the live state of the wrapped thread; a null CurrentThread makes this throw.
         /// </summary>
         public ThreadState ThreadState
         {
-            get { return _CurrentThrend.ThreadState; }
+            get { return _CurrentThread.ThreadState; }
         
         }
 
-        List<DwonThrendCurrent> _ThreadCol = new List<DwonThrendCurrent>();
-        public List<DwonThrendCurrent> ThreadCol
+        List<DownThreadCurrent> _ThreadCol = new List<DownThreadCurrent>();
+        public List<DownThreadCurrent> ThreadCol
         {
             get { return _ThreadCol; }
             set { _ThreadCol = value; }
@@ -158,27 +158,27 @@ namespace RenderClient
         /// <summary>
         /// 挂起当前线程
         /// </summary>
-        public void SuspendTread()
+        public void SuspendThread()
         {
-            if (_CurrentThrend != null) { _CurrentThrend.Suspend(); }
+            if (_CurrentThread != null) { _CurrentThread.Suspend(); }
         }
 
 
         /// <summary>
         /// 恢复当前线程
         /// </summary>
-        public void ResumeTread()
+        public void ResumeThread()
         {
-            if (_CurrentThrend != null) { _CurrentThrend.Resume(); }
+            if (_CurrentThread != null) { _CurrentThread.Resume(); }
         }
 
-        public void DeleteTread()
+        public void DeleteThread()
         {
-            if (_CurrentThrend != null) {
+            if (_CurrentThread != null) {
                 // Abort raises ThreadAbortException inside the worker; Threadrun's catch blocks
                 // still run, so it can log and show a message while being aborted.
-                _CurrentThrend.Abort();
-                _CurrentThrend.DisableComObjectEagerCleanup();
+                _CurrentThread.Abort();
+                _CurrentThread.DisableComObjectEagerCleanup();
             }
         }
 
@@ -186,16 +186,16 @@ namespace RenderClient
         /// 构造函数，初始化线程
         /// </summary>
         /// <param name="name"></param>
-        public DwonThrendCurrent(string name, EFDown ef)
+        public DownThreadCurrent(string name, EFDown ef)
         {
             _threadName = name;
             fileinfo = ef;
             // The thread is always bound to Threadrun, so whatever StartThread passes reaches
             // Threadrun; a Thread can be started only once, so each instance runs one download.
-            _CurrentThrend = new System.Threading.Thread(Threadrun);
-            _CurrentThrend.Name = _threadName;
+            _CurrentThread = new System.Threading.Thread(Threadrun);
+            _CurrentThread.Name = _threadName;
             // Background, so an unfinished download does not keep the process alive on exit.
-            _CurrentThrend.IsBackground = true;
+            _CurrentThread.IsBackground = true;
             _tokenSource = new CancellationTokenSource();
         }
 
@@ -205,14 +205,14 @@ namespace RenderClient
         /// </summary>
         public void StartThread(model.ResultModel.ResultDataModel fi)
         {
-            _CurrentThrend.Start(fi);        
+            _CurrentThread.Start(fi);        
         }
         /// <summary>
         /// 启动线程
         /// </summary>
         public void StartThread(EFDown fi )
         {
-            _CurrentThrend.Start(fi); 
+            _CurrentThread.Start(fi); 
         }
 
 

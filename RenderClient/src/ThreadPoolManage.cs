@@ -6,32 +6,32 @@ namespace RenderClient
     /// <summary>
     /// 用于管理线程操作
     /// </summary>
-    public class ThrendPoolManage
+    public class ThreadPoolManage
     {
         /// <summary>
         /// 记录有效线程列表
         /// </summary>
-        private List<ThrendCurrent> threndList = new List<ThrendCurrent>();
+        private List<ThreadCurrent> threadList = new List<ThreadCurrent>();
         /// <summary>
         /// The setter replaces the whole list; the lookups below only see the current list.
         /// </summary>
-        public List<ThrendCurrent> ThrendList
+        public List<ThreadCurrent> ThreadList
         {
-            get { return threndList; }
-            set { threndList = value; }
+            get { return threadList; }
+            set { threadList = value; }
         }
 
         /// <summary>
         /// 根据线程名称删除线程
         /// </summary>
         /// <param name="name">线程名称</param>
-        public void DeleteTread(string name,string fxbegin)
+        public void DeleteThread(string name,string fxbegin)
         {
             // Entries are keyed by name and fxbegin joined, e.g. "a.max" and "1" match "a.max1".
             // Only the first match is removed.
-            ThrendCurrent tc = threndList.Find(_ =>
+            ThreadCurrent tc = threadList.Find(_ =>
             {
-                return _.ThrendName == name + fxbegin;
+                return _.ThreadName == name + fxbegin;
             });
             //判断线程是否存在如果存在将线程从线程池的列表中删除
             if (tc != null)
@@ -40,12 +40,12 @@ namespace RenderClient
                 // has let go of its part file, so the caller can remove the files.
                 if ((tc.ThreadState & System.Threading.ThreadState.Suspended) != 0)
                 {
-                    tc.ResumeTread();
+                    tc.ResumeThread();
                 }
-                tc.DeleteTread();
-                tc.CurrentThrend.Join();
+                tc.DeleteThread();
+                tc.CurrentThread.Join();
                 //从列表中删除记录
-                threndList.Remove(tc);
+                threadList.Remove(tc);
             }
             // The stored thread record is deleted even when no matching entry was found.
             new FileModel { Filename = name, fxbegin = fxbegin }.DeleteTheard();
@@ -54,49 +54,49 @@ namespace RenderClient
         /// 根据线程名称暂停线程
         /// </summary>
         /// <param name="name">线程名称</param>
-        public void SuspendTread(string name)
+        public void SuspendThread(string name)
         {
             // Here the name must already be the full thread name; stopped threads are skipped.
-            ThrendCurrent tc = threndList.Find(_ =>
+            ThreadCurrent tc = threadList.Find(_ =>
             {
-                return _.ThrendName == name;
+                return _.ThreadName == name;
             });
             //判断线程是否存在如果存在将线程从暂停线程
             if (tc != null && tc.ThreadState != System.Threading.ThreadState.Stopped)
             {
-                tc.SuspendTread();
+                tc.SuspendThread();
             }
         }
         /// <summary>
         /// 根据线程名称重新开始线程
         /// </summary>
         /// <param name="name">线程名称</param>
-        public void StartTread(string name)
+        public void StartThread(string name)
         {
-            ThrendCurrent tc = threndList.Find(_ =>
+            ThreadCurrent tc = threadList.Find(_ =>
             {
-                return _.ThrendName == name;
+                return _.ThreadName == name;
             });
             //判断线程是否存在如果存在将线程恢复
             if (tc != null && tc.ThreadState != System.Threading.ThreadState.Stopped)
             {
-                tc.ResumeTread();
+                tc.ResumeThread();
             }
         }
         /// <summary>
         /// 根据线程名称恢复线程
         /// </summary>
         /// <param name="name">线程名称</param>
-        public ThrendCurrent ResumeTread(string name)
+        public ThreadCurrent ResumeThread(string name)
         {
-            ThrendCurrent tc = threndList.Find(_ =>
+            ThreadCurrent tc = threadList.Find(_ =>
             {
-                return _.ThrendName == name;
+                return _.ThreadName == name;
             });
             //判断线程是否存在如果存在将线程恢复
             if (tc != null && tc.ThreadState != System.Threading.ThreadState.Stopped)
             {
-                tc.ResumeTread();
+                tc.ResumeThread();
             }
             // Returns the entry even when it is stopped, or null when no name matches.
             return tc;
