@@ -239,7 +239,7 @@ namespace RenderClient
             {
                 constValue.epm.type = e.Args[0];
                 constValue.epm.username = e.Args[1];
-                constValue.epm.passowrd = e.Args[2];
+                constValue.epm.password = e.Args[2];
                 constValue.epm.filepath = e.Args[3];
             }
             GC.Collect();
@@ -312,7 +312,7 @@ namespace RenderClient
                 // Fields are joined by single spaces, so a field that contains a space cannot be
                 // split back apart. UTF-8 keeps a path with Chinese characters, as SocketServer
                 // reads it.
-                string msg = constValue.epm.type + " " + constValue.epm.username + " " + constValue.epm.passowrd + " " + constValue.epm.filepath;
+                string msg = constValue.epm.type + " " + constValue.epm.username + " " + constValue.epm.password + " " + constValue.epm.filepath;
                 constValue.clientSocket.Send(Encoding.UTF8.GetBytes(msg));
             }
             catch

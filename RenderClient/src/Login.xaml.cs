@@ -54,7 +54,7 @@ namespace RenderClient
             }
             if (!string.IsNullOrEmpty(constValue.epm.username))
             {
-                txtPassword.Password = constValue.epm.passowrd;
+                txtPassword.Password = constValue.epm.password;
                 UserLogin();
             }
             else if (cbAutoLogin.IsChecked == true)
@@ -115,7 +115,7 @@ namespace RenderClient
         private bool LoadUser(string userName, string passWord, bool autoPass, bool autoLogin)
         {
             // 选择当前用户的数据库 Db\<user>\db.sql3; models read it when they are constructed.
-            BaseModle.username = userName;
+            BaseModel.username = userName;
             loginM lm = new loginM();
             if (!lm.CreateDataBase())
             {
@@ -151,7 +151,7 @@ namespace RenderClient
             constValue.globleset.UserSetting.autoLogin = autoLogin;
             constValue.globleset.UserSetting.username = userName;
             constValue.globleset.UserSetting.passwd = autoPass || autoLogin ? passWord : string.Empty;
-            new SysSetting().Inster(constValue.userKey, new ComMethods().ScriptSerialize<SysSetting>(constValue.globleset));
+            new SysSetting().Insert(constValue.userKey, new ComMethods().ScriptSerialize<SysSetting>(constValue.globleset));
 
             lastUser.ReWriteFile(userName);
             return true;
@@ -160,11 +160,11 @@ namespace RenderClient
         /// <summary>
         /// The settings saved in the user's database (SysSetting row userKey), or null when the
         /// database or the row does not exist. Selects the user's database through
-        /// BaseModle.username.
+        /// BaseModel.username.
         /// </summary>
         private SysSetting ReadSetting(string userName)
         {
-            BaseModle.username = userName;
+            BaseModel.username = userName;
             if (!File.Exists(AppDomain.CurrentDomain.BaseDirectory + @"Db\" + userName + @"\db.sql3"))
             {
                 return null;

@@ -456,7 +456,7 @@ namespace RenderClient
                 
                 // The settings text, the unreferenced-file list and the raw analysis are stored
                 // together in one record, keyed by filename and begin.
-                settingsM.Inster(ht);
+                settingsM.Insert(ht);
             }
             catch (Exception)
             {
@@ -939,7 +939,7 @@ namespace RenderClient
             // Only a non-empty settings text is stored. The parsed result is returned either way.
             if (!string.IsNullOrEmpty(readsettings))
             {
-                new SettingM().Inster(fileName, readsettings, begin);
+                new SettingM().Insert(fileName, readsettings, begin);
             }
 
             settingsUsr.Close();
@@ -969,7 +969,7 @@ namespace RenderClient
                 // The stored zip path is the scene's folder plus zipdic, plus the file name
                 // without extension plus ziptype. For C:\s\a.mb this is C:\s + zipdic + \a +
                 // ziptype.
-                new ApplicationM().Inster(fileName, filepath.Replace("\\" + fileName, "") + constValue.zipdic + "\\" + fileName.Replace(extension, "") + constValue.ziptype, readWorkAP,ref begin);
+                new ApplicationM().Insert(fileName, filepath.Replace("\\" + fileName, "") + constValue.zipdic + "\\" + fileName.Replace(extension, "") + constValue.ziptype, readWorkAP,ref begin);
             }
 
 
@@ -1033,7 +1033,7 @@ namespace RenderClient
             string readAnalysis = File.ReadAllText(analysislog);
             if (!string.IsNullOrEmpty(Convert.ToString(readAnalysis)))
             {
-                new AnalysisM().Inster(fileName, Convert.ToString(readAnalysis), begin);
+                new AnalysisM().UpdateAnalysis(fileName, Convert.ToString(readAnalysis), begin);
             }
         }
 
@@ -1092,7 +1092,7 @@ namespace RenderClient
             lps.begin = fm.begin;
             lps.filename = fm.filename;
 
-            lps.Inster();
+            lps.Insert();
         }
 
 
@@ -1134,7 +1134,7 @@ namespace RenderClient
 
             lps.LightRenderModel = lrm;
 
-            lps.Inster();
+            lps.Insert();
         }
 
         private T Deserialize<T>(string json)

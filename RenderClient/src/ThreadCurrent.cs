@@ -203,7 +203,7 @@ namespace RenderClient
                     fm.Start = 2;
                     fm.Md5 = "1aa";
                     fm.fxbegin = ef.fxbegin;
-                    fm.EndInster();
+                    fm.UpdateEnd();
                     DataTable fmDt = fm.SelectAllCol();
                     if (fmDt.Rows.Count > 0 && !string.IsNullOrEmpty(Convert.ToString(fmDt.Rows[0]["path"])))
                     {
@@ -285,11 +285,11 @@ namespace RenderClient
             FileModel fmChild = new FileModel();
             fmChild.Filename = ef.saveName;
             fmChild.Splitlen = count;
-            fmChild.Curentline = current;
+            fmChild.CurrentLine = current;
             fmChild.Start = 1;
             fmChild.Md5 = "1aa";
             fmChild.fxbegin = ef.fxbegin;
-            fmChild.Inster();
+            fmChild.Insert();
             return ef;
         }
 
@@ -383,11 +383,11 @@ namespace RenderClient
                         FileModel fm = new FileModel();
                         fm.Filename = ef.saveName;
                         fm.Splitlen = fileLen;
-                        fm.Curentline = Convert.ToInt32(saveName.Replace(".zip", ""));
+                        fm.CurrentLine = Convert.ToInt32(saveName.Replace(".zip", ""));
                         fm.Start = 1;
                         fm.Md5 = "1aa";
                         fm.fxbegin = ef.fxbegin;
-                        fm.Inster();
+                        fm.Insert();
                         strs = "ok";
                     }
                     else

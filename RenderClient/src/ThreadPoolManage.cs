@@ -48,7 +48,7 @@ namespace RenderClient
                 threadList.Remove(tc);
             }
             // The stored thread record is deleted even when no matching entry was found.
-            new FileModel { Filename = name, fxbegin = fxbegin }.DeleteTheard();
+            new FileModel { Filename = name, fxbegin = fxbegin }.Delete();
         }
         /// <summary>
         /// 根据线程名称暂停线程

@@ -7,12 +7,12 @@ namespace RenderClient.Module
     /// Writes what an analysed scene leaves in the database: its analysis text, the upload row of
     /// its zip, and the removal of its row.
     /// </summary>
-    public class AnalysisM : BaseModle
+    public class AnalysisM : BaseModel
     {
         /// <summary>
         /// Stores the text of analysis.log in the row of the analysis. Errors reach the caller.
         /// </summary>
-        public void Inster(string filename, string analysis, string begin)
+        public void UpdateAnalysis(string filename, string analysis, string begin)
         {
             try
             {

@@ -10,7 +10,7 @@ namespace RenderClient.Module
     /// <summary>
     /// 模块
     /// </summary>
-    public class ApplicationM : BaseModle
+    public class ApplicationM : BaseModel
     {
         /// <summary>
         /// Each plugin entry is an untyped Hashtable; neither its keys nor its value types are
@@ -80,7 +80,7 @@ namespace RenderClient.Module
         /// <summary>
         /// 插入或更新开始运行时间记录表
         /// </summary>
-        public void Inster(string filename, string filepath, string applications, ref string begin)
+        public void Insert(string filename, string filepath, string applications, ref string begin)
         {
             // begin is both the lookup key and an output. When no row matches, it is replaced with
             // the current local time as text, and the caller must keep that value to reach the

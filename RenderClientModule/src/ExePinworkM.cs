@@ -22,11 +22,11 @@ namespace RenderClient.Module
             set { _username = value; }
         }
 
-        private string _passowrd = "";
-        public string passowrd
+        private string _password = "";
+        public string password
         {
-            get { return _passowrd; }
-            set { _passowrd = value; }
+            get { return _password; }
+            set { _password = value; }
         }
 
         private string _filepath = "";

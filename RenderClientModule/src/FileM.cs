@@ -1,7 +1,7 @@
 namespace RenderClient.Module
 {
     /// <summary>
-    /// One row of the scenariosanalysis table, filled by BaseModle.CreateItem by column name. The
+    /// One row of the scenariosanalysis table, filled by BaseModel.CreateItem by column name. The
     /// table stores start as a code, and the start getter shows it as the label the views compare.
     /// </summary>
     public class FileM : System.ComponentModel.INotifyPropertyChanged

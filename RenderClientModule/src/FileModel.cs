@@ -6,7 +6,7 @@ namespace RenderClient.Module
     /// <summary>
     /// 模块
     /// </summary>
-    public class FileModel : BaseModle
+    public class FileModel : BaseModel
     {
         /// <summary>
         /// Rows in the file table are addressed by name together with fxbegin, the begin of the
@@ -36,7 +36,7 @@ namespace RenderClient.Module
             get { return start; }
             set { start = value; }
         }
-        public int Curentline
+        public int CurrentLine
         {
             get { return curentline; }
             set { curentline = value; }
@@ -66,7 +66,7 @@ namespace RenderClient.Module
         /// <summary>
         /// Only the row for this name and fxbegin is deleted; any error is ignored.
         /// </summary>
-        public void DeleteTheard()
+        public void Delete()
         {
             try
             {
@@ -83,7 +83,7 @@ namespace RenderClient.Module
         /// <summary>
         /// 插入或更新记录表
         /// </summary>
-        public void Inster()
+        public void Insert()
         {
             try
             {
@@ -99,7 +99,7 @@ namespace RenderClient.Module
                     AddParameter("@splitlen", Convert.ToString(splitlen));
                     AddParameter("@start", Convert.ToString(start));
                     AddParameter("@curentline", Convert.ToString(1));
-                    // startime uses the .NET culture format, while EndInster fills endtime with
+                    // startime uses the .NET culture format, while UpdateEnd fills endtime with
                     // SQLite local time as yyyy-MM-dd HH:MM:SS, so the two columns differ in
                     // format.
                     AddParameter("@startime", System.DateTime.Now.ToString());
@@ -127,7 +127,7 @@ namespace RenderClient.Module
         /// <summary>
         /// 更新状态及结束时间
         /// </summary>
-        public void EndInster()
+        public void UpdateEnd()
         {
             try
             {
@@ -145,7 +145,7 @@ namespace RenderClient.Module
         /// <summary>
         /// 更新状态
         /// </summary>
-        public void SotpInster()
+        public void UpdateStop()
         {
             try
             {

@@ -7,21 +7,21 @@ using System.Web.Script.Serialization;
 namespace RenderClient.Module
 {
     /// <summary>
-    /// Render settings for one scene, keyed by filename and begin. Inster stores the whole object
+    /// Render settings for one scene, keyed by filename and begin. Insert stores the whole object
     /// as JSON in the LogPageSetting table.
     /// </summary>
-    public class LogPageSetting : BaseModle, System.ComponentModel.INotifyPropertyChanged
+    public class LogPageSetting : BaseModel, System.ComponentModel.INotifyPropertyChanged
     {
-         private  string _Dom ="";
+         private  string _cpu ="";
         /// <summary>
-        /// Backed by _Dom, and the change is raised under the name "Dom".
+        /// Backed by _cpu, and the change is raised under the name "Dom".
         /// </summary>
         public string cpu
         {
-            get { return _Dom; }
+            get { return _cpu; }
             set
             {
-                _Dom = value;
+                _cpu = value;
                 OnPropertyChanged("Dom");
             }
         }
@@ -213,7 +213,7 @@ namespace RenderClient.Module
         /// Insert or update: an existing row for filename and begin is overwritten, otherwise a new
         /// one is added. Errors are swallowed.
         /// </summary>
-        public void Inster()
+        public void Insert()
         {
             try
             {

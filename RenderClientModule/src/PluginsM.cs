@@ -9,7 +9,7 @@ namespace RenderClient.Module
     /// <summary>
     /// Rows of the plugins table, split by type: "0" goes into maya and "1" into dsmax.
     /// </summary>
-    public class PluginsM : BaseModle,System.ComponentModel.INotifyPropertyChanged
+    public class PluginsM : BaseModel,System.ComponentModel.INotifyPropertyChanged
     {
         private ObservableCollection<mayaM> mayaM = new ObservableCollection<mayaM>();
         public ObservableCollection<mayaM> maya
@@ -48,7 +48,7 @@ namespace RenderClient.Module
         /// Inserts or updates the plugin by name, then sets ischeck to 'False' on every other row,
         /// so only this plugin can stay checked. A missing Hashtable key becomes an empty string.
         /// </summary>
-        public void Inster( Hashtable ht)
+        public void Insert( Hashtable ht)
         {
             try
             {
@@ -94,7 +94,7 @@ namespace RenderClient.Module
         }
 
         /// <summary>
-        /// Returns the number of rows with this name. On error it returns 0, which makes Inster
+        /// Returns the number of rows with this name. On error it returns 0, which makes Insert
         /// insert.
         /// </summary>
         public int Select(string name)
@@ -142,7 +142,7 @@ namespace RenderClient.Module
                 dataTable = ExecuteQuery("Select * from  plugins");
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
-                    // The type values "0" and "1" match the tpyeDb that Inster writes. Rows of any
+                    // The type values "0" and "1" match the tpyeDb that Insert writes. Rows of any
                     // other type are skipped.
                     if (Convert.ToString(dataTable.Rows[i]["type"]).Equals("0"))
                     {

@@ -11,7 +11,7 @@ namespace RenderClient.Module
     /// last part saved. start holds 0 paused, 1 downloading or 2 done. Errors are dropped, like
     /// the other models.
     /// </summary>
-    public class ResultFileM : BaseModle
+    public class ResultFileM : BaseModel
     {
         public string job_id { get; set; }
 

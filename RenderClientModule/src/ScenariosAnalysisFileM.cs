@@ -8,7 +8,7 @@ namespace RenderClient.Module
     /// Reads the scenariosanalysis table as FileM rows for the analysis list. Errors give an empty
     /// result, like the other models.
     /// </summary>
-    public class ScenariosAnalysisFileM : BaseModle
+    public class ScenariosAnalysisFileM : BaseModel
     {
         /// <summary>
         /// The rows of one zone, the newest first.

@@ -5,7 +5,7 @@ using System.Collections;
 
 namespace RenderClient.Module 
 {
-    public class SettingM : BaseModle 
+    public class SettingM : BaseModel 
     {
         public string VR_MissVRfile { get; set; }
         private string _renderer = string.Empty;
@@ -103,7 +103,7 @@ namespace RenderClient.Module
         /// <summary>
         /// Any exception from either statement reaches the caller.
         /// </summary>
-        public void Inster(string filename,string settings,string begin)
+        public void Insert(string filename,string settings,string begin)
         {
             try
             {       // sqlite insert
@@ -156,7 +156,7 @@ namespace RenderClient.Module
             {
             }
             // If the query throws, dt stays the empty table made above, so this returns 0 and
-            // Inster takes the insert path.
+            // Insert takes the insert path.
             return dt.Rows.Count;
         }
     }

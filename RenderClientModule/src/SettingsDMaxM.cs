@@ -9,7 +9,7 @@ namespace RenderClient.Module
     /// <summary>
     /// 渲染所需的更多设置
     /// </summary>
-    public class SettingsDMaxM : BaseModle
+    public class SettingsDMaxM : BaseModel
     {
         public string[] renderCameras
         {
@@ -94,7 +94,7 @@ namespace RenderClient.Module
         /// <summary>
         /// 向场景分析表中插入数据
         /// </summary>
-        public void Inster(Hashtable ht)
+        public void Insert(Hashtable ht)
         {
             string filename = Convert.ToString(ht["filename"]);
             string settings = Convert.ToString(ht["settings"]);

@@ -9,7 +9,7 @@ namespace RenderClient.Module
     /// Holds the key/value settings and the PluginContent table in the local SQLite database, plus
     /// the user and software preferences the screens bind to.
     /// </summary>
-    public class SysSetting : BaseModle, INotifyPropertyChanged
+    public class SysSetting : BaseModel, INotifyPropertyChanged
     {
 
 
@@ -62,7 +62,7 @@ namespace RenderClient.Module
         /// Inserts the key when no row holds it, otherwise overwrites its value; any failure is
         /// swallowed.
         /// </summary>
-        public void Inster(string Key, string Value)
+        public void Insert(string Key, string Value)
         {
             try
             {

@@ -8,9 +8,9 @@ namespace RenderClient.Module
 {
     /// <summary>
     /// One row of the local file table, with status and progress already turned into display text.
-    /// It also runs its own queries through BaseModle.
+    /// It also runs its own queries through BaseModel.
     /// </summary>
-    public class UploadM : BaseModle, System.ComponentModel.INotifyPropertyChanged
+    public class UploadM : BaseModel, System.ComponentModel.INotifyPropertyChanged
     {
         private  string _fxbegin;
         public string fxbegin

@@ -5,11 +5,11 @@ using System.Linq;
 
 namespace RenderClient.Module
 {
-    public class loginM : BaseModle 
+    public class loginM : BaseModel 
     {
         /// <summary>
         /// Creates the current user's folder and database from db.sql beside the program when the
-        /// database is missing. BaseModle.username must be set first.
+        /// database is missing. BaseModel.username must be set first.
         /// </summary>
         public bool CreateDataBase()
         {

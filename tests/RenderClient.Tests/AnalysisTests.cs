@@ -175,8 +175,8 @@ namespace RenderClient.Tests
             Hashtable ht;
             string begin = StartAnalysis(@"D:\scenes\shot.ma", "0", out ht);
             // What ReadApplications and Readsettings store from the analysis.
-            new ApplicationM().Inster("shot.ma", "", MayaApplications, ref begin);
-            new SettingM().Inster("shot.ma", MayaSettings, begin);
+            new ApplicationM().Insert("shot.ma", "", MayaApplications, ref begin);
+            new SettingM().Insert("shot.ma", MayaSettings, begin);
 
             ScenariosAnalysisM sm = bu.SelectDbLog("shot.ma", new ScenariosAnalysisM(), begin);
             Assert.Equal(new[] { "maya 2016", "1-100/1", "1920*1080", "persp True", "top False", "masterLayer True", "layer2 False", "vrayformaya 3.10.01", "mtoa 1.2.4.0" }, Shown(sm));
@@ -213,7 +213,7 @@ namespace RenderClient.Tests
             TestDb.NewUser();
             Hashtable ht;
             string begin = StartAnalysis(@"D:\scenes\shot.ma", "0", out ht);
-            new ApplicationM().Inster("shot.ma", "", MayaApplications, ref begin);
+            new ApplicationM().Insert("shot.ma", "", MayaApplications, ref begin);
             ScenariosAnalysisM sm = new ScenariosAnalysisM();
             sm.TackSetting.VersionCurrent = "maya 2014";
 
@@ -340,11 +340,11 @@ namespace RenderClient.Tests
             // The plugin page saves the server choice and its content (PluginSetting.SaveSetting).
             SysSetting settings = new SysSetting();
             settings.UserSetting.pluginSelect = "maya";
-            new SysSetting().Inster(constValue.userKey, new ComMethods().ScriptSerialize(settings));
+            new SysSetting().Insert(constValue.userKey, new ComMethods().ScriptSerialize(settings));
             string content = "{\"maya\":{\"yeti\":[{\"version\":\"2.0.17\",\"appVersion\":\"2016 x64\",\"env\":[{\"YETI_HOME\":\"//plugins/yeti\"}]}]}}";
             Assert.True(new SysSetting().UpdatePluginContent("maya", content));
             settings.UserSetting.username = "artist";
-            new SysSetting().Inster(constValue.userKey, new ComMethods().ScriptSerialize(settings));
+            new SysSetting().Insert(constValue.userKey, new ComMethods().ScriptSerialize(settings));
 
             // The login reads them back (Login.ReadSetting / LoadUser).
             System.Data.DataTable dt = new SysSetting().Select(constValue.userKey);

@@ -325,7 +325,7 @@ namespace RenderClient.Tests
             File.WriteAllBytes(zip, data);
             FileM fm = new FileM { path = zip, begin = DateTime.Now.ToString(), fxfile = "/scenes/shot.mb", type = "0", settings = "{\"frameRange\":\"1*" + lastFrame + "*1\"}", zonetag = Zone, nodetag = Zone, isskip = "0" };
             new AnalysisM().SubmitTask(fm);
-            // WCkjg stores them with LogPageSetting.Inster, lists included. Mono's JavaScriptSerializer
+            // WCkjg stores them with LogPageSetting.Insert, lists included. Mono's JavaScriptSerializer
             // cannot read an ObservableCollection back ("Deserializing list type … not supported"),
             // so the row leaves PlugIn, Scene and Layer out and ConvertSendMessage reads them empty.
             LogPageSetting lps = new LogPageSetting();

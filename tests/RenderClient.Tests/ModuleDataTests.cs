@@ -13,11 +13,11 @@ namespace RenderClient.Tests
         public void LoginCreatesTheUsersDatabaseOnceAndKeepsItsRows()
         {
             TestDb.NewUser();
-            string path = System.AppDomain.CurrentDomain.BaseDirectory + @"Db\" + BaseModle.username + @"\db.sql3";
+            string path = System.AppDomain.CurrentDomain.BaseDirectory + @"Db\" + BaseModel.username + @"\db.sql3";
             Assert.True(File.Exists(path));
             string begin = "";
             ApplicationM am = new ApplicationM();
-            am.Inster("shot.ma", "", "{}", ref begin);
+            am.Insert("shot.ma", "", "{}", ref begin);
             am.Dispose();
 
             Assert.True(new loginM().CreateDataBase());
@@ -34,7 +34,7 @@ namespace RenderClient.Tests
             settings.DownloadPath = @"D:\渲染\results";
             settings.UserSetting.autoLogin = true;
             settings.UserSetting.passwd = "secret";
-            new SysSetting().Inster(constValue.userKey, new ComMethods().ScriptSerialize(settings));
+            new SysSetting().Insert(constValue.userKey, new ComMethods().ScriptSerialize(settings));
 
             // Login.ReadSetting reads the row back at the next start; read as a table here, since
             // Mono's JavaScriptSerializer can't fill SysSetting's collection.
@@ -104,14 +104,14 @@ namespace RenderClient.Tests
         {
             TestDb.NewUser();
             FileModel fm = new FileModel { Filename = "shot.zip", fxbegin = "2026/12/14 10:00:00", Splitlen = 4, Start = 1 };
-            fm.Inster();
+            fm.Insert();
 
             UploadM row = new UploadM { name = "shot.zip", fxbegin = "2026/12/14 10:00:00" }.SelectCurrent();
             Assert.Equal("25%", row.curentline);
             Assert.Equal("上传中", row.start);
 
-            fm.Curentline = 3;
-            fm.Inster();
+            fm.CurrentLine = 3;
+            fm.Insert();
             row = new UploadM { name = "shot.zip", fxbegin = "2026/12/14 10:00:00" }.SelectCurrent();
             Assert.Equal("75%", row.curentline);
             Assert.Equal("4", row.splitlen);
@@ -123,8 +123,8 @@ namespace RenderClient.Tests
         {
             TestDb.NewUser();
             string begin = "";
-            new ApplicationM().Inster("shot.ma", "", "{}", ref begin);
-            new FileModel { Filename = "shot.zip", fxbegin = begin, Splitlen = 2, Start = 1 }.Inster();
+            new ApplicationM().Insert("shot.ma", "", "{}", ref begin);
+            new FileModel { Filename = "shot.zip", fxbegin = begin, Splitlen = 2, Start = 1 }.Insert();
             loginM login = new loginM();
             login.AddParameter("@job", "7");
             login.ExecuteNonQuery("INSERT INTO downfile(job_id,start) VALUES (@job,'1')");

@@ -29,7 +29,7 @@ namespace RenderClient.Tests
         [Fact]
         public void AnalysedSceneSubmittedForUploadIsFoundByItsZip()
         {
-            BaseModle.username = "u" + System.Guid.NewGuid().ToString("N");
+            BaseModel.username = "u" + System.Guid.NewGuid().ToString("N");
             // Made before the user's database exists, so its lookup fails.
             LogPageSetting lps = new LogPageSetting { filename = "shot.ma", nodetag = "NODE_1" };
             lps.Select();
@@ -38,8 +38,8 @@ namespace RenderClient.Tests
             ht["type"] = "0";
             string begin = "";
             new ApplicationM().LoadStart(ht, ref begin, "STORAGE_WUXI");
-            new AnalysisM().Inster("shot.ma", "{\"global\":{}}", begin);
-            new SettingM().Inster("shot.ma", "{\"frameRange\":\"1*10*1\"}", begin);
+            new AnalysisM().UpdateAnalysis("shot.ma", "{\"global\":{}}", begin);
+            new SettingM().Insert("shot.ma", "{\"frameRange\":\"1*10*1\"}", begin);
             lps.begin = begin;
             lps.Update();
 

@@ -13,9 +13,9 @@ namespace RenderClient.Tests
     {
         public static string NewUser()
         {
-            BaseModle.username = "u" + Guid.NewGuid().ToString("N");
+            BaseModel.username = "u" + Guid.NewGuid().ToString("N");
             Assert.True(new loginM().CreateDataBase());
-            return BaseModle.username;
+            return BaseModel.username;
         }
     }
 }

@@ -70,7 +70,7 @@ namespace RenderClient.Control
                     bool blr = true;
                     ComMethods comMet = new ComMethods();
                     string seset = string.Empty;
-                    // seset stays empty unless rbMya is checked, and Inster below is called either
+                    // seset stays empty unless rbMya is checked, and Insert below is called either
                     // way.
                     if (rbMya.IsChecked == true)
                     {
@@ -89,7 +89,7 @@ namespace RenderClient.Control
                             seset = comMet.ScriptSerialize<SysSetting>(constValue.globleset);
                         }
                     }
-                    syssetting.Inster(constValue.userKey, seset);
+                    syssetting.Insert(constValue.userKey, seset);
                     if (blr)
                     {
                         Window win = Window.GetWindow(this);
@@ -282,7 +282,7 @@ namespace RenderClient.Control
                         constValue.Plug_content = string.Empty;
                         constValue.globleset.UserSetting.pluginSelect = "0";
                         string seset = comMet.ScriptSerialize<SysSetting>(constValue.globleset);
-                        syssetting.Inster(constValue.userKey, seset);
+                        syssetting.Insert(constValue.userKey, seset);
                     }
 
                     if (rb_server.IsChecked == true)
@@ -292,7 +292,7 @@ namespace RenderClient.Control
                         //更新本地插件为服务器插件2017.11.15
                         constValue.globleset.UserSetting.pluginSelect = constValue.maya.Trim();
                         string seset = comMet.ScriptSerialize<SysSetting>(constValue.globleset);
-                        syssetting.Inster(constValue.userKey, seset);
+                        syssetting.Insert(constValue.userKey, seset);
 
                         // The settings are stored before the content upload, so a failing upload
                         // still leaves pluginSelect switched to server.

@@ -194,7 +194,7 @@ namespace RenderClient.Views
             try
             {
                 FileModel fm = new FileModel() { Filename = wm.name, Start = 0, Md5 = "1aa", fxbegin = wm.fxbegin };
-                fm.SotpInster();
+                fm.UpdateStop();
             }
             catch (Exception ex)
             {

@@ -1339,7 +1339,7 @@ namespace RenderClient.Views
                 ST1.LightRenderModel = this.lrm;
 
 
-                ST1.Inster();
+                ST1.Insert();
 
                 this.DialogResult = true;
                 this.Close();

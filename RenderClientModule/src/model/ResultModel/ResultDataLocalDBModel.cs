@@ -8,7 +8,7 @@ namespace model.ResultModel
     /// job_id: filename = fileName, dpath = localpath, start = statusValue, lenFile = totalLength
     /// and currentfile = curentline (bytes). Errors are dropped, like the other models.
     /// </summary>
-    public class ResultDataLocalDBModel : BaseModle
+    public class ResultDataLocalDBModel : BaseModel
     {
         /// <summary>
         /// Adds the record of a new download.

@@ -10,7 +10,7 @@ namespace RenderClient.Module
     /// <summary>
     /// 数据库操作基类
     /// </summary>
-    public class BaseModle
+    public class BaseModel
     {
         [NonSerialized]
         protected SQLiteConnection conn;
@@ -95,7 +95,7 @@ namespace RenderClient.Module
             return obj;
         }
 
-        public BaseModle()
+        public BaseModel()
         {
             // Only the connection object is built here; nothing is opened until a statement runs.
             try
@@ -106,7 +106,7 @@ namespace RenderClient.Module
             { throw e; }
         }
 
-        public BaseModle(string datasource)
+        public BaseModel(string datasource)
         {
             init(datasource);
         }
