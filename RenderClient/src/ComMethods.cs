@@ -130,14 +130,14 @@ namespace RenderClient
         ///  读取注册表中的软件安装路径
         /// </summary>
         /// <returns></returns>
-        public static PluginsM RegistryKeyReadMaYa()
+        public static PluginsM RegistryKeyReadMaya()
         {
-            constValue.globleset.SoftwareSetting.Clear();
+            constValue.globalSetting.SoftwareSetting.Clear();
 
             string registData;
             PluginsM plm = new PluginsM();
             //关键位置
-            Microsoft.Win32.RegistryKey hkml = Microsoft.Win32.Registry.LocalMachine;
+            Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.Registry.LocalMachine;
             for (int i = 0; i < constValue.SoftPaths.Length; i++)
             {
                 SoftWareDetail swdMa = new SoftWareDetail();
@@ -148,11 +148,11 @@ namespace RenderClient
             }
             foreach (SoftWareDetail swd in constValue.RegistryKeyPaths.SoftWares)
             {
-                Microsoft.Win32.RegistryKey roles = hkml.OpenSubKey(swd.path);
+                Microsoft.Win32.RegistryKey roles = hklm.OpenSubKey(swd.path);
                 if(roles != null)
                 {
                     registData = Convert.ToString(roles.GetValue("MAYA_INSTALL_LOCATION"));
-                    if (constValue.globleset.SoftwareSetting.Where(s => s.name == swd.name && s.path == registData + constValue.SoftWare).ToList().Count == 0)
+                    if (constValue.globalSetting.SoftwareSetting.Where(s => s.name == swd.name && s.path == registData + constValue.SoftWare).ToList().Count == 0)
                     {
                         SoftwareSetting ss = new SoftwareSetting();
                         ss.auto = swd.ischeck;
@@ -160,9 +160,9 @@ namespace RenderClient
                         ss.name = swd.name;
                         ss.app = swd.path.Split('\\').Length == 6 ? swd.path.Split('\\')[3] : "";
                         ss.path = registData + "bin\\" + constValue.SoftWare;
-                        if (constValue.globleset.SoftwareSetting.Where(p => p.name == ss.name && p.path == ss.path).ToList().Count == 0)
+                        if (constValue.globalSetting.SoftwareSetting.Where(p => p.name == ss.name && p.path == ss.path).ToList().Count == 0)
                         {
-                            constValue.globleset.SoftwareSetting.Add(ss);
+                            constValue.globalSetting.SoftwareSetting.Add(ss);
                         }
                     }
                 }
@@ -178,7 +178,7 @@ namespace RenderClient
 
             foreach (SoftWareDetail swd in constValue.RegistryKeyPaths.SoftMaxWares)
             {
-                Microsoft.Win32.RegistryKey aimeri = hkml.OpenSubKey(swd.path);
+                Microsoft.Win32.RegistryKey aimeri = hklm.OpenSubKey(swd.path);
                 if (aimeri != null)
                     foreach (string str in aimeri.GetSubKeyNames())
                     {
@@ -187,11 +187,11 @@ namespace RenderClient
                             swd.path = swd.path + "\\" + str;
                         }
                     }
-                Microsoft.Win32.RegistryKey aimeriReal = hkml.OpenSubKey(swd.path);
+                Microsoft.Win32.RegistryKey aimeriReal = hklm.OpenSubKey(swd.path);
                 if (aimeriReal != null)
                 {
                     registData = Convert.ToString(aimeriReal.GetValue("Installdir"));
-                    if (constValue.globleset.SoftwareSetting.Where(s => s.name == swd.name && s.path == registData + constValue.SoftWare).ToList().Count == 0)
+                    if (constValue.globalSetting.SoftwareSetting.Where(s => s.name == swd.name && s.path == registData + constValue.SoftWare).ToList().Count == 0)
                     {
                         SoftwareSetting ss = new SoftwareSetting();
                         ss.auto = swd.ischeck;
@@ -203,9 +203,9 @@ namespace RenderClient
                         year = start + end;
                         ss.app = year;
                         ss.path = registData + constValue.SoftMaxWare;
-                        if (constValue.globleset.SoftwareSetting.Where(p => p.name == ss.name && p.path == ss.path).ToList().Count == 0)
+                        if (constValue.globalSetting.SoftwareSetting.Where(p => p.name == ss.name && p.path == ss.path).ToList().Count == 0)
                         {
-                            constValue.globleset.SoftwareSetting.Add(ss);
+                            constValue.globalSetting.SoftwareSetting.Add(ss);
                         }
                     }
                 }
@@ -218,7 +218,7 @@ namespace RenderClient
         /// <param name="str"></param>
         /// <param name="rqtype"></param>
         /// <returns></returns>
-        public static PagingGdM DedlineTaskCovnver(string str, int rqtype)
+        public static PagingGdM DedlineTaskConvert(string str, int rqtype)
         {
             PagingGdM pm = new PagingGdM();
             List<DedLineRM> dlm = new List<DedLineRM>();

@@ -109,7 +109,7 @@ namespace RenderClient
         /// <summary>
         /// The work after a token is got: the user's database (created when missing), the
         /// PluginContent table, the reset of rows left in progress, the saved settings into
-        /// constValue.globleset with Plug_select / Plug_content, the login options saved back, and
+        /// constValue.globalSetting with Plug_select / Plug_content, the login options saved back, and
         /// the last user recorded. False when the database cannot be created.
         /// </summary>
         private bool LoadUser(string userName, string passWord, bool autoPass, bool autoLogin)
@@ -127,7 +127,7 @@ namespace RenderClient
             SysSetting saved = ReadSetting(userName);
             if (saved != null)
             {
-                constValue.globleset = saved;
+                constValue.globalSetting = saved;
                 // 保存过的缓存和下载路径 take the place of Config.ini's.
                 if (!string.IsNullOrEmpty(saved.TempPath))
                 {
@@ -139,7 +139,7 @@ namespace RenderClient
                 }
             }
             // "0" or empty is the local plugin environment, "maya" the one kept in PluginContent.
-            constValue.Plug_select = constValue.globleset.UserSetting.pluginSelect ?? string.Empty;
+            constValue.Plug_select = constValue.globalSetting.UserSetting.pluginSelect ?? string.Empty;
             if (constValue.Plug_select == "maya")
             {
                 string isUpdate = string.Empty;
@@ -147,11 +147,11 @@ namespace RenderClient
             }
 
             // The password is kept only when 记住密码 or 自动登陆 is ticked.
-            constValue.globleset.UserSetting.autoPass = autoPass;
-            constValue.globleset.UserSetting.autoLogin = autoLogin;
-            constValue.globleset.UserSetting.username = userName;
-            constValue.globleset.UserSetting.passwd = autoPass || autoLogin ? passWord : string.Empty;
-            new SysSetting().Insert(constValue.userKey, new ComMethods().ScriptSerialize<SysSetting>(constValue.globleset));
+            constValue.globalSetting.UserSetting.autoPass = autoPass;
+            constValue.globalSetting.UserSetting.autoLogin = autoLogin;
+            constValue.globalSetting.UserSetting.username = userName;
+            constValue.globalSetting.UserSetting.passwd = autoPass || autoLogin ? passWord : string.Empty;
+            new SysSetting().Insert(constValue.userKey, new ComMethods().ScriptSerialize<SysSetting>(constValue.globalSetting));
 
             lastUser.ReWriteFile(userName);
             return true;

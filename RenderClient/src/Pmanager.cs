@@ -137,7 +137,7 @@ namespace RenderClient
             }
             if (!string.IsNullOrEmpty(data) && !data.Equals("err"))
             {
-                json = ComMethods.DedlineTaskCovnver(data, type);
+                json = ComMethods.DedlineTaskConvert(data, type);
             }
             else
             {
@@ -292,7 +292,7 @@ namespace RenderClient
                     // the empty failure string is returned.
                     return "";
                 }
-                RestClient clientS = new RestClient(constValue.DedLine + constValue.Postscenarioanalysisg);
+                RestClient clientS = new RestClient(constValue.DedLine + constValue.PostScenarioAnalysis);
                 RestRequest requestS = new RestRequest(Method.POST);
                 if (Convert.ToInt32(type) == 0)
                 {
@@ -514,7 +514,7 @@ namespace RenderClient
             JavaScriptSerializer jsm = new JavaScriptSerializer();
             ApplicationM applicationm = (ApplicationM)jsm.Deserialize<ApplicationM>(jsonStrMp);
             ScenariosAnalysisBu sab = new ScenariosAnalysisBu();
-            settingM = sab.DbReadsettings(wm.name, wm.fxbegin);
+            settingM = sab.DbReadSettings(wm.name, wm.fxbegin);
             taskm.fileid = fileid;
             taskm.analysisfile = wm.maormbpath;
             taskm.slaves = Convert.ToInt32(constValue.cpuCount);
@@ -721,7 +721,7 @@ namespace RenderClient
             ScenariosAnalysisBu sab = new ScenariosAnalysisBu();
             // Copies the stored frame range into the preview fields, taking up to three parts. The
             // full render itself is still sent without a preview frame list.
-            SettingM settingM = sab.DbReadsettings(wm.name, wm.fxbegin);
+            SettingM settingM = sab.DbReadSettings(wm.name, wm.fxbegin);
             if (settingM != null)
             {
                 string[] fr = sab.FrameRange(settingM.frameRange);
@@ -752,7 +752,7 @@ namespace RenderClient
         /// </summary>
         /// <param name="ht"></param>
         /// <returns></returns>
-        public string PostTaskTop(Hashtable ht)
+        public string PostTaskStop(Hashtable ht)
         {
             HttpRequest req = new HttpRequest();
             string url = constValue.DedLine + constValue.PostTaskStop;
@@ -829,10 +829,10 @@ namespace RenderClient
         /// </summary>
         /// <param name="ht"></param>
         /// <returns></returns>
-        public string PostTaskDailed(Hashtable ht)
+        public string PostTaskFailed(Hashtable ht)
         {
             HttpRequest req = new HttpRequest();
-            string url = constValue.DedLine + constValue.PostTaskDailed;
+            string url = constValue.DedLine + constValue.PostTaskFailed;
             string job_id = Convert.ToString(ht["job_id"]);
             string datas = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
             return req.Invoke("POST", url, datas);

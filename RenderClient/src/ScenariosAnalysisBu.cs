@@ -22,7 +22,7 @@ namespace RenderClient
 {
     public class ScenariosAnalysisBu
     {
-        public SettingM DbReadsettings(string fileName, string begin)
+        public SettingM DbReadSettings(string fileName, string begin)
         {
             FileModel fm = new FileModel() { Filename = fileName, fxbegin = begin };
             DataTable m_DataTable = fm.SelectAllCol();
@@ -211,7 +211,7 @@ namespace RenderClient
             ComMethods.ExistAnalysis = true;//判断是否存在分析工具启动
             if (filetype == 0)
             {
-                  begin = MaYaAnalysis(tmphta,begin,filepath,str,fileName,outfile,ComMethods.ZoneTagState);
+                  begin = MayaAnalysis(tmphta,begin,filepath,str,fileName,outfile,ComMethods.ZoneTagState);
             }
             else if (filetype == 1)
             {
@@ -220,7 +220,7 @@ namespace RenderClient
             ComMethods.ExistAnalysis =false;//判断分析工具关闭;
         }
 
-        private int Dmaxstript(string filepath, string str, string zippath, Hashtable ht,string begin,string fileName,ref string appversion)
+        private int DmaxScript(string filepath, string str, string zippath, Hashtable ht,string begin,string fileName,ref string appversion)
         {
             ApplicationM appm = new ApplicationM();
             string zippaths = zippath;
@@ -246,7 +246,7 @@ namespace RenderClient
             // First look for an installed 3ds Max whose version matches the first four characters
             // of realAppVersion. Versions shorter than four characters match only an entry whose
             // app is "".
-            mysetting = constValue.globleset.SoftwareSetting.Where(a => a.appType == 1).FirstOrDefault(c => c.app == (appm.realAppVersion.Length >= 4 ? appm.realAppVersion.Substring(0, 4) : ""));
+            mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 1).FirstOrDefault(c => c.app == (appm.realAppVersion.Length >= 4 ? appm.realAppVersion.Substring(0, 4) : ""));
             if (mysetting != null && !string.IsNullOrEmpty(mysetting.path))
             {
                 dmaxfx(filepath, zippath, mysetting);
@@ -255,7 +255,7 @@ namespace RenderClient
             {
                 // The fallback uses the declared appVersion instead. If neither lookup has a
                 // configured path, the file is marked as failed (-1).
-                mysetting = constValue.globleset.SoftwareSetting.Where(a => a.appType == 1).FirstOrDefault(itme => itme.app == (appm.appVersion.Length >= 4 ? appm.appVersion.Substring(0, 4) : "") && itme.appType == 1);
+                mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 1).FirstOrDefault(itme => itme.app == (appm.appVersion.Length >= 4 ? appm.appVersion.Substring(0, 4) : "") && itme.appType == 1);
                 if (mysetting != null && !string.IsNullOrEmpty(mysetting.path))
                 {
                     dmaxfx(filepath, zippath, mysetting);
@@ -304,7 +304,7 @@ namespace RenderClient
                 ProcessStartInfo startInfo = new ProcessStartInfo(runPath, maxexe + " " + filepaths + " " + m_stript + " " + ziptosddd);
                 proc.StartInfo = startInfo;
                 proc.Start();
-                // Waiting here makes sure the output files are complete before Dmaxstript returns
+                // Waiting here makes sure the output files are complete before DmaxScript returns
                 // and they are read.
                 proc.WaitForExit();
                 if (File.Exists(scriptfilepath))
@@ -346,7 +346,7 @@ namespace RenderClient
                 proc.WaitForExit();
      
                 string appversion = "";
-                if (Dmaxstript(filepath, str, zippath, ht, begin,fileName, ref appversion) == 0)
+                if (DmaxScript(filepath, str, zippath, ht, begin,fileName, ref appversion) == 0)
                 {
                     return "";
                 }
@@ -468,7 +468,7 @@ namespace RenderClient
         /// <summary>
         /// Maya分析方法
         /// </summary>
-        private string MaYaAnalysis(Hashtable ht, string begin, string filepath, string str, string fileName, string zippath, string zonetag)
+        private string MayaAnalysis(Hashtable ht, string begin, string filepath, string str, string fileName, string zippath, string zonetag)
         {
             try
             {
@@ -492,14 +492,14 @@ namespace RenderClient
 
                 // The lookup order matches the 3ds Max path: realAppVersion first, then
                 // appVersion, each cut to its first four characters.
-                SoftwareSetting mysetting = constValue.globleset.SoftwareSetting.Where(a => a.appType == 0).FirstOrDefault(itme => itme.app == (appm.realAppVersion.Length >= 4 ? appm.realAppVersion.Substring(0, 4) : ""));
+                SoftwareSetting mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 0).FirstOrDefault(itme => itme.app == (appm.realAppVersion.Length >= 4 ? appm.realAppVersion.Substring(0, 4) : ""));
                 if (mysetting != null && !string.IsNullOrEmpty(mysetting.path))
                 {
                     begin = mayafx(begin, filepath, fileName, zippath, mysetting, dic_env);
                 }
                 else
                 {
-                    mysetting = constValue.globleset.SoftwareSetting.Where(a => a.appType == 0).FirstOrDefault(itme => itme.app == (appm.appVersion.Length >= 4 ? appm.appVersion.Substring(0, 4) : ""));
+                    mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 0).FirstOrDefault(itme => itme.app == (appm.appVersion.Length >= 4 ? appm.appVersion.Substring(0, 4) : ""));
                     if (mysetting != null && !string.IsNullOrEmpty(mysetting.path))
                     {
                         begin = mayafx(begin, filepath, fileName, zippath, mysetting, dic_env);
@@ -630,7 +630,7 @@ namespace RenderClient
             ReadAnalysis(tmpApplication, analysislog, fileName, begin);
 
             string settingslog = zippath + @"\" + constValue.settings;
-            Readsettings(settingslog, fileName, begin); 
+            ReadSettings(settingslog, fileName, begin); 
 
             return begin;
         }
@@ -925,7 +925,7 @@ namespace RenderClient
             return sm;
         }
 
-        private SettingM Readsettings(string settingslog, string fileName, string begin)
+        private SettingM ReadSettings(string settingslog, string fileName, string begin)
         {
             FileStream settingsUs = new System.IO.FileStream(settingslog, FileMode.Open, FileAccess.Read);
             BinaryReader settingsUsr = new BinaryReader(settingsUs);

@@ -97,7 +97,7 @@ namespace RenderClient
         {
             FileModel _file = new FileModel { Filename = Convert.ToString(ht["job_id"]) };
             Billing bill = new Billing();
-            return bill.PostTaskTop(ht);
+            return bill.PostTaskStop(ht);
         }
         /// <summary>
         /// 任务加速
@@ -126,11 +126,11 @@ namespace RenderClient
         /// </summary>
         /// <param name="ht"></param>
         /// <returns></returns>
-        public string PostTaskDailed(Hashtable ht)
+        public string PostTaskFailed(Hashtable ht)
         {
             FileModel _file = new FileModel { Filename = Convert.ToString(ht["job_id"]) };
             Billing bill = new Billing();
-            return bill.PostTaskDailed(ht);
+            return bill.PostTaskFailed(ht);
         }
         public void PostDropRendJob(Hashtable ht)
         {

@@ -254,7 +254,7 @@ namespace RenderClient
             {
                 cc.SliceUploadFile(bucketName, Convert.ToString(authstr["cos_folder"]) + "/" + name, ef.fileNamePath, 1024 * 512);
                 /*如果上面成功就回告服务器*/
-                if (Uploadedfeedback(authstr, 1, name))
+                if (UploadedFeedback(authstr, 1, name))
                 {
                     //更新游标，如果上传成功更新
                     UpdateCurrent(ef, rootfile.GetFiles().Length, 0);
@@ -267,11 +267,11 @@ namespace RenderClient
                 {
                     continue;
                 }
-                Hashtable childfre = InituploadPath(bucketName, child.FullName, Convert.ToString(authstr["fileid"]));
+                Hashtable childfre = InitUploadPath(bucketName, child.FullName, Convert.ToString(authstr["fileid"]));
                 if (Convert.ToString(childfre["status"]).Equals("0"))
                 {
                     cc.SliceUploadFile(bucketName, Convert.ToString(childfre["cos_folder"]) + "/" + child.Name, child.FullName, 1024 * 512);
-                    if (Uploadedfeedback(childfre, 1, child.FullName))
+                    if (UploadedFeedback(childfre, 1, child.FullName))
                     {
                         UpdateCurrent(ef, rootfile.GetFiles().Length, i + 1);
                     }
@@ -299,7 +299,7 @@ namespace RenderClient
         /// <param name="authstr"></param>
         /// <param name="main"></param>
         /// <param name="filename"></param>
-        public bool Uploadedfeedback(Hashtable authstr, int main, string filename)
+        public bool UploadedFeedback(Hashtable authstr, int main, string filename)
         {
             ComMethods cm = new ComMethods();
             var client = new RestSharp.RestClient("http://api.cloudrender.example/api.php/teltebex/storage/uploadedfeedback");
@@ -320,7 +320,7 @@ namespace RenderClient
         /// <param name="bucketName"></param>
         /// <param name="localPath"></param>
         /// <param name="fileid"></param>
-        public static Hashtable InituploadPath(string bucketName, string localPath, string fileid = "")
+        public static Hashtable InitUploadPath(string bucketName, string localPath, string fileid = "")
         {
             ComMethods cm = new ComMethods();
             var client = new RestSharp.RestClient("http://api.cloudrender.example/api.php/teltebex/storage/upload");

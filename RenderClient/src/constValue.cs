@@ -15,7 +15,7 @@ namespace RenderClient
     {
         #region 构造
 
-        public const string VERSIONFIlE = "Version.txt";//生成的版本配置文件名称
+        public const string VERSIONFILE = "Version.txt";//生成的版本配置文件名称
         public const string UpdateApp_PATH = "UpdateApp";
         /// <summary>
         /// One socket per role for the whole process; assigning a new one replaces it for every
@@ -223,7 +223,7 @@ namespace RenderClient
 
         public static string err = "err";
 
-        public static List<string> otherTpye = new List<string>() { "*.mcx", "*.mcc" };
+        public static List<string> otherType = new List<string>() { "*.mcx", "*.mcc" };
 
         public static string Filexml = "缓存xml文件";
 
@@ -268,7 +268,7 @@ namespace RenderClient
         /// A single settings instance created at type load; anything that reads it before settings
         /// are loaded sees the defaults.
         /// </summary>
-        public static SysSetting globleset = new SysSetting();//全局配置文件
+        public static SysSetting globalSetting = new SysSetting();//全局配置文件
 
         public static string userKey = "userKey";//cookie名称
 
@@ -301,13 +301,13 @@ namespace RenderClient
 
         public static CreateTokenM ctm = new CreateTokenM();
 
-        public static string Postscenarioanalysisg = "scenarioanalysis/configex";
+        public static string PostScenarioAnalysis = "scenarioanalysis/configex";
 
         public static string PostpreRending = "qtask/sumbit";
         public static string PostDropRendJob = "dropRendJob";
         public static string PostTaskUpSize = "quicklyRendJob";
         public static string PostTaskContinue = "continueJob";
-        public static string PostTaskDailed = "failedJob";
+        public static string PostTaskFailed = "failedJob";
         public static string PostTaskStop = "stopJob";
         public static string PostTask = "rending";
         public static string refreshJobList = "refreshJobList";

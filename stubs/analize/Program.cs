@@ -2,7 +2,7 @@
 // as analize.exe "<scene>" 1 "<outdir>". The real program reads the 3ds Max version a .max scene
 // was saved with; that needs the host, so this stand-in reports the fixed version MaxVersion
 // (2014) for every scene that exists. It writes <outdir>\settings.conf with appVersion and
-// realAppVersion only (gb2312, as Dmaxstript reads it); 3dsmax.exe writes the full file later.
+// realAppVersion only (gb2312, as DmaxScript reads it); 3dsmax.exe writes the full file later.
 // It reads nothing else and starts nothing.
 using System;
 using System.Collections.Generic;

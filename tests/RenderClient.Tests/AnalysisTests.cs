@@ -15,7 +15,7 @@ namespace RenderClient.Tests
 {
     /// <summary>
     /// The steps of a scene analysis as ScenariosAnalysisBu joins them. The threads that run a
-    /// whole analysis (Threadrun's MaYaAnalysis/DmaxAnalysis) show WPF message boxes and can't run
+    /// whole analysis (Threadrun's MayaAnalysis/DmaxAnalysis) show WPF message boxes and can't run
     /// under Mono, so their public steps are run one after another here.
     /// </summary>
     public class AnalysisTests : IDisposable
@@ -45,7 +45,7 @@ namespace RenderClient.Tests
         }
 
         /// <summary>
-        /// The row that an analysis starts with (LoadStart, as MaYaAnalysis and DmaxAnalysis call
+        /// The row that an analysis starts with (LoadStart, as MayaAnalysis and DmaxAnalysis call
         /// it), with the work folder and zip path of FileAnalysis; returns the row's begin.
         /// </summary>
         private string StartAnalysis(string scene, string type, out Hashtable ht)
@@ -174,7 +174,7 @@ namespace RenderClient.Tests
             TestDb.NewUser();
             Hashtable ht;
             string begin = StartAnalysis(@"D:\scenes\shot.ma", "0", out ht);
-            // What ReadApplications and Readsettings store from the analysis.
+            // What ReadApplications and ReadSettings store from the analysis.
             new ApplicationM().Insert("shot.ma", "", MayaApplications, ref begin);
             new SettingM().Insert("shot.ma", MayaSettings, begin);
 
@@ -204,7 +204,7 @@ namespace RenderClient.Tests
 
             // The upload row of the zip carries the settings that the render reads back.
             bu.SubmitTask(fm);
-            Assert.Equal("1*100*1", bu.DbReadsettings("shot.zip", begin).frameRange);
+            Assert.Equal("1*100*1", bu.DbReadSettings("shot.zip", begin).frameRange);
         }
 
         [Fact]
@@ -304,15 +304,15 @@ namespace RenderClient.Tests
                     Directory.CreateDirectory(maxName);
                 }
 
-                ComMethods.RegistryKeyReadMaYa();
+                ComMethods.RegistryKeyReadMaya();
                 // A second reading finds the same two, not two more.
-                ComMethods.RegistryKeyReadMaYa();
+                ComMethods.RegistryKeyReadMaya();
 
                 Assert.Equal(new[]
                 {
                     @"0 maya2016 2016 C:\Program Files\Autodesk\Maya2016\bin\mayabatch.exe",
                     @"1 3dmax2014 2014 C:\Program Files\Autodesk\3ds Max 2014\3dsmax.exe",
-                }, constValue.globleset.SoftwareSetting.Select(s => s.appType + " " + s.name + " " + s.app + " " + s.path));
+                }, constValue.globalSetting.SoftwareSetting.Select(s => s.appType + " " + s.name + " " + s.app + " " + s.path));
             }
             finally
             {
@@ -324,7 +324,7 @@ namespace RenderClient.Tests
                 {
                     hklm.DeleteSubKeyTree(key, false);
                 }
-                constValue.globleset.SoftwareSetting.Clear();
+                constValue.globalSetting.SoftwareSetting.Clear();
             }
         }
 

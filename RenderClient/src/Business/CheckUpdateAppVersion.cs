@@ -16,12 +16,12 @@ namespace RenderClient.Business
         /// <summary>
         /// 下载文件是否执行完成
         /// </summary>
-        private bool _IsComplate;
+        private bool _IsComplete;
 
-        public bool IsComplate
+        public bool IsComplete
         {
-            get { return _IsComplate; }
-            set { _IsComplate = value; }
+            get { return _IsComplete; }
+            set { _IsComplete = value; }
         }
         /// <summary>
         /// 是否自动执行

@@ -33,7 +33,7 @@ namespace RenderClient.Control
             }
         }
 
-        private void rbMya_Checked(object sender, RoutedEventArgs e)
+        private void rbMaya_Checked(object sender, RoutedEventArgs e)
         {
 
         }
@@ -41,7 +41,7 @@ namespace RenderClient.Control
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
             // With an empty box nothing is written, saved or shown.
-            if (!string.IsNullOrEmpty(txt_Pulging.Text))
+            if (!string.IsNullOrEmpty(txtPlugin.Text))
             {
                 // Without a prior import the text is saved to jsonFileName in the application base
                 // directory. After an import, _plugin_path is the imported file, so saving
@@ -61,7 +61,7 @@ namespace RenderClient.Control
                     {
                         using (System.IO.StreamWriter sw = new System.IO.StreamWriter(aFile))
                         {
-                            sw.Write(txt_Pulging.Text);
+                            sw.Write(txtPlugin.Text);
                         }
                     }
 
@@ -70,23 +70,23 @@ namespace RenderClient.Control
                     bool blr = true;
                     ComMethods comMet = new ComMethods();
                     string seset = string.Empty;
-                    // seset stays empty unless rbMya is checked, and Insert below is called either
+                    // seset stays empty unless rbMaya is checked, and Insert below is called either
                     // way.
-                    if (rbMya.IsChecked == true)
+                    if (rbMaya.IsChecked == true)
                     {
                         if (rb_server.IsChecked == true)
                         {
                             //插件内容保存到服务器
-                            blr = constValue.globleset.UpdatePluginContent(constValue.maya.Trim(), txt_Pulging.Text);
+                            blr = constValue.globalSetting.UpdatePluginContent(constValue.maya.Trim(), txtPlugin.Text);
                             //plugin 选择类型2017.11.15
 
-                            constValue.globleset.UserSetting.pluginSelect = constValue.maya.Trim();
-                            seset = comMet.ScriptSerialize<SysSetting>(constValue.globleset);
+                            constValue.globalSetting.UserSetting.pluginSelect = constValue.maya.Trim();
+                            seset = comMet.ScriptSerialize<SysSetting>(constValue.globalSetting);
                         }
                         else
                         {
-                            constValue.globleset.UserSetting.pluginSelect = "0";
-                            seset = comMet.ScriptSerialize<SysSetting>(constValue.globleset);
+                            constValue.globalSetting.UserSetting.pluginSelect = "0";
+                            seset = comMet.ScriptSerialize<SysSetting>(constValue.globalSetting);
                         }
                     }
                     syssetting.Insert(constValue.userKey, seset);
@@ -148,14 +148,14 @@ namespace RenderClient.Control
                             filecontent = sr.ReadToEnd();
                         }
                     }
-                    txt_Pulging.Text = filecontent;
+                    txtPlugin.Text = filecontent;
                     // Remembering the path, once the file was read, makes the next save write back
                     // to this file.
                     _plugin_path = openFileDialog.FileName;
 
                     // Passes a null event argument, which the handler does not read, to turn the
                     // imported text black.
-                    txt_Pulging_PreviewMouseLeftButtonDown(this, null);
+                    txtPlugin_PreviewMouseLeftButtonDown(this, null);
                 }
             }
             catch (Exception ex)
@@ -178,7 +178,7 @@ namespace RenderClient.Control
                     outfilepath = dlg.FileName;
 
                     // An empty box writes no file, even after the dialog was confirmed.
-                    if (!string.IsNullOrEmpty(txt_Pulging.Text))
+                    if (!string.IsNullOrEmpty(txtPlugin.Text))
                     {
 
                         if (System.IO.File.Exists(outfilepath))
@@ -190,7 +190,7 @@ namespace RenderClient.Control
                         {
                             using (System.IO.StreamWriter sw = new System.IO.StreamWriter(aFile))
                             {
-                                sw.Write(txt_Pulging.Text);
+                                sw.Write(txtPlugin.Text);
                             }
                         }
                     }
@@ -217,12 +217,12 @@ namespace RenderClient.Control
                 if (!string.IsNullOrEmpty(ip))
                 {
                   System.Windows.Media.Color color = (System.Windows.Media.Color)ColorConverter.ConvertFromString("black");
-                    txt_Pulging.Foreground = new SolidColorBrush(color);
+                    txtPlugin.Foreground = new SolidColorBrush(color);
                 }
                 else
                 {
                     System.Windows.Media.Color color = (System.Windows.Media.Color)ColorConverter.ConvertFromString("LightGray");
-                    txt_Pulging.Foreground = new SolidColorBrush(color);
+                    txtPlugin.Foreground = new SolidColorBrush(color);
                 }
             }
             catch (Exception ex)
@@ -260,19 +260,19 @@ namespace RenderClient.Control
             // The literal "maya" is stored and then used as the plugin type for the fetch.
             constValue.Plug_select = "maya";
             //内容获取
-            txt_Pulging.Text = GetContent(constValue.Plug_select);
+            txtPlugin.Text = GetContent(constValue.Plug_select);
         }
 
         /// <summary>
         /// Reports through meg: "success", or "error: " plus the exception message or the failed
-        /// content upload. It is still "success" when rbMya is unchecked and nothing was saved.
+        /// content upload. It is still "success" when rbMaya is unchecked and nothing was saved.
         /// </summary>
         public void SaveSetting(ref string meg)
         {
             ComMethods comMet = new ComMethods();
             try
             {
-                if (rbMya.IsChecked == true)
+                if (rbMaya.IsChecked == true)
                 {
                     if (rb_local.IsChecked == true)
                     {
@@ -280,23 +280,23 @@ namespace RenderClient.Control
                         constValue.Plug_select = "0";
                         // Local mode drops any cached server content.
                         constValue.Plug_content = string.Empty;
-                        constValue.globleset.UserSetting.pluginSelect = "0";
-                        string seset = comMet.ScriptSerialize<SysSetting>(constValue.globleset);
+                        constValue.globalSetting.UserSetting.pluginSelect = "0";
+                        string seset = comMet.ScriptSerialize<SysSetting>(constValue.globalSetting);
                         syssetting.Insert(constValue.userKey, seset);
                     }
 
                     if (rb_server.IsChecked == true)
                     {
                         constValue.Plug_select = "maya";
-                        constValue.Plug_content = txt_Pulging.Text;
+                        constValue.Plug_content = txtPlugin.Text;
                         //更新本地插件为服务器插件2017.11.15
-                        constValue.globleset.UserSetting.pluginSelect = constValue.maya.Trim();
-                        string seset = comMet.ScriptSerialize<SysSetting>(constValue.globleset);
+                        constValue.globalSetting.UserSetting.pluginSelect = constValue.maya.Trim();
+                        string seset = comMet.ScriptSerialize<SysSetting>(constValue.globalSetting);
                         syssetting.Insert(constValue.userKey, seset);
 
                         // The settings are stored before the content upload, so a failing upload
                         // still leaves pluginSelect switched to server.
-                        if (!syssetting.UpdatePluginContent(constValue.maya.Trim(), txt_Pulging.Text))
+                        if (!syssetting.UpdatePluginContent(constValue.maya.Trim(), txtPlugin.Text))
                         {
                             meg = "error: 插件内容保存失败";
                             return;
@@ -314,10 +314,10 @@ namespace RenderClient.Control
         /// <summary>
         /// Turns LightGray fetched text black once the user clicks into it.
         /// </summary>
-        private void txt_Pulging_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void txtPlugin_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             System.Windows.Media.Color color = (System.Windows.Media.Color)ColorConverter.ConvertFromString("black");
-            txt_Pulging.Foreground = new SolidColorBrush(color);
+            txtPlugin.Foreground = new SolidColorBrush(color);
         }
 
     }

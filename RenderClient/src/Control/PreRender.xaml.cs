@@ -30,7 +30,7 @@ namespace RenderClient.Control
         private void InitData(UploadM SelecUploadM)
         {
             ScenariosAnalysisBu bu = new ScenariosAnalysisBu();
-            SettingM tempSet = bu.DbReadsettings(SelecUploadM.name, SelecUploadM.fxbegin);
+            SettingM tempSet = bu.DbReadSettings(SelecUploadM.name, SelecUploadM.fxbegin);
 
             // One part shows only the first box, two parts show first and last, and three show
             // all. Any other count leaves DataContext unset.
@@ -107,7 +107,7 @@ namespace RenderClient.Control
             if (e.DataObject.GetDataPresent(typeof(String)))
             {
                 String text = (String)e.DataObject.GetData(typeof(String));
-                if (isNumberic(text) == false)
+                if (isNumeric(text) == false)
                     e.CancelCommand();
             }
             else
@@ -125,7 +125,7 @@ namespace RenderClient.Control
 
         private void textBox1_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            if (!isNumberic(e.Text))
+            if (!isNumeric(e.Text))
             {
                 e.Handled = true;
                 return;
@@ -137,7 +137,7 @@ namespace RenderClient.Control
         /// Null or empty gives false. Char.IsDigit also accepts non-ASCII decimal digits; "12a"
         /// gives false.
         /// </summary>
-        public static bool isNumberic(string _string)
+        public static bool isNumeric(string _string)
         {
 
             if (string.IsNullOrEmpty(_string))

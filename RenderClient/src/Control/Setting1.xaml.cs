@@ -35,14 +35,14 @@ namespace RenderClient.Control
         public Setting1()
         {
             this.InitializeComponent();
-            this.DataContext = constValue.globleset;
+            this.DataContext = constValue.globalSetting;
         }
 
         #endregion
 
         #region MyRegion
 
-        private void rbMya_Checked(object sender, RoutedEventArgs e)
+        private void rbMaya_Checked(object sender, RoutedEventArgs e)
         {
 
         }
@@ -76,8 +76,8 @@ namespace RenderClient.Control
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
             SoftwareSetting ss = new SoftwareSetting();
-            constValue.globleset.SoftwareSetting.Add(ss);
-            this.DataContext = constValue.globleset;
+            constValue.globalSetting.SoftwareSetting.Add(ss);
+            this.DataContext = constValue.globalSetting;
         }
 
         #endregion
@@ -139,7 +139,7 @@ namespace RenderClient.Control
                         ss.app = verions;
                     }
                 }
-                this.DataContext = constValue.globleset;
+                this.DataContext = constValue.globalSetting;
                 return;
             }
         }
@@ -151,8 +151,8 @@ namespace RenderClient.Control
         private void btnDel_Click(object sender, RoutedEventArgs e)
         {
             SoftwareSetting ss = (SoftwareSetting)((Button)sender).CommandParameter;
-            constValue.globleset.SoftwareSetting.Remove(ss);
-            this.DataContext = constValue.globleset;
+            constValue.globalSetting.SoftwareSetting.Remove(ss);
+            this.DataContext = constValue.globalSetting;
         }
 
         #endregion
@@ -164,7 +164,7 @@ namespace RenderClient.Control
             SoftwareSetting ss = (SoftwareSetting)((System.Windows.Controls.CheckBox)sender).CommandParameter;
             // Clears auto on every other row, so at most one row stays marked as default.
             // Unchecking the clicked row leaves none marked.
-            foreach (SoftwareSetting item in constValue.globleset.SoftwareSetting)
+            foreach (SoftwareSetting item in constValue.globalSetting.SoftwareSetting)
             {
                 if (item != ss)
                 {
@@ -181,8 +181,8 @@ namespace RenderClient.Control
         {
             int s = ((Collection<SoftwareSetting>)dataGridTop.ItemsSource).Count;
 
-            ComMethods.RegistryKeyReadMaYa();
-            this.DataContext = constValue.globleset;
+            ComMethods.RegistryKeyReadMaya();
+            this.DataContext = constValue.globalSetting;
         }
 
         #endregion

@@ -19,11 +19,11 @@ namespace RenderClient.Control
         public Setting2()
         {
             this.InitializeComponent();
-            this.DataContext = constValue.globleset ;
+            this.DataContext = constValue.globalSetting ;
             // Copies the constValue paths into the bound settings so the read-only text boxes show
             // the current values on open.
-            constValue.globleset.TempPath = constValue.TempPath;
-            constValue.globleset.DownloadPath = constValue.DownloadPath;
+            constValue.globalSetting.TempPath = constValue.TempPath;
+            constValue.globalSetting.DownloadPath = constValue.DownloadPath;
         }
 
         #endregion
@@ -32,9 +32,9 @@ namespace RenderClient.Control
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            string path = constValue.globleset.TempPath;
+            string path = constValue.globalSetting.TempPath;
             OpenFilePath(ref path);
-            constValue.globleset.TempPath = path;
+            constValue.globalSetting.TempPath = path;
             // The bound setting and constValue are both updated so they stay in step.
             constValue.TempPath = path;
 
@@ -46,9 +46,9 @@ namespace RenderClient.Control
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            string path = constValue.globleset.DownloadPath;
+            string path = constValue.globalSetting.DownloadPath;
             OpenFilePath(ref path);
-            constValue.globleset.DownloadPath = path;
+            constValue.globalSetting.DownloadPath = path;
             constValue.DownloadPath = path;
         }
 

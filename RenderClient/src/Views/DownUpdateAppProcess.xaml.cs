@@ -26,7 +26,7 @@ namespace RenderClient.Views
 
         bool _auto;
        
-        public bool IsComplate { get; set; }
+        public bool IsComplete { get; set; }
         /// <summary>
         /// 下载升级客户端界面
         /// </summary>
@@ -172,7 +172,7 @@ namespace RenderClient.Views
 
                 this.Dispatcher.Invoke(action);
 
-                IsComplate = true;
+                IsComplete = true;
                 Action<bool> obj2 = (bool value) =>
                 {
                     Assembly assembly = Assembly.LoadFile(appDir + "\\AutoUpdater.exe");

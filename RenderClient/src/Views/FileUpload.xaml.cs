@@ -219,7 +219,7 @@ namespace RenderClient.Views
             wcs.ShowDialog();
         }
 
-        private bool ShowWarringCurrent(string mess)
+        private bool ShowWarningCurrent(string mess)
         {
             Window win = Window.GetWindow(this);
             Point popPoint = gdCjfxBody.TransformToAncestor(win).Transform(new Point(0, 0));
@@ -391,7 +391,7 @@ namespace RenderClient.Views
                 ShowMessageCurrent("上传中的文件请暂停后再删除！");
                 return;
             }
-            bool sureDelete = ShowWarringCurrent("您确定要删除该文件吗？");
+            bool sureDelete = ShowWarningCurrent("您确定要删除该文件吗？");
 
             if (sureDelete)
             {

@@ -23,7 +23,7 @@ namespace RenderClient.Views
             {
                 // Ticks once a second starting at once, on a thread-pool thread, not the UI
                 // thread.
-                this.timer = new System.Threading.Timer(new System.Threading.TimerCallback(this.Excute), null, 0, 1000);
+                this.timer = new System.Threading.Timer(new System.Threading.TimerCallback(this.Execute), null, 0, 1000);
             }
         }
 
@@ -38,7 +38,7 @@ namespace RenderClient.Views
             get { return _messagLbl; }
             set { _messagLbl = value; }
         }
-        private void Excute(object obj)
+        private void Execute(object obj)
         {
             // Decremented off the UI thread; the window closes only when the count lands exactly
             // on zero, so a starting count of 3 closes after the third tick.

@@ -13,14 +13,14 @@ namespace RenderClient.Views
         }
 
         public string outheight { get; set; }
-        public string outwedth { get; set; }
+        public string outwidth { get; set; }
         public string photonsheight { get; set; }
         public string photonswidth { get; set; }
 
         public void Assignmenttextbox()
         {
             var a = Convert.ToInt32(outheight) / Convert.ToInt32(photonsheight);
-            var b = Convert.ToInt32(outwedth) / Convert.ToInt32(photonswidth);
+            var b = Convert.ToInt32(outwidth) / Convert.ToInt32(photonswidth);
             if (a == b)
             {
                 foreach (var i in gdsetting.Children)
@@ -40,7 +40,7 @@ namespace RenderClient.Views
                 }
             }
             originalheight.Text = outheight;
-            originalwidth.Text = outwedth;
+            originalwidth.Text = outwidth;
             originalheight.IsEnabled = false;
             originalwidth.IsEnabled = false;
             tbxphotonswidth.Text = photonswidth;

@@ -139,7 +139,7 @@ namespace RenderClient.Views
                 return;
             }
 
-            if (this.ShowWarringCurrent("确认要停止任务吗？停止后无法恢复！"))
+            if (this.ShowWarningCurrent("确认要停止任务吗？停止后无法恢复！"))
             {
                 TaskManageBu taskmanageBu = new TaskManageBu();
                 string decresult = taskmanageBu.StopTask(this.TaskInfo.uid);
@@ -154,7 +154,7 @@ namespace RenderClient.Views
 
         }
 
-        private bool ShowWarringCurrent(string mess)
+        private bool ShowWarningCurrent(string mess)
         {
             Window win = Window.GetWindow(this);
             // Offset of this element inside its top-level window, used to center the dialog over

@@ -115,13 +115,13 @@ namespace RenderClient.Views
                         }
                         else
                         {
-                            ShowWarringCurrent("获取下载地址发生异常信息!");
+                            ShowWarningCurrent("获取下载地址发生异常信息!");
                             return;
                         }
                     }
                     catch (Exception ex)
                     {
-                        ShowWarringCurrent("获取下载地址发生异常信息!");
+                        ShowWarningCurrent("获取下载地址发生异常信息!");
                         LogHelper.WriteLockLog("获取下载地址发生异常信息:" + ex.Message, true);
                         return;
                     }
@@ -147,7 +147,7 @@ namespace RenderClient.Views
                     if (Convert.ToString(dt.Rows[0]["start"]).Equals("2"))
                     {
                         //删除本地已经下载的文件及记录
-                        if (ShowWarringCurrent("您已下载过，确定重新下载吗？"))
+                        if (ShowWarningCurrent("您已下载过，确定重新下载吗？"))
                         {
                             string zipPath = fileNamePath;
                             string strExtension = Path.GetExtension(zipPath);
@@ -226,7 +226,7 @@ namespace RenderClient.Views
             }
             catch (Exception ex)
             {
-                ShowWarringCurrent("下载时服务器发生异常!");
+                ShowWarningCurrent("下载时服务器发生异常!");
                 LogHelper.WriteLockLog("下载时服务器发生异常:" + ex.Message, true);
             }
         }
@@ -235,7 +235,7 @@ namespace RenderClient.Views
         /// This fills a download entry for a new job, sets it to status "1", stamps the start time
         /// and inserts it into the local result table.
         /// </summary>
-        private void ExecuteNewDownloding(string folderpath, ResultDataModel select, ResultDataLocalDBModel rtfm)
+        private void ExecuteNewDownloading(string folderpath, ResultDataModel select, ResultDataLocalDBModel rtfm)
         {
             string resultpath = folderpath + "\\";
             EFDown efd = new EFDown();
@@ -276,7 +276,7 @@ namespace RenderClient.Views
                     ShowMessageCurrent("此数据为历史数据,只能进行查看！");
                     return;
                 }
-                if (ShowWarringCurrent("您确定要删除该项目吗？"))
+                if (ShowWarningCurrent("您确定要删除该项目吗？"))
                 {
 
                     Hashtable hash = new Hashtable();
@@ -290,7 +290,7 @@ namespace RenderClient.Views
             }
             catch (Exception ex)
             {
-                ShowWarringCurrent("删除数据发生异常!");
+                ShowWarningCurrent("删除数据发生异常!");
                 LogHelper.WriteLockLog("删除数据发生异常:" + ex.Message, true);
             }
         }
@@ -337,7 +337,7 @@ namespace RenderClient.Views
                     ShowMessageCurrent("只能暂停正在下载中的任务！");
                     return;
                 }
-                if (ShowWarringCurrent("确定暂停该下载吗？"))
+                if (ShowWarningCurrent("确定暂停该下载吗？"))
                 {
                     // The pool thread for this job is suspended first, then the stop is recorded
                     // locally with the job's name and start time.
@@ -351,7 +351,7 @@ namespace RenderClient.Views
             }
             catch (Exception ex)
             {
-                ShowWarringCurrent("暂停下载发生异常!");
+                ShowWarningCurrent("暂停下载发生异常!");
                 LogHelper.WriteLockLog("暂停下载发生异常:" + ex.Message, true);
             }
         }
@@ -385,7 +385,7 @@ namespace RenderClient.Views
         /// </summary>
         /// <param name="mess"></param>
         /// <returns></returns>
-        private bool ShowWarringCurrent(string mess)
+        private bool ShowWarningCurrent(string mess)
         {
             Window window = Window.GetWindow(this);
             Point point = gdCjfxBody.TransformToAncestor(window).Transform(new Point(0, 0));

@@ -590,7 +590,7 @@ namespace RenderClient.Views
             // nothing checked, this button takes the skip-analysis path for a zip.
             if (this.olist.Where(p=> p.ischeck == "True").Count() == 0)
             {
-                if (ShowWarringCurrent("当前存储节点为无锡，确定跳过场景分析吗？"))
+                if (ShowWarningCurrent("当前存储节点为无锡，确定跳过场景分析吗？"))
                 {
                     // The plugin download check comes after the confirm dialog, so the user
                     // confirms before learning that plugins are still downloading.
@@ -846,7 +846,7 @@ namespace RenderClient.Views
                 ShowMessageCurrent("分析中的文件不能删除！");
                 return;
             }
-            ShowWarringCurrent("您确定要删除该项目吗？", button);
+            ShowWarningCurrent("您确定要删除该项目吗？", button);
         }
 
         private void dataGridTop_Drop(object sender, System.Windows.DragEventArgs e)
@@ -1020,7 +1020,7 @@ namespace RenderClient.Views
         /// 重载方法
         /// </summary>
         /// <param name="mess"></param>
-        private void ShowWarringCurrent(String mess, FileM s)
+        private void ShowWarningCurrent(String mess, FileM s)
         {
             // The timer is paused while the confirm dialog is modal, so the list is not re-merged
             // during a delete.
@@ -1061,7 +1061,7 @@ namespace RenderClient.Views
             }
         }
 
-        private bool ShowWarringCurrent(String mess)
+        private bool ShowWarningCurrent(String mess)
         {
             Window win = Window.GetWindow(this);
             Point point = gdCjfxBody.TransformToAncestor(win).Transform(new Point(0, 0));

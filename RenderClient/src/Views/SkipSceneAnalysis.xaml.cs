@@ -26,7 +26,7 @@ namespace RenderClient.Views
             {
                 // Ticks every second from now on a pool thread; timer is only created when
                 // autoClose is set, so every Dispose below is guarded by that flag.
-                this.timer = new Timer(this.Excute, null, 0, 1000);
+                this.timer = new Timer(this.Execute, null, 0, 1000);
                 this.Closed += (s, e) => this.timer.Dispose();
             }
         }
@@ -34,7 +34,7 @@ namespace RenderClient.Views
         public bool resultValue { get => _resultValue; set => _resultValue = value; }
         public MessageM messagLbl { get => _messagLbl; set => _messagLbl = value; }
 
-        private void Excute(object obj)
+        private void Execute(object obj)
         {
             // Decremented off the UI thread; closing happens on the dispatcher. A starting count
             // of zero or less never reaches zero, so the window would not auto-close.

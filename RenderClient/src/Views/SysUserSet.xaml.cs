@@ -14,7 +14,7 @@ namespace RenderClient.Views
         }
 
         /// <summary>
-        /// PluginSetting.SaveSetting stores the whole constValue.globleset, so the software paths
+        /// PluginSetting.SaveSetting stores the whole constValue.globalSetting, so the software paths
         /// and folders of the other two tabs are saved with it.
         /// </summary>
         private void btnSave_Click(object sender, RoutedEventArgs e)

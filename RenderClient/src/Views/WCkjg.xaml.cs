@@ -164,7 +164,7 @@ namespace RenderClient.Views
 
 
                 var k = new ScenariosAnalysisBu();
-                var setting = k.DbReadsettings(SelectUploadM.name, SelectUploadM.fxbegin);
+                var setting = k.DbReadSettings(SelectUploadM.name, SelectUploadM.fxbegin);
                 if (setting != null)
                 {
                     IsSettingsNull = false;
@@ -450,7 +450,7 @@ namespace RenderClient.Views
                         dglayer.Visibility = Visibility.Visible;
 
 
-                        MaYaRequest(plugmessage, _SelectFileM);
+                        MayaRequest(plugmessage, _SelectFileM);
                     }
                     else if (_SelectFileM.isskip.Equals("0") && _SelectFileM.type.Equals("1"))
                     {
@@ -675,7 +675,7 @@ namespace RenderClient.Views
                         PlugInM plmt = new PlugInM();
                         plmt.PlugIn = ps.name + " " + ps.version;
 
-                        // A lowercase "true" is used here and "True" in MaYaRequest. The
+                        // A lowercase "true" is used here and "True" in MayaRequest. The
                         // upper-case comparison in btnSave_Click accepts both.
                         string qx = "false";
                         List<string> itch = lps.PlugIn.Where(item => item == plmt.PlugIn).ToList();
@@ -769,7 +769,7 @@ namespace RenderClient.Views
         }
 
         //Maya初始化
-        private void MaYaRequest(List<string> plugInMessage, FileM wm)
+        private void MayaRequest(List<string> plugInMessage, FileM wm)
         {
             var sda = new ScenariosAnalysisBu();
             _Scenariosdata.FileName = wm.filename;
@@ -1403,7 +1403,7 @@ namespace RenderClient.Views
                  }));
         }
 
-        private Boolean ShowWarringCurrent(string mess)
+        private Boolean ShowWarningCurrent(string mess)
         {
             bool RequestValue = false;
             // Invoke blocks until the warning closes, so its result can be returned. It does not
@@ -1596,7 +1596,7 @@ namespace RenderClient.Views
             if (e.DataObject.GetDataPresent(typeof(System.String)))
             {
                 String text = (String)e.DataObject.GetData(typeof(System.String));
-                if (!isNumberic(text)) e.CancelCommand();
+                if (!isNumeric(text)) e.CancelCommand();
             }
             else e.CancelCommand();
         }
@@ -1610,7 +1610,7 @@ namespace RenderClient.Views
 
         private void textBox1_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
-            if (!isNumberic(e.Text))
+            if (!isNumeric(e.Text))
             { e.Handled = true; return; }
             e.Handled = false;
         }
@@ -1619,7 +1619,7 @@ namespace RenderClient.Views
         /// Char.IsDigit accepts any Unicode decimal digit, and empty text fails. Minus signs and
         /// decimal points are rejected, so negative or fractional values cannot be typed.
         /// </summary>
-        public static Boolean isNumberic(string _string)
+        public static Boolean isNumeric(string _string)
         {
             if (string.IsNullOrEmpty(_string))
             {
@@ -1664,7 +1664,7 @@ namespace RenderClient.Views
             if (e.DataObject.GetDataPresent(typeof(System.String)))
             {
                 String text = (String)e.DataObject.GetData(typeof(System.String));
-                if (!isNumbericCheck(text)) e.CancelCommand();
+                if (!isNumericCheck(text)) e.CancelCommand();
             }
             else e.CancelCommand();
         }
@@ -1677,7 +1677,7 @@ namespace RenderClient.Views
 
         private void tbx_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
-            if (!isNumbericCheck(e.Text))
+            if (!isNumericCheck(e.Text))
             { e.Handled = true; return; }
             e.Handled = false;
         }
@@ -1685,7 +1685,7 @@ namespace RenderClient.Views
         /// <summary>
         /// This applies the same digit rule to the pre-render frame boxes.
         /// </summary>
-        public static Boolean isNumbericCheck(string _string)
+        public static Boolean isNumericCheck(string _string)
         {
             if (string.IsNullOrEmpty(_string))
             {
@@ -1794,7 +1794,7 @@ namespace RenderClient.Views
             }
 
             pc.outheight = tbxoutheight.Text;
-            pc.outwedth = tbxoutwidth.Text;
+            pc.outwidth = tbxoutwidth.Text;
             pc.Assignmenttextbox();
             pc.ShowDialog();
 

@@ -26,7 +26,7 @@ namespace RenderClient.Views
             {
                 // The timer exists only when autoClose is set, which is why each Dispose call
                 // checks that flag.
-                this.timer = new Timer(this.Excute, null, 0, 1000);
+                this.timer = new Timer(this.Execute, null, 0, 1000);
                 this.Closed += (s, e) => this.timer.Dispose();
             }
         }
@@ -34,7 +34,7 @@ namespace RenderClient.Views
         public bool resultValue { get => _resultValue; set => _resultValue = value; }
         public MessageM messagLbl { get => _messagLbl; set => _messagLbl = value; }
 
-        private void Excute(object obj)
+        private void Execute(object obj)
         {
             // Runs on a pool thread; only the close is marshalled to the dispatcher. A count that
             // starts at zero or below never triggers the close.

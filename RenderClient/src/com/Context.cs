@@ -55,13 +55,13 @@ namespace RenderClient.com
                 data.statusValue = "-1";
                 data.status = ConvertStatus("-1");
                 data.startBackground = ConvertBackground("-1");
-                data.start_time = ConvertDataTime(item.create_time);
+                data.start_time = ConvertDateTime(item.create_time);
                 data.is_old = item.is_old;
                 result.Add(data);
             }
             _EnableDownloadDb = result;
         }
-        private static string ConvertDataTime(string time)
+        private static string ConvertDateTime(string time)
         {
             DateTime dateTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1)); //获取当前时区的时间                 
             return dateTime.AddSeconds(long.Parse(time)).ToString();

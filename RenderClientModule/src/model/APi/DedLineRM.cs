@@ -1,7 +1,7 @@
 namespace model.APi
 {
     /// <summary>
-    /// One finished render job in the result download list. ComMethods.DedlineTaskCovnver fills
+    /// One finished render job in the result download list. ComMethods.DedlineTaskConvert fills
     /// it by property name from the server's job text, so every member is a settable string.
     /// </summary>
     public class DedLineRM
