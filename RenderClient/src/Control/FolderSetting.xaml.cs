@@ -12,11 +12,11 @@ using UserControl = System.Windows.Controls.UserControl;
 
 namespace RenderClient.Control
 {
-    public partial class Setting2 : UserControl
+    public partial class FolderSetting : UserControl
     {
         #region MyRegion
 
-        public Setting2()
+        public FolderSetting()
         {
             this.InitializeComponent();
             this.DataContext = constValue.globalSetting ;

@@ -9,13 +9,13 @@ using System.Windows.Media;
 namespace RenderClient.Control
 {
     /// <summary>
-    /// WateMarkTextControl.xaml 的交互逻辑
+    /// TitleBar.xaml 的交互逻辑
     /// </summary>
-    public partial class WateMarkTextControl : UserControl
+    public partial class TitleBar : UserControl
     {
         private WindowState ws;
         private System.Windows.Forms.NotifyIcon notifyIcon;
-        public WateMarkTextControl()
+        public TitleBar()
         {
             InitializeComponent();
         }

@@ -22,7 +22,7 @@ using MessageBox = System.Windows.MessageBox;
 
 namespace RenderClient.Control
 {
-    public partial class Setting1 : UserControl
+    public partial class SoftwarePathSetting : UserControl
     {
         #region MyRegion
 
@@ -32,7 +32,7 @@ namespace RenderClient.Control
 
         #region MyRegion
 
-        public Setting1()
+        public SoftwarePathSetting()
         {
             this.InitializeComponent();
             this.DataContext = constValue.globalSetting;
