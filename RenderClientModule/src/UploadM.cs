@@ -304,11 +304,11 @@ namespace RenderClient.Module
         /// <summary>
         /// Raises the event only when a handler is attached.
         /// </summary>
-        private void OnPropertyChanged(string nameb)
+        private void OnPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
             {
-                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(nameb));
+                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
 
         }
@@ -376,7 +376,7 @@ namespace RenderClient.Module
         public UploadM SelectCurrent()
         {
             DataTable dataTable = new DataTable();
-            UploadM uploadmodle = new UploadM();
+            UploadM uploadModel = new UploadM();
             try
             {
                 ClearParameters();
@@ -385,54 +385,54 @@ namespace RenderClient.Module
                 dataTable = ExecuteQuery("Select * from  file where name =@name and fxbegin = @fxbegin");
                 if (dataTable.Rows.Count > 0)
                 {
-                    uploadmodle.name = Convert.ToString(dataTable.Rows[0]["name"]);
-                    uploadmodle.splitlen = Convert.ToString(dataTable.Rows[0]["splitlen"]);
-                    uploadmodle.start = Convert.ToString(dataTable.Rows[0]["start"]);
+                    uploadModel.name = Convert.ToString(dataTable.Rows[0]["name"]);
+                    uploadModel.splitlen = Convert.ToString(dataTable.Rows[0]["splitlen"]);
+                    uploadModel.start = Convert.ToString(dataTable.Rows[0]["start"]);
                     // Both fields take the same column. start becomes a label once it is read, and
                     // startCode keeps the code.
-                    uploadmodle.startCode =Convert.ToString( dataTable.Rows[0]["start"]);
-                    uploadmodle.nodetag = Convert.ToString(dataTable.Rows[0]["nodetag"]);
-                    uploadmodle.zonetag = Convert.ToString(dataTable.Rows[0]["zonetag"]);
+                    uploadModel.startCode =Convert.ToString( dataTable.Rows[0]["start"]);
+                    uploadModel.nodetag = Convert.ToString(dataTable.Rows[0]["nodetag"]);
+                    uploadModel.zonetag = Convert.ToString(dataTable.Rows[0]["zonetag"]);
                     // An empty splitlen counts as 0, so the division below is skipped. A
                     // non-numeric value throws, and the catch returns a half-filled instance.
-                    int intsplitlen = Convert.ToInt32(!string.IsNullOrEmpty(uploadmodle.splitlen) ? uploadmodle.splitlen : "0");
+                    int intsplitlen = Convert.ToInt32(!string.IsNullOrEmpty(uploadModel.splitlen) ? uploadModel.splitlen : "0");
                     if (intsplitlen == 0)
                     {
-                        uploadmodle.curentline = "0%";
+                        uploadModel.curentline = "0%";
                     }
                     else
                     {
                         // Progress is curentline / splitlen, and "0%" scales it by 100 and rounds.
                         // For example, 37 of 50 gives 0.74, which shows as "74%". An empty
                         // curentline counts as 0.
-                        double d = (Convert.ToDouble(Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(dataTable.Rows[0]["curentline"])) ? Convert.ToString(dataTable.Rows[0]["curentline"]) : "0"))) / Convert.ToDouble(intsplitlen);
-                        string str1 = d.ToString("0%");
+                        double progress = (Convert.ToDouble(Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(dataTable.Rows[0]["curentline"])) ? Convert.ToString(dataTable.Rows[0]["curentline"]) : "0"))) / Convert.ToDouble(intsplitlen);
+                        string percentText = progress.ToString("0%");
 
                         // A finished upload always shows 100%, whatever the counts say.
-                        if ("完成".Equals(uploadmodle.start))
+                        if ("完成".Equals(uploadModel.start))
                         {
-                            uploadmodle.curentline = "100%";
+                            uploadModel.curentline = "100%";
                         }
-                        else if (str1.Equals("100%"))
+                        else if (percentText.Equals("100%"))
                         {
                             // When rounding reaches 100% before the upload is finished, it shows
                             // 99% instead. For example, 399 of 400 is 0.9975, which rounds to
                             // "100%". This keeps 100% for finished uploads only.
-                            uploadmodle.curentline = "99%";
+                            uploadModel.curentline = "99%";
                         }
                         else
                         {
-                            uploadmodle.curentline = str1;
+                            uploadModel.curentline = percentText;
                         }
                     }
                     // Unlike Select, this leaves isskip and filetypename null.
-                    uploadmodle.startime = Convert.ToString(dataTable.Rows[0]["startime"]);
-                    uploadmodle.endtime = Convert.ToString(dataTable.Rows[0]["endtime"]);
-                    uploadmodle.md5 = Convert.ToString(dataTable.Rows[0]["md5"]);
-                    uploadmodle.path = Convert.ToString(dataTable.Rows[0]["path"]);
-                    uploadmodle.maormbpath = Convert.ToString(dataTable.Rows[0]["maormbpath"]);
-                    uploadmodle.type = Convert.ToString(dataTable.Rows[0]["type"]);
-                    uploadmodle.fxbegin = Convert.ToString(dataTable.Rows[0]["fxbegin"]);
+                    uploadModel.startime = Convert.ToString(dataTable.Rows[0]["startime"]);
+                    uploadModel.endtime = Convert.ToString(dataTable.Rows[0]["endtime"]);
+                    uploadModel.md5 = Convert.ToString(dataTable.Rows[0]["md5"]);
+                    uploadModel.path = Convert.ToString(dataTable.Rows[0]["path"]);
+                    uploadModel.maormbpath = Convert.ToString(dataTable.Rows[0]["maormbpath"]);
+                    uploadModel.type = Convert.ToString(dataTable.Rows[0]["type"]);
+                    uploadModel.fxbegin = Convert.ToString(dataTable.Rows[0]["fxbegin"]);
                 }
             }
             catch (Exception EX)
@@ -440,7 +440,7 @@ namespace RenderClient.Module
 
 
             }
-            return uploadmodle;
+            return uploadModel;
         }
 
         /// <summary>
@@ -451,7 +451,7 @@ namespace RenderClient.Module
         public List<UploadM> Select(String zonetag)
         {
             DataTable dataTable = null;
-            List<UploadM> FileList = new List<UploadM>();
+            List<UploadM> fileList = new List<UploadM>();
             try
             {
                 ClearParameters();
@@ -460,55 +460,55 @@ namespace RenderClient.Module
                 // If a row throws, the rows built so far are still returned.
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
-                    UploadM uploadmodle = new UploadM();
-                    uploadmodle.name = Convert.ToString(dataTable.Rows[i]["name"]);
-                    uploadmodle.splitlen = Convert.ToString(dataTable.Rows[i]["splitlen"]);
-                    uploadmodle.start = Convert.ToString(dataTable.Rows[i]["start"]);
-                    uploadmodle.startCode = Convert.ToString(dataTable.Rows[i]["start"]); ;
-                    uploadmodle.zonetag = Convert.ToString(dataTable.Rows[i]["zonetag"]);
-                    uploadmodle.nodetag = Convert.ToString(dataTable.Rows[i]["nodetag"]);
-                    int intsplitlen = Convert.ToInt32(!string.IsNullOrEmpty(uploadmodle.splitlen) ? uploadmodle.splitlen : "0");
+                    UploadM uploadModel = new UploadM();
+                    uploadModel.name = Convert.ToString(dataTable.Rows[i]["name"]);
+                    uploadModel.splitlen = Convert.ToString(dataTable.Rows[i]["splitlen"]);
+                    uploadModel.start = Convert.ToString(dataTable.Rows[i]["start"]);
+                    uploadModel.startCode = Convert.ToString(dataTable.Rows[i]["start"]); ;
+                    uploadModel.zonetag = Convert.ToString(dataTable.Rows[i]["zonetag"]);
+                    uploadModel.nodetag = Convert.ToString(dataTable.Rows[i]["nodetag"]);
+                    int intsplitlen = Convert.ToInt32(!string.IsNullOrEmpty(uploadModel.splitlen) ? uploadModel.splitlen : "0");
                     if (intsplitlen == 0)
                     {
-                        uploadmodle.curentline = "0%";
+                        uploadModel.curentline = "0%";
                     }
                     else
                     {
                         // Same progress rule as in SelectCurrent: curentline / splitlen, shown as
                         // a rounded percent.
-                        double d = (Convert.ToDouble(Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(dataTable.Rows[i]["curentline"])) ? Convert.ToString(dataTable.Rows[i]["curentline"]) : "0"))) / Convert.ToDouble(intsplitlen);
-                        string str1 = d.ToString("0%");
+                        double progress = (Convert.ToDouble(Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(dataTable.Rows[i]["curentline"])) ? Convert.ToString(dataTable.Rows[i]["curentline"]) : "0"))) / Convert.ToDouble(intsplitlen);
+                        string percentText = progress.ToString("0%");
 
-                        if ("完成".Equals(uploadmodle.start))
+                        if ("完成".Equals(uploadModel.start))
                         {
-                            uploadmodle.curentline = "100%";
+                            uploadModel.curentline = "100%";
                         }
-                        else if (str1.Equals("100%"))
+                        else if (percentText.Equals("100%"))
                         {
-                            uploadmodle.curentline = "99%";
+                            uploadModel.curentline = "99%";
                         }
                         else
                         {
-                            uploadmodle.curentline = str1;
+                            uploadModel.curentline = percentText;
                         }
                     }
-                    uploadmodle.startime = Convert.ToString(dataTable.Rows[i]["startime"]);
-                    uploadmodle.endtime = Convert.ToString(dataTable.Rows[i]["endtime"]);
-                    uploadmodle.md5 = Convert.ToString(dataTable.Rows[i]["md5"]);
-                    uploadmodle.path = Convert.ToString(dataTable.Rows[i]["path"]);
-                    uploadmodle.maormbpath = Convert.ToString(dataTable.Rows[i]["maormbpath"]);
-                    uploadmodle.type = Convert.ToString(dataTable.Rows[i]["type"]);
-                    uploadmodle.fxbegin = Convert.ToString(dataTable.Rows[i]["fxbegin"]);
-                    uploadmodle.isskip = Convert.ToString(dataTable.Rows[i]["isskip"]);
-                    uploadmodle.filetypename = Convert.ToString(dataTable.Rows[i]["filetypename"]);
-                    FileList.Add(uploadmodle);
+                    uploadModel.startime = Convert.ToString(dataTable.Rows[i]["startime"]);
+                    uploadModel.endtime = Convert.ToString(dataTable.Rows[i]["endtime"]);
+                    uploadModel.md5 = Convert.ToString(dataTable.Rows[i]["md5"]);
+                    uploadModel.path = Convert.ToString(dataTable.Rows[i]["path"]);
+                    uploadModel.maormbpath = Convert.ToString(dataTable.Rows[i]["maormbpath"]);
+                    uploadModel.type = Convert.ToString(dataTable.Rows[i]["type"]);
+                    uploadModel.fxbegin = Convert.ToString(dataTable.Rows[i]["fxbegin"]);
+                    uploadModel.isskip = Convert.ToString(dataTable.Rows[i]["isskip"]);
+                    uploadModel.filetypename = Convert.ToString(dataTable.Rows[i]["filetypename"]);
+                    fileList.Add(uploadModel);
                 }
             }
             catch (Exception EX)
             {
 
             }
-            return FileList;
+            return fileList;
         }
 
     }
