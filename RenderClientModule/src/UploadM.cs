@@ -464,7 +464,7 @@ namespace RenderClient.Module
                     uploadModel.name = Convert.ToString(dataTable.Rows[i]["name"]);
                     uploadModel.splitlen = Convert.ToString(dataTable.Rows[i]["splitlen"]);
                     uploadModel.start = Convert.ToString(dataTable.Rows[i]["start"]);
-                    uploadModel.startCode = Convert.ToString(dataTable.Rows[i]["start"]); ;
+                    uploadModel.startCode = Convert.ToString(dataTable.Rows[i]["start"]);
                     uploadModel.zonetag = Convert.ToString(dataTable.Rows[i]["zonetag"]);
                     uploadModel.nodetag = Convert.ToString(dataTable.Rows[i]["nodetag"]);
                     int intsplitlen = Convert.ToInt32(!string.IsNullOrEmpty(uploadModel.splitlen) ? uploadModel.splitlen : "0");
