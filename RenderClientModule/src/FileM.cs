@@ -219,11 +219,11 @@ namespace RenderClient.Module
             set { OnPropertyChanged("startBackground"); }
         }
 
-        private void OnPropertyChanged(string nameb)
+        private void OnPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
             {
-                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(nameb));
+                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
 
