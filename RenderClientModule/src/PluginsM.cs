@@ -55,7 +55,7 @@ namespace RenderClient.Module
                 
                 string path = Convert.ToString(ht["path"]);
                 string name = Convert.ToString(ht["name"]);
-                string tpyeDb = Convert.ToString(ht["tpyeDb"]);
+                string typeDb = Convert.ToString(ht["tpyeDb"]);
                 string ischeck = Convert.ToString(ht["ischeck"]);
                 ClearParameters();
                 // Parameters are cleared first, because Select adds @name without clearing.
@@ -64,7 +64,7 @@ namespace RenderClient.Module
                     ClearParameters();//插入
                     AddParameter("@path", path);
                     AddParameter("@name", name);
-                    AddParameter("@type", tpyeDb);
+                    AddParameter("@type", typeDb);
                     AddParameter("@ischeck", ischeck);
                     ExecuteNonQuery("INSERT INTO plugins(path,name,type,ischeck) VALUES (@path,@name,@type,@ischeck)");
                     //设置全部为 Flase 
@@ -78,7 +78,7 @@ namespace RenderClient.Module
                     ClearParameters(); //修改  
                     AddParameter("@path", path);
                     AddParameter("@name", name);
-                    AddParameter("@type", tpyeDb);
+                    AddParameter("@type", typeDb);
                     AddParameter("@ischeck", ischeck);
                     ExecuteNonQuery("UPDATE plugins SET path  = @path ,type = @type,ischeck = @ischeck  WHERE name = @name ");
                     //设置全部为 Flase 
@@ -135,36 +135,36 @@ namespace RenderClient.Module
         /// </summary>
         public PluginsM SelectList()
         {
-            PluginsM Hde = new PluginsM();
+            PluginsM result = new PluginsM();
             DataTable dataTable = new DataTable();
             try
             {
                 dataTable = ExecuteQuery("Select * from  plugins");
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
-                    // The type values "0" and "1" match the tpyeDb that Insert writes. Rows of any
+                    // The type values "0" and "1" match the typeDb that Insert writes. Rows of any
                     // other type are skipped.
                     if (Convert.ToString(dataTable.Rows[i]["type"]).Equals("0"))
                     {
-                        mayaM mayaM = new mayaM();
-                        mayaM.name = Convert.ToString(dataTable.Rows[i]["name"]);
-                        mayaM.ischeck = Convert.ToString(dataTable.Rows[i]["ischeck"]);
-                        mayaM.path = Convert.ToString(dataTable.Rows[i]["path"]);
-                        Hde.mayaM.Add(mayaM);
+                        mayaM plugin = new mayaM();
+                        plugin.name = Convert.ToString(dataTable.Rows[i]["name"]);
+                        plugin.ischeck = Convert.ToString(dataTable.Rows[i]["ischeck"]);
+                        plugin.path = Convert.ToString(dataTable.Rows[i]["path"]);
+                        result.mayaM.Add(plugin);
                     }else if (Convert.ToString(dataTable.Rows[i]["type"]).Equals("1"))
                     {
-                        dsmaxM dsmaxM = new dsmaxM();
-                        dsmaxM.name = Convert.ToString(dataTable.Rows[i]["name"]);
-                        dsmaxM.ischeck = Convert.ToString(dataTable.Rows[i]["ischeck"]);
-                        dsmaxM.path = Convert.ToString(dataTable.Rows[i]["path"]);
-                        Hde.dsmaxM.Add(dsmaxM);
+                        dsmaxM plugin = new dsmaxM();
+                        plugin.name = Convert.ToString(dataTable.Rows[i]["name"]);
+                        plugin.ischeck = Convert.ToString(dataTable.Rows[i]["ischeck"]);
+                        plugin.path = Convert.ToString(dataTable.Rows[i]["path"]);
+                        result.dsmaxM.Add(plugin);
                     }
                 }
             }
             catch (Exception EX)
             {
             }
-            return Hde;
+            return result;
         }
     }
 }
