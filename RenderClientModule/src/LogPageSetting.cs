@@ -193,14 +193,14 @@ namespace RenderClient.Module
         /// The file row is matched on name = filename and fxbegin = begin, so begin here must hold
         /// the file's fxbegin. Errors are passed on to the caller.
         /// </summary>
-        public void UpdateFileType(string _type)
+        public void UpdateFileType(string type)
         {
             try
             {
                 ClearParameters();
                 AddParameter("@name", this._filename);
                 AddParameter("@fxbegin", this._begin);
-                AddParameter("@type", _type);
+                AddParameter("@type", type);
                 ExecuteNonQuery("UPDATE file SET type = @type  WHERE name = @name and fxbegin  = @fxbegin");
             }
             catch (Exception EX)
@@ -225,10 +225,10 @@ namespace RenderClient.Module
                 JavaScriptSerializer jss = new JavaScriptSerializer();
                 // Serializes every public property of this object, including Frame and
                 // LightRenderModel.
-                string aDll = jss.Serialize(this);
+                string json = jss.Serialize(this);
                 AddParameter("@filename", this._filename);
                 AddParameter("@begin", this._begin);
-                AddParameter("@value", aDll);
+                AddParameter("@value", json);
                 if (dataTable.Rows.Count == 0)
                 {
                     ExecuteNonQuery("INSERT INTO LogPageSetting(begin,filename,value) VALUES (@begin,@filename,@value)");
