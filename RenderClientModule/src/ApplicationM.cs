@@ -136,13 +136,13 @@ namespace RenderClient.Module
             string path = Convert.ToString(ht["zippath"]);
             string fxfile = Convert.ToString(ht["filepath"]);
 
-            string s_filepath = Convert.ToString(ht["filepath"]);
+            string filepath = Convert.ToString(ht["filepath"]);
             string type = Convert.ToString(ht["type"]);
             // Only the file name part is kept; for example, C:\scenes\shot.mb becomes shot.mb.
-            string maormbpath = Path.GetFileName(s_filepath);
+            string maormbpath = Path.GetFileName(filepath);
 
             string begin = Convert.ToString(ht["begin"]); //开始时间
-            string s_zonetag = Convert.ToString(ht["zonetag"]); //zonetag只有maya场景解析操作才会用到，其它为空
+            string zonetag = Convert.ToString(ht["zonetag"]); //zonetag只有maya场景解析操作才会用到，其它为空
             string nodetag = Convert.ToString(ht["nodetag"]); //nodetag只有maya场景解析操作才会用到，其它为空
             string isskip = Convert.ToString(ht["isskip"]); //跳过解析任务
             string filetypename = Convert.ToString(ht["filetypename"]); //文件类型:Maya、MAX、MAM
@@ -157,7 +157,7 @@ namespace RenderClient.Module
             AddParameter("@maormbpath", maormbpath);
             AddParameter("@type", type);
             AddParameter("@begin", begin);
-            AddParameter("@zonetag", s_zonetag);
+            AddParameter("@zonetag", zonetag);
             AddParameter("@nodetag", nodetag);
             AddParameter("@isskip", isskip);
             AddParameter("@filetypename", filetypename);
@@ -178,7 +178,7 @@ namespace RenderClient.Module
                 // with name as the key.
                 AddParameter("@fxbegin", begin);
                 AddParameter("@setting", "");
-                AddParameter("@zonetag", s_zonetag);
+                AddParameter("@zonetag", zonetag);
                 AddParameter("@nodetag", nodetag);
                 AddParameter("@isskip", isskip);
                 AddParameter("@filetypename", filetypename);
@@ -204,9 +204,9 @@ namespace RenderClient.Module
                 string filespath = Convert.ToString(ht["filespath"]);
 
                 string fxfile = Convert.ToString(ht["filepath"]);
-                string s_filepath = Convert.ToString(ht["filepath"]);
+                string filepath = Convert.ToString(ht["filepath"]);
                 string type = Convert.ToString(ht["type"]);
-                string maormbpath = Path.GetFileName(s_filepath);
+                string maormbpath = Path.GetFileName(filepath);
                 // After this reassignment suopath stores outfile and path stores zippath, the same
                 // mapping AddAnalysis uses.
                 path = Convert.ToString(ht["outfile"]);
