@@ -90,8 +90,7 @@ namespace RenderClient.Module
                 ClearParameters();
                 // Select matches filename and begin, so only this file's own row leads to the
                 // update branch.
-                DataTable dt2 = Select(filename, begin);
-                int count = dt2.Rows.Count;
+                int count = Select(filename, begin).Rows.Count;
 
                 // Clearing again keeps the adds below from colliding with a leftover key, which
                 // would throw on the duplicate.
@@ -297,8 +296,7 @@ namespace RenderClient.Module
                 AddParameter("@type", type);
                 // Each call adds a new row with a fresh begin. That begin is not returned, so the
                 // row can later be found only by reading the table.
-                string begin = System.DateTime.Now.ToString();
-                AddParameter("@begin", begin);
+                AddParameter("@begin", System.DateTime.Now.ToString());
 
                 ExecuteNonQuery("INSERT INTO scenariosanalysis(type,filename,start,begin,fxfile) VALUES (@type,@filename,@start,@begin,@fxfile)");
             }
