@@ -110,13 +110,13 @@ namespace RenderClient.Module
                 this.ClearParameters();
                 // Zero means no row has this filename and begin pair. Select also returns zero
                 // when its query fails, so the insert branch runs in that case.
-                int num = Select(filename, begin);
+                int count = Select(filename, begin);
                 // Select added @filename and @begin; clearing again stops them from being bound
                 // twice with the insert or update set.
                 this.ClearParameters();
                 // A new row gets a fresh begin timestamp. An existing row keeps its begin and gets
                 // an end timestamp.
-                if (num == 0)
+                if (count == 0)
                 {
                     this.AddParameter("@filename", filename);
                     this.AddParameter("@settings", settings);
