@@ -42,14 +42,14 @@ namespace RenderClient.Module
         /// Any failure is swallowed and the empty table is returned, so callers see zero rows
         /// rather than an exception.
         /// </summary>
-        public System.Data.DataTable Select(string Key)
+        public System.Data.DataTable Select(string key)
         {
             System.Data.DataTable dt = new System.Data.DataTable();
             try
             {
                 // Parameters are added without clearing first, so the caller must clear any left
                 // over from an earlier command.
-                AddParameter("@Key", Key);
+                AddParameter("@Key", key);
                 dt = ExecuteQuery(@"Select * from  SysSetting where Key =@Key");
             }
             catch (Exception e)
@@ -62,25 +62,25 @@ namespace RenderClient.Module
         /// Inserts the key when no row holds it, otherwise overwrites its value; any failure is
         /// swallowed.
         /// </summary>
-        public void Insert(string Key, string Value)
+        public void Insert(string key, string value)
         {
             try
             {
                 ClearParameters();
-                int count = Select(Key).Rows.Count;
+                int count = Select(key).Rows.Count;
                 // Drops the @Key left by Select so the write command binds only its own two
                 // parameters.
                 ClearParameters();
                 if (count == 0)
                 {
-                    AddParameter("@Key", Key);
-                    AddParameter("@Value", Value);
+                    AddParameter("@Key", key);
+                    AddParameter("@Value", value);
                     ExecuteNonQuery(@"INSERT INTO SysSetting(Key,Value) VALUES (@Key,@Value)");
                 }
                 else
                 {
-                    AddParameter("@Key", Key);
-                    AddParameter("@Value", Value);
+                    AddParameter("@Key", key);
+                    AddParameter("@Value", value);
                     ExecuteNonQuery(@"UPDATE SysSetting SET Value  = @Value   WHERE Key = @Key ");
 
                 }
