@@ -134,7 +134,7 @@ namespace RenderClient.Module
                 ClearParameters();
                 AddParameter("@name", filename);
                 AddParameter("@start", Convert.ToString(start));
-                AddParameter("@fxbegin", Convert.ToString(fxbegin));
+                AddParameter("@fxbegin", fxbegin);
 
                 ExecuteNonQuery("UPDATE file SET start = @start ,endtime = datetime('now', 'localtime') WHERE name = @name and fxbegin = @fxbegin");
             }
@@ -152,7 +152,7 @@ namespace RenderClient.Module
                 ClearParameters();
                 AddParameter("@name", filename);
                 AddParameter("@start", Convert.ToString(start));
-                AddParameter("@fxbegin", Convert.ToString(fxbegin));
+                AddParameter("@fxbegin", fxbegin);
 
                 ExecuteNonQuery("UPDATE file SET start = @start WHERE name = @name and fxbegin = @fxbegin");
             }
@@ -264,7 +264,7 @@ namespace RenderClient.Module
             try
             {
                 ClearParameters();
-                AddParameter("@start", Convert.ToString(start));
+                AddParameter("@start", start);
                 AddParameter("@name", name);
                 AddParameter("@fxbegin", fxbegin);
 
