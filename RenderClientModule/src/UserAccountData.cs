@@ -27,10 +27,6 @@ namespace RenderClient.Module
         private string _productType = "";
         private string _quantumcoinsBalance = "";
 
-        /// <summary>
-        /// With JavaScriptSerializer the public property names are the keys read and written, so
-        /// renaming any of them changes the expected input and output.
-        /// </summary>
         public string uuid
         {
             get { return _uuid; } set { _uuid = value; }

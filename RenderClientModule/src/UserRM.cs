@@ -83,10 +83,6 @@ namespace RenderClient.Module
         private string _displayname = "";
         private string _createdate = "";
         private string _sex = "";
-        /// <summary>
-        /// With JavaScriptSerializer these names are the keys exactly as spelled, so renaming one
-        /// changes what gets bound.
-        /// </summary>
         private string _avtor = "";
 
         public string uid
