@@ -26,9 +26,9 @@ namespace RenderClient
         public void DeleteThread(string name)
         {
 
-            DownThreadCurrent tThread = threadList.Find(b => b.ThreadName == name);
-            if (tThread != null)
-                threadList.Remove(tThread);
+            DownThreadCurrent thread = threadList.Find(t => t.ThreadName == name);
+            if (thread != null)
+                threadList.Remove(thread);
 
         }
 
@@ -39,9 +39,9 @@ namespace RenderClient
         {
             try
             {
-                DownThreadCurrent tThread = threadList.Find(b => b.ThreadName == name);
-                if (tThread != null) { tThread.IsDownloading = false; }
-                if (tThread != null && tThread.ThreadState !=  System.Threading.ThreadState.Stopped) { tThread.SuspendThread(); }
+                DownThreadCurrent thread = threadList.Find(t => t.ThreadName == name);
+                if (thread != null) { thread.IsDownloading = false; }
+                if (thread != null && thread.ThreadState !=  System.Threading.ThreadState.Stopped) { thread.SuspendThread(); }
             }
             catch (Exception ex)
             {
@@ -54,8 +54,8 @@ namespace RenderClient
         public string CheckThreadState(string name)
         {
 
-            DownThreadCurrent tThread = threadList.Find(b => b.ThreadName == name);
-            if (tThread != null) { return tThread.ThreadState.ToString ();  }
+            DownThreadCurrent thread = threadList.Find(t => t.ThreadName == name);
+            if (thread != null) { return thread.ThreadState.ToString ();  }
 
             // An unknown name gives an empty string rather than a state name.
             return string.Empty;
@@ -63,11 +63,11 @@ namespace RenderClient
 
         public DownThreadCurrent ResumeThread(string name)
         {
-            DownThreadCurrent tThread = threadList.Find(b => b.ThreadName == name);
-            if (tThread != null && (tThread.ThreadState & System.Threading.ThreadState.Suspended) != 0) { tThread.ResumeThread(); }
+            DownThreadCurrent thread = threadList.Find(t => t.ThreadName == name);
+            if (thread != null && (thread.ThreadState & System.Threading.ThreadState.Suspended) != 0) { thread.ResumeThread(); }
 
             // Returns null when no entry has that name.
-            return tThread;
+            return thread;
         }
 
        

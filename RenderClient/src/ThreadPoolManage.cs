@@ -29,23 +29,23 @@ namespace RenderClient
         {
             // Entries are keyed by name and fxbegin joined, e.g. "a.max" and "1" match "a.max1".
             // Only the first match is removed.
-            ThreadCurrent tc = threadList.Find(_ =>
+            ThreadCurrent thread = threadList.Find(t =>
             {
-                return _.ThreadName == name + fxbegin;
+                return t.ThreadName == name + fxbegin;
             });
             //判断线程是否存在如果存在将线程从线程池的列表中删除
-            if (tc != null)
+            if (thread != null)
             {
                 // A suspended thread must be resumed before it can be aborted; Join waits until it
                 // has let go of its part file, so the caller can remove the files.
-                if ((tc.ThreadState & System.Threading.ThreadState.Suspended) != 0)
+                if ((thread.ThreadState & System.Threading.ThreadState.Suspended) != 0)
                 {
-                    tc.ResumeThread();
+                    thread.ResumeThread();
                 }
-                tc.DeleteThread();
-                tc.CurrentThread.Join();
+                thread.DeleteThread();
+                thread.CurrentThread.Join();
                 //从列表中删除记录
-                threadList.Remove(tc);
+                threadList.Remove(thread);
             }
             // The stored thread record is deleted even when no matching entry was found.
             new FileModel { Filename = name, fxbegin = fxbegin }.Delete();
@@ -57,14 +57,14 @@ namespace RenderClient
         public void SuspendThread(string name)
         {
             // Here the name must already be the full thread name; stopped threads are skipped.
-            ThreadCurrent tc = threadList.Find(_ =>
+            ThreadCurrent thread = threadList.Find(t =>
             {
-                return _.ThreadName == name;
+                return t.ThreadName == name;
             });
             //判断线程是否存在如果存在将线程从暂停线程
-            if (tc != null && tc.ThreadState != System.Threading.ThreadState.Stopped)
+            if (thread != null && thread.ThreadState != System.Threading.ThreadState.Stopped)
             {
-                tc.SuspendThread();
+                thread.SuspendThread();
             }
         }
         /// <summary>
@@ -73,14 +73,14 @@ namespace RenderClient
         /// <param name="name">线程名称</param>
         public void StartThread(string name)
         {
-            ThreadCurrent tc = threadList.Find(_ =>
+            ThreadCurrent thread = threadList.Find(t =>
             {
-                return _.ThreadName == name;
+                return t.ThreadName == name;
             });
             //判断线程是否存在如果存在将线程恢复
-            if (tc != null && tc.ThreadState != System.Threading.ThreadState.Stopped)
+            if (thread != null && thread.ThreadState != System.Threading.ThreadState.Stopped)
             {
-                tc.ResumeThread();
+                thread.ResumeThread();
             }
         }
         /// <summary>
@@ -89,17 +89,17 @@ namespace RenderClient
         /// <param name="name">线程名称</param>
         public ThreadCurrent ResumeThread(string name)
         {
-            ThreadCurrent tc = threadList.Find(_ =>
+            ThreadCurrent thread = threadList.Find(t =>
             {
-                return _.ThreadName == name;
+                return t.ThreadName == name;
             });
             //判断线程是否存在如果存在将线程恢复
-            if (tc != null && tc.ThreadState != System.Threading.ThreadState.Stopped)
+            if (thread != null && thread.ThreadState != System.Threading.ThreadState.Stopped)
             {
-                tc.ResumeThread();
+                thread.ResumeThread();
             }
             // Returns the entry even when it is stopped, or null when no name matches.
-            return tc;
+            return thread;
         }
     }
 }
