@@ -124,15 +124,15 @@ namespace RenderClient
                 if (dt.Rows.Count > 0 && string.IsNullOrEmpty(Convert.ToString(dt.Rows[0]["curentline"])))
                 {   //开始执行分割文件
                     FileStream pFileStream = new FileStream(ef.fileNamePath, FileMode.Open);//ddd文件为要分割的文件
-                    BinaryReader r = new BinaryReader(pFileStream);
+                    BinaryReader reader = new BinaryReader(pFileStream);
                     byte[] buffer;
-                    int fCount = (int)(pFileStream.Length / filesize) + 1; //fCount为该文件被分后的份数
+                    int partCount = (int)(pFileStream.Length / filesize) + 1; //partCount为该文件被分后的份数
                     if (pFileStream.Length % filesize == 0)     //当文件大小正好为块大小的整倍数时 不多分一份
                     {
-                        fCount--;
+                        partCount--;
                     }
                     //必须要执行。不执行会导致服务器存储文件错误。分割的文件必须存放到文本件文件夹 缓存文件
-                    string[] path = ef.fileNamePath.Split('.');
+                    string[] nameParts = ef.fileNamePath.Split('.');
                     //判断文件切割后的保存路径文件夹
                     if (Directory.Exists(ef.splitSavePath))
                     {
@@ -143,16 +143,16 @@ namespace RenderClient
                     {
                         Directory.CreateDirectory(ef.splitSavePath);
                     }
-                    for (int i = 1; i <= fCount; i++)//fCount为该文件分割后生成文件的数量
+                    for (int i = 1; i <= partCount; i++)//partCount为该文件分割后生成文件的数量
                     {
-                        FileStream fileStream = new FileStream(ef.splitSavePath + "\\" + i.ToString().PadLeft(constValue.PadLeftFile, '0') + "." + path[path.Length - 1], FileMode.OpenOrCreate);
-                        BinaryWriter w = new BinaryWriter(fileStream);
-                        buffer = r.ReadBytes(filesize);
-                        w.Write(buffer);
-                        w.Close();
+                        FileStream fileStream = new FileStream(ef.splitSavePath + "\\" + i.ToString().PadLeft(constValue.PadLeftFile, '0') + "." + nameParts[nameParts.Length - 1], FileMode.OpenOrCreate);
+                        BinaryWriter writer = new BinaryWriter(fileStream);
+                        buffer = reader.ReadBytes(filesize);
+                        writer.Write(buffer);
+                        writer.Close();
                         fileStream.Close();
                     }
-                    r.Close();
+                    reader.Close();
                     pFileStream.Close();
                 }
 
@@ -162,23 +162,23 @@ namespace RenderClient
                 fm.Start = 2;
                 fm.Md5 = "1aa";
                 fm.fxbegin = ef.fxbegin;
-                int beginfrome = 0;
+                int beginFrom = 0;
                 if (dt.Rows.Count > 0 && !string.IsNullOrEmpty(Convert.ToString(dt.Rows[0]["curentline"])))
                 {
-                    beginfrome = Convert.ToInt32(dt.Rows[0]["curentline"]);
+                    beginFrom = Convert.ToInt32(dt.Rows[0]["curentline"]);
                 }
                 foreach (FileInfo childfile in dir.GetFiles())
                 {
-                    string subfix = Path.GetExtension(childfile.Name);
-                    if (Convert.ToInt32(childfile.Name.Replace(subfix, "")) > beginfrome)
+                    string extension = Path.GetExtension(childfile.Name);
+                    if (Convert.ToInt32(childfile.Name.Replace(extension, "")) > beginFrom)
                     {
                         if (isStop == false)
                         {   //判断是否暂停
                             return false;
                         }
                         //执行上传功能
-                        string mess = Upload_Tornado(ef, ef.address, childfile.FullName, childfile.Name, dir.GetFiles().Length);
-                        if (mess.Equals(constValue.err) || string.IsNullOrEmpty(mess))
+                        string reply = Upload_Tornado(ef, ef.address, childfile.FullName, childfile.Name, dir.GetFiles().Length);
+                        if (reply.Equals(constValue.err) || string.IsNullOrEmpty(reply))
                         {
                             throw new Exception("服务器连接失败");
                         }
@@ -234,44 +234,44 @@ namespace RenderClient
         /// <param name="cc"></param>
         /// <param name="bucketName"></param>
         /// <param name="ef"></param>
-        /// <param name="authstr"></param>
-        public void UploadFiles(CosCloud cc, string bucketName, Ef ef, Hashtable authstr)
+        /// <param name="uploadInfo"></param>
+        public void UploadFiles(CosCloud cc, string bucketName, Ef ef, Hashtable uploadInfo)
         {
 
             FileModel fm = new FileModel();
             fm.Filename = ef.saveName;
             fm.fxbegin = ef.fxbegin;
             DataTable dt = fm.SelectCurrent();
-            int beginfrome = 0;
+            int beginFrom = 0;
             if (dt.Rows.Count > 0 && !string.IsNullOrEmpty(Convert.ToString(dt.Rows[0]["curentline"])))
             {
-                beginfrome = Convert.ToInt32(dt.Rows[0]["curentline"]);
+                beginFrom = Convert.ToInt32(dt.Rows[0]["curentline"]);
             }
             FileInfo file = new FileInfo(ef.fileNamePath);
             DirectoryInfo rootfile = new DirectoryInfo(file.DirectoryName);
             string name = ef.saveName;
-            if (Convert.ToString(authstr["status"]).Equals("0"))
+            if (Convert.ToString(uploadInfo["status"]).Equals("0"))
             {
-                cc.SliceUploadFile(bucketName, Convert.ToString(authstr["cos_folder"]) + "/" + name, ef.fileNamePath, 1024 * 512);
+                cc.SliceUploadFile(bucketName, Convert.ToString(uploadInfo["cos_folder"]) + "/" + name, ef.fileNamePath, 1024 * 512);
                 /*如果上面成功就回告服务器*/
-                if (UploadedFeedback(authstr, 1, name))
+                if (UploadedFeedback(uploadInfo, 1, name))
                 {
                     //更新游标，如果上传成功更新
                     UpdateCurrent(ef, rootfile.GetFiles().Length, 0);
                 }
             }
-            for (int i = beginfrome; i < rootfile.GetFiles().Length; i++)
+            for (int i = beginFrom; i < rootfile.GetFiles().Length; i++)
             {
                 FileInfo child = rootfile.GetFiles()[i];
                 if (child.Extension.Equals(".mb"))
                 {
                     continue;
                 }
-                Hashtable childfre = InitUploadPath(bucketName, child.FullName, Convert.ToString(authstr["fileid"]));
-                if (Convert.ToString(childfre["status"]).Equals("0"))
+                Hashtable childUploadInfo = InitUploadPath(bucketName, child.FullName, Convert.ToString(uploadInfo["fileid"]));
+                if (Convert.ToString(childUploadInfo["status"]).Equals("0"))
                 {
-                    cc.SliceUploadFile(bucketName, Convert.ToString(childfre["cos_folder"]) + "/" + child.Name, child.FullName, 1024 * 512);
-                    if (UploadedFeedback(childfre, 1, child.FullName))
+                    cc.SliceUploadFile(bucketName, Convert.ToString(childUploadInfo["cos_folder"]) + "/" + child.Name, child.FullName, 1024 * 512);
+                    if (UploadedFeedback(childUploadInfo, 1, child.FullName))
                     {
                         UpdateCurrent(ef, rootfile.GetFiles().Length, i + 1);
                     }
@@ -296,22 +296,22 @@ namespace RenderClient
         /// <summary>
         /// 分段上传成功回告
         /// </summary>
-        /// <param name="authstr"></param>
+        /// <param name="uploadInfo"></param>
         /// <param name="main"></param>
         /// <param name="filename"></param>
-        public bool UploadedFeedback(Hashtable authstr, int main, string filename)
+        public bool UploadedFeedback(Hashtable uploadInfo, int main, string filename)
         {
             ComMethods cm = new ComMethods();
             var client = new RestSharp.RestClient("http://api.cloudrender.example/api.php/teltebex/storage/uploadedfeedback");
             var request = new RestSharp.RestRequest(RestSharp.Method.POST);
             Hashtable ht = new Hashtable();
-            ht.Add("fileid", Convert.ToString(authstr["fileid"]));
+            ht.Add("fileid", Convert.ToString(uploadInfo["fileid"]));
             ht.Add("filename", filename);
             request.AddParameter("ss", cm.ScriptSerialize(ht), RestSharp.ParameterType.RequestBody);
             request.AddHeader("token", UserMcs.token);
             request.AddHeader("userid", UserMcs.userId);
             RestSharp.IRestResponse response = client.Execute(request);
-            string str = response.Content;
+            string content = response.Content;
             return true;
         }
         /// <summary>
@@ -354,7 +354,7 @@ namespace RenderClient
         /// <param name="fileLen">文件多少片数据</param>
         private string Upload_Tornado(Ef ef, string address, string fileNamePath, string saveName, int fileLen)
         {
-            string strs = "";
+            string result = "";
             using (FileStream fileStream = System.IO.File.Open(fileNamePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite))
             {
                 try
@@ -388,11 +388,11 @@ namespace RenderClient
                         fm.Md5 = "1aa";
                         fm.fxbegin = ef.fxbegin;
                         fm.Insert();
-                        strs = "ok";
+                        result = "ok";
                     }
                     else
                     {
-                        strs = constValue.err;
+                        result = constValue.err;
                     }
 
                 }
@@ -405,7 +405,7 @@ namespace RenderClient
                     fileStream.Close();
                 }
             }
-            return strs;
+            return result;
 
         }
 
