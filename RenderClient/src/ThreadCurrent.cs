@@ -340,8 +340,7 @@ namespace RenderClient
             request.AddHeader("token", UserMcs.token);
             request.AddHeader("userid", UserMcs.userId);
             RestSharp.IRestResponse response = client.Execute(request);
-            string str = response.Content;
-            return cm.ScriptDeserialize<Hashtable>(str);
+            return cm.ScriptDeserialize<Hashtable>(response.Content);
         }
 
         /// <summary>
