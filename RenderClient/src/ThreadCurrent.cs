@@ -159,7 +159,7 @@ namespace RenderClient
                 DirectoryInfo dir = new DirectoryInfo(ef.splitSavePath);
 
                 fm.Filename = ef.saveName;
-                fm.Start = 2;
+                fm.Start = constValue.UploadStart.uploadEnd;
                 fm.Md5 = "1aa";
                 fm.fxbegin = ef.fxbegin;
                 int beginFrom = 0;
@@ -200,7 +200,7 @@ namespace RenderClient
                     }
 
                     fm.Filename = ef.saveName;
-                    fm.Start = 2;
+                    fm.Start = constValue.UploadStart.uploadEnd;
                     fm.Md5 = "1aa";
                     fm.fxbegin = ef.fxbegin;
                     fm.UpdateEnd();
@@ -286,7 +286,7 @@ namespace RenderClient
             fmChild.Filename = ef.saveName;
             fmChild.Splitlen = count;
             fmChild.CurrentLine = current;
-            fmChild.Start = 1;
+            fmChild.Start = constValue.UploadStart.UploadIng;
             fmChild.Md5 = "1aa";
             fmChild.fxbegin = ef.fxbegin;
             fmChild.Insert();
@@ -383,7 +383,7 @@ namespace RenderClient
                         fm.Filename = ef.saveName;
                         fm.Splitlen = fileLen;
                         fm.CurrentLine = Convert.ToInt32(saveName.Replace(".zip", ""));
-                        fm.Start = 1;
+                        fm.Start = constValue.UploadStart.UploadIng;
                         fm.Md5 = "1aa";
                         fm.fxbegin = ef.fxbegin;
                         fm.Insert();
