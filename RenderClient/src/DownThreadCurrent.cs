@@ -355,7 +355,7 @@ namespace RenderClient
             // Multi-part download: has the server split the result into .gz parts, fetches those
             // after the last recorded one, joins them into a .tmp file and copies it to its final
             // name.
-            string ipadd = "";
+            string baseUrl = "";
             try
             {
                 var rf = (EFDown)message;
@@ -391,7 +391,7 @@ namespace RenderClient
                         }
                     }
                 }
-                System.IO.FileInfo fileinfo = new System.IO.FileInfo(localpath);
+                System.IO.FileInfo localFile = new System.IO.FileInfo(localpath);
 
                 ResultFileM resultFile = new ResultFileM();
                 resultFile.filename = rf.dfilename;
@@ -399,15 +399,15 @@ namespace RenderClient
                 resultFile.job_id = rf.job_id;
                 resultFile.begin = rf.begin;
 
-                HttpRequest ds = new HttpRequest();
+                HttpRequest httpRequest = new HttpRequest();
 
-                var str_serviceUrl = rf.dDownloadUrl.Split('/').Where(a => !string.IsNullOrEmpty(a)).ToArray();
-                string str_Task_Id = "";
-                string str_Download_Url = "";
+                var urlSegments = rf.dDownloadUrl.Split('/').Where(a => !string.IsNullOrEmpty(a)).ToArray();
+                string taskId = "";
+                string zipFileFrom = "";
                 string path = string.Empty;//各个操作系统的路径基础
-                bool str_FlagPlugins = false;//插件找到标记
+                bool pluginsFound = false;//插件找到标记
                 string parentPath = string.Empty;
-                if (str_serviceUrl.Length > 0)
+                if (urlSegments.Length > 0)
                 {
                     // Counts slashes after "output". For ".../output/123/a.zip" there are two, so
                     // the task id is the second-last segment, "123"; for ".../123/output/a.zip"
@@ -415,47 +415,47 @@ namespace RenderClient
                     // throw.
                     if (System.Text.RegularExpressions.Regex.Matches(rf.dDownloadUrl.Remove(0, rf.dDownloadUrl.IndexOf("output")), "/").Count > 1)
                     {
-                        str_Task_Id = str_serviceUrl[str_serviceUrl.Length - 2];
-                        str_FlagPlugins = false;
+                        taskId = urlSegments[urlSegments.Length - 2];
+                        pluginsFound = false;
                     }
                     else
                     {
-                        str_Task_Id = str_serviceUrl[str_serviceUrl.Length - 3];
-                        str_FlagPlugins = false;
+                        taskId = urlSegments[urlSegments.Length - 3];
+                        pluginsFound = false;
                     }
                     // Drops "output/" (7 characters) and the next segment, e.g. "output/123/a.zip"
                     // gives "a.zip"; with no further slash, Remove(0, 0) keeps the text.
-                    var purl = rf.dDownloadUrl.Remove(0, rf.dDownloadUrl.IndexOf("output") + 7);
-                    str_Download_Url = purl.Remove(0, purl.IndexOf("/") + 1);
+                    var afterOutput = rf.dDownloadUrl.Remove(0, rf.dDownloadUrl.IndexOf("output") + 7);
+                    zipFileFrom = afterOutput.Remove(0, afterOutput.IndexOf("/") + 1);
                 }
-                ipadd = rf.dDownloadUrl.Substring(0, rf.dDownloadUrl.IndexOf('/', rf.dDownloadUrl.IndexOf("//") + 2) + 1);
+                baseUrl = rf.dDownloadUrl.Substring(0, rf.dDownloadUrl.IndexOf('/', rf.dDownloadUrl.IndexOf("//") + 2) + 1);
                 path = System.IO.Path.GetDirectoryName(rf.dDownloadUrl);
                 path = string.Empty;
                 string fileOne = "";
-                string fileTwo = "";
-                fileOne = str_Download_Url;
-                fileTwo = str_Task_Id + constValue.downSplit2;
+                string zipFileTo = "";
+                fileOne = zipFileFrom;
+                zipFileTo = taskId + constValue.downSplit2;
 
 
                 var dict = new System.Collections.Specialized.NameValueCollection
                 {
                     {"userId",constValue.usrm.LIST.People.id},
                     {"zipFileFrom",fileOne},
-                    {"zipFileTo",fileTwo}
+                    {"zipFileTo",zipFileTo}
                 };
 
                 // Asks the server to split zipFileFrom into parts under taskId/downSplit; an empty
                 // reply stops the download.
-                string result = ds.PostMessage(ipadd + "downfile",dict);
+                string result = httpRequest.PostMessage(baseUrl + "downfile",dict);
 
                 if (!string.IsNullOrEmpty(result))
                 {
                     //fileSum加倍
-                    var pv = result.Split(':');
+                    var replyParts = result.Split(':');
                     // The reply is read as "key:count"; the piece after the first colon is stored
                     // as lenFile, e.g. "len:12" gives 12 parts. A reply without a colon is ignored
                     // and the stored count is used.
-                    if (pv.Length > 1) { resultFile.lenFile = pv[1];resultFile.DownloadTask(resultFile); }
+                    if (replyParts.Length > 1) { resultFile.lenFile = replyParts[1];resultFile.DownloadTask(resultFile); }
                     
                 }
                 else
@@ -490,43 +490,43 @@ namespace RenderClient
                     string url = "";
                     // The URL uses currentfile rather than i; both advance together because
                     // currentfile is only incremented after a part is saved.
-                    url = ipadd + "output/" + str_Task_Id + constValue.downSplitf + "/" + currentfile + ".gz";
+                    url = baseUrl + "output/" + taskId + constValue.downSplitf + "/" + currentfile + ".gz";
                     try
                     {
-                        System.Net.HttpWebRequest r = (HttpWebRequest)WebRequest.Create(url);
-                        r.Timeout = 7000;
-                        HttpWebResponse hr = (HttpWebResponse)r.GetResponse();
-                        if (hr != null)
+                        System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+                        request.Timeout = 7000;
+                        HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                        if (response != null)
                         {
-                            byte[] b = Buffer;
-                            using (var stream = hr.GetResponseStream())
+                            byte[] buffer = Buffer;
+                            using (var stream = response.GetResponseStream())
                             {
-                                int len = stream.Read(b, 0, b.Length);
-                                string dp = "";
+                                int len = stream.Read(buffer, 0, buffer.Length);
+                                string partPath = "";
                                 if (parentPath.Equals("output_pre"))
                                 {
-                                    dp = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "\\" + constValue.localhostprDown + str_Task_Id;
+                                    partPath = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "\\" + constValue.localhostprDown + taskId;
                                 }
                                 else
                                 {
                                     //路径地址 C:/Temporary/Download/...任务号
-                                    dp = constValue.TempPath + "\\Download\\" + str_Task_Id;
+                                    partPath = constValue.TempPath + "\\Download\\" + taskId;
 
                                 }
-                                if (!System.IO.Directory.Exists(dp))
+                                if (!System.IO.Directory.Exists(partPath))
                                 {
-                                    System.IO.Directory.CreateDirectory(dp);
+                                    System.IO.Directory.CreateDirectory(partPath);
                                 }
-                                dp = dp + "\\" + currentfile.PadLeft(constValue.PadLeftFile, '0') + ".gz";
-                                using (System.IO.FileStream read = new System.IO.FileStream(dp, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite))
+                                partPath = partPath + "\\" + currentfile.PadLeft(constValue.PadLeftFile, '0') + ".gz";
+                                using (System.IO.FileStream partStream = new System.IO.FileStream(partPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite))
                                 {
                                     while (len > 0)
                                     {
-                                        read.Write(b, 0, len);
-                                        len = stream.Read(b, 0, b.Length);
+                                        partStream.Write(buffer, 0, len);
+                                        len = stream.Read(buffer, 0, buffer.Length);
                                     }
                                     //关闭文件流
-                                    read.Close();
+                                    partStream.Close();
                                 }
                             }
                         }
@@ -549,55 +549,55 @@ namespace RenderClient
                 }
                 try
                 {
-                    string dapath = "";
+                    string partDir = "";
                     if (parentPath.Equals("output_pre"))
                     {
-                        if (str_FlagPlugins)
+                        if (pluginsFound)
                         {
-                            dapath = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + constValue.localhostDown + str_Task_Id + "\\" + str_Download_Url;
+                            partDir = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + constValue.localhostDown + taskId + "\\" + zipFileFrom;
                         }
                         else
                         {
-                            dapath = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "\\" + constValue.localhostprDown + str_Task_Id;
+                            partDir = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "\\" + constValue.localhostprDown + taskId;
                         }
                     }
                     else
                     {
                         //路径地址 C:/Temporary/Download/...任务号
-                        dapath = constValue.TempPath + "\\Download\\" + str_Task_Id;
+                        partDir = constValue.TempPath + "\\Download\\" + taskId;
                     }
 
-                    System.IO.DirectoryInfo p = new System.IO.DirectoryInfo(dapath);
+                    System.IO.DirectoryInfo partFolder = new System.IO.DirectoryInfo(partDir);
                     // Every file in the part folder is joined into localpath, in the order
                     // GetFiles returns them.
-                    string[] npath = new string[p.GetFiles().Length];
+                    string[] partPaths = new string[partFolder.GetFiles().Length];
                     int i = 0;
-                    foreach (System.IO.FileInfo fio in p.GetFiles())
+                    foreach (System.IO.FileInfo part in partFolder.GetFiles())
                     {
-                        npath[i] = fio.FullName;
+                        partPaths[i] = part.FullName;
                         i++;
                     }
                     ComMethods com = new ComMethods();
-                    com.CombineFile(npath, localpath);
+                    com.CombineFile(partPaths, localpath);
 
                     System.IO.FileInfo ff = new System.IO.FileInfo(localpath);
 
-                    string prname = "";
+                    string targetPath = "";
                     // Drops the last four characters, the ".tmp" suffix, e.g. "shot.zip.tmp"
                     // becomes "shot.zip".
-                    if (parentPath.Equals("output_pre")) { prname = localpath.Substring(0, localpath.Length - 4) + ".zip"; }
-                    else { prname = localpath.Substring(0, localpath.Length - 4); }
+                    if (parentPath.Equals("output_pre")) { targetPath = localpath.Substring(0, localpath.Length - 4) + ".zip"; }
+                    else { targetPath = localpath.Substring(0, localpath.Length - 4); }
                     // The joined file is copied to a free name and the .tmp removed, so an
                     // existing result is not overwritten.
-                    string result1 = GetValidFilePath(prname);
-                    System.IO.File.Copy(localpath, result1, true);
+                    string savePath = GetValidFilePath(targetPath);
+                    System.IO.File.Copy(localpath, savePath, true);
                     System.IO.File.Delete(localpath);
                     resultFile.DownEnd(resultFile) ;
 
                     // Parts are removed only after the joined file is in place.
-                    if (System.IO.Directory.Exists(dapath))
+                    if (System.IO.Directory.Exists(partDir))
                     {
-                        DirFile.DeleteFile(dapath, true);
+                        DirFile.DeleteFile(partDir, true);
                     }
 
                 }
@@ -622,7 +622,7 @@ namespace RenderClient
         private string GetValidFilePath(string filepath , int Recursive=0)
         {
    
-           String OutFilePathValid = filepath.Trim();
+           String validPath = filepath.Trim();
             if (System.IO.File.Exists(filepath))
             {
                 string prpath = System.IO.Path.GetDirectoryName(filepath);
@@ -632,12 +632,12 @@ namespace RenderClient
                 do
                 {
                     string newname = string.Format("{0}({1}){2}", filename, i, filetype);
-                    OutFilePathValid = System.IO.Path.Combine(prpath, newname);
+                    validPath = System.IO.Path.Combine(prpath, newname);
                     i++;
                 }
-                while (System.IO.File.Exists(OutFilePathValid));
+                while (System.IO.File.Exists(validPath));
             }
-            return OutFilePathValid;
+            return validPath;
         }
 
         /// <summary>
