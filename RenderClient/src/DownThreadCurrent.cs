@@ -281,9 +281,7 @@ namespace RenderClient
                 responseStream = httpWebRequest.GetResponse().GetResponseStream();
                 byte[] btArray = new byte[bufferSize];
 
-                int contentSize = 0;
-
-                contentSize = responseStream.Read(btArray, 0, bufferSize);
+                int contentSize = responseStream.Read(btArray, 0, bufferSize);
 
                 _downloadBytes += contentSize;
 
@@ -386,7 +384,7 @@ namespace RenderClient
                             // Any ".zip" in the name is removed and one appended, so "shot" and
                             // "shot.zip" both give "shot.zip", and localpath becomes dpath +
                             // "shot.zip.tmp".
-                            rf.dfilename = rf.dfilename.Replace(".zip", "").ToString() + ".zip";
+                            rf.dfilename = rf.dfilename.Replace(".zip", "") + ".zip";
                             localpath = string.Format(rf.dpath + "{0}.tmp", rf.dfilename);
                         }
                     }
@@ -431,16 +429,13 @@ namespace RenderClient
                 baseUrl = rf.dDownloadUrl.Substring(0, rf.dDownloadUrl.IndexOf('/', rf.dDownloadUrl.IndexOf("//") + 2) + 1);
                 path = System.IO.Path.GetDirectoryName(rf.dDownloadUrl);
                 path = string.Empty;
-                string fileOne = "";
-                string zipFileTo = "";
-                fileOne = zipFileFrom;
-                zipFileTo = taskId + constValue.downSplit2;
+                string zipFileTo = taskId + constValue.downSplit2;
 
 
                 var dict = new System.Collections.Specialized.NameValueCollection
                 {
                     {"userId",constValue.usrm.LIST.People.id},
-                    {"zipFileFrom",fileOne},
+                    {"zipFileFrom",zipFileFrom},
                     {"zipFileTo",zipFileTo}
                 };
 
@@ -487,10 +482,9 @@ namespace RenderClient
 
                 for (int i = Convert.ToInt32(currentfile); i <= Convert.ToInt32(lenFile); i++)
                 {
-                    string url = "";
                     // The URL uses currentfile rather than i; both advance together because
                     // currentfile is only incremented after a part is saved.
-                    url = baseUrl + "output/" + taskId + constValue.downSplitf + "/" + currentfile + ".gz";
+                    string url = baseUrl + "output/" + taskId + constValue.downSplitf + "/" + currentfile + ".gz";
                     try
                     {
                         System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
