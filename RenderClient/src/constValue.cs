@@ -438,7 +438,7 @@ namespace RenderClient
         public static PluginsJsonM pjm = new PluginsJsonM();
 
         /// <summary>
-        /// Kept as a string, not a number.
+        /// Node count for a task (taskm.slaves), held as text and converted with Convert.ToInt32 where used.
         /// </summary>
         public static string cpuCount = "5";
 
