@@ -44,26 +44,26 @@ namespace RenderClient
         {
             // The range is expected as "begin*end*step", so the split yields three fields and the
             // third slot can be overwritten below.
-            string[] firstCrestThreeFrame = range.Split('*');
-            string end = firstCrestThreeFrame[1];
-            string begin = firstCrestThreeFrame[0];
+            string[] frames = range.Split('*');
+            string end = frames[1];
+            string begin = frames[0];
             // The span decides how many frames are returned: 0 gives only the first frame, 1 gives
             // first and last, and anything larger gives three entries.
-            int leng = Convert.ToInt32(end) - Convert.ToInt32(begin);
-            if (leng.Equals(0))
+            int span = Convert.ToInt32(end) - Convert.ToInt32(begin);
+            if (span.Equals(0))
             {
-                return new string[] { firstCrestThreeFrame[0] };
+                return new string[] { frames[0] };
             }
-            if (leng.Equals(1))
+            if (span.Equals(1))
             {
-                return new string[] { firstCrestThreeFrame[0], end };
+                return new string[] { frames[0], end };
             }
-            firstCrestThreeFrame[0] = begin;
-            // leng/2 is integer division. The middle entry is half the span after begin:
+            frames[0] = begin;
+            // span/2 is integer division. The middle entry is half the span after begin:
             // "10*20*1" gives 10, 15, 20.
-            firstCrestThreeFrame[1] = (Convert.ToInt32(begin) + leng / 2).ToString();
-            firstCrestThreeFrame[2] = end;
-            return firstCrestThreeFrame;
+            frames[1] = (Convert.ToInt32(begin) + span / 2).ToString();
+            frames[2] = end;
+            return frames;
         }
 
         /// <summary>
@@ -171,8 +171,8 @@ namespace RenderClient
             {
                 ComMethods.ZoneTagState = "STORAGE_WUXI"; 
             }
-            ScenariosAnalysisFileM ScenariosAnalysisFileMM = new ScenariosAnalysisFileM();
-            List<FileM> ussersM = ScenariosAnalysisFileMM.Select(ComMethods.ZoneTagState);
+            ScenariosAnalysisFileM analysisFiles = new ScenariosAnalysisFileM();
+            List<FileM> ussersM = analysisFiles.Select(ComMethods.ZoneTagState);
             return new ObservableCollection<FileM>(ussersM);
         }
 
@@ -191,19 +191,19 @@ namespace RenderClient
         {
             // The argument is the Hashtable built in LogSetting, and its keys must match the ones
             // written there.
-            Hashtable tmphta = (Hashtable)message;
-            string begin= Convert.ToString(tmphta["begin"]);
-            string filepath = Convert.ToString(tmphta["filepath"]);
-            string filespath = Convert.ToString(tmphta["filespath"]);
-            string str = Convert.ToString(tmphta["str"]);
-            string fileName = Convert.ToString(tmphta["fileName"]);
-            string zippath = Convert.ToString(tmphta["zippath"]);
+            Hashtable analysisArgs = (Hashtable)message;
+            string begin= Convert.ToString(analysisArgs["begin"]);
+            string filepath = Convert.ToString(analysisArgs["filepath"]);
+            string filespath = Convert.ToString(analysisArgs["filespath"]);
+            string appDir = Convert.ToString(analysisArgs["str"]);
+            string fileName = Convert.ToString(analysisArgs["fileName"]);
+            string zippath = Convert.ToString(analysisArgs["zippath"]);
             string outfile = zippath;
             // For Maya (type "0") the results go to the separate "outfile" entry. For 3ds Max they
             // go to the zip path itself.
-            if (Convert.ToString(tmphta["type"]).Equals("0"))
+            if (Convert.ToString(analysisArgs["type"]).Equals("0"))
             {
-                outfile = Convert.ToString(tmphta["outfile"]);
+                outfile = Convert.ToString(analysisArgs["outfile"]);
             }
             var filetype = FileExtension(filepath);
             // This flag stays true while an analysis tool runs. A file with any other extension
@@ -211,16 +211,16 @@ namespace RenderClient
             ComMethods.ExistAnalysis = true;//判断是否存在分析工具启动
             if (filetype == 0)
             {
-                  begin = MayaAnalysis(tmphta,begin,filepath,str,fileName,outfile,ComMethods.ZoneTagState);
+                  begin = MayaAnalysis(analysisArgs,begin,filepath,appDir,fileName,outfile,ComMethods.ZoneTagState);
             }
             else if (filetype == 1)
             {
-                begin = DmaxAnalysis(tmphta, begin, filepath, str, fileName, outfile,ComMethods.ZoneTagState);
+                begin = DmaxAnalysis(analysisArgs, begin, filepath, appDir, fileName, outfile,ComMethods.ZoneTagState);
             }
             ComMethods.ExistAnalysis =false;//判断分析工具关闭;
         }
 
-        private int DmaxScript(string filepath, string str, string zippath, Hashtable ht,string begin,string fileName,ref string appversion)
+        private int DmaxScript(string filepath, string appDir, string zippath, Hashtable ht,string begin,string fileName,ref string appversion)
         {
             ApplicationM appm = new ApplicationM();
             string zippaths = zippath;
@@ -231,10 +231,10 @@ namespace RenderClient
                 BinaryReader settingUsr = new BinaryReader(settingUs, Encoding.GetEncoding("gb2312"));
                 byte[] data = new byte[settingUs.Length];
                 settingUsr.Read(data, 0, Convert.ToInt32(settingUs.Length));
-                string readWorkSG = Encoding.GetEncoding("gb2312").GetString(data);
+                string settingsJson = Encoding.GetEncoding("gb2312").GetString(data);
 
                 ComMethods comMethods = new ComMethods();
-                SettingsDMaxM m_SettingM = comMethods.Deserialize<SettingsDMaxM>(readWorkSG);
+                SettingsDMaxM m_SettingM = comMethods.Deserialize<SettingsDMaxM>(settingsJson);
                 appm.appVersion = m_SettingM.appVersion;
                 appm.realAppVersion = m_SettingM.realAppVersion;
                 appversion = appm.appVersion;
@@ -255,7 +255,7 @@ namespace RenderClient
             {
                 // The fallback uses the declared appVersion instead. If neither lookup has a
                 // configured path, the file is marked as failed (-1).
-                mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 1).FirstOrDefault(itme => itme.app == (appm.appVersion.Length >= 4 ? appm.appVersion.Substring(0, 4) : "") && itme.appType == 1);
+                mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 1).FirstOrDefault(item => item.app == (appm.appVersion.Length >= 4 ? appm.appVersion.Substring(0, 4) : "") && item.appType == 1);
                 if (mysetting != null && !string.IsNullOrEmpty(mysetting.path))
                 {
                     dmaxfx(filepath, zippath, mysetting);
@@ -294,14 +294,14 @@ namespace RenderClient
             {
                 string maxexe = ss.path;
                 maxexe = "\"" + maxexe + "\"";
-                string filepaths = "\"" + filepath + "\"";
+                string sceneArg = "\"" + filepath + "\"";
                 string scriptfilepath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "py", "dist", "analize.ms");
                 // The MaxScript exists in decrypted form only while the batch run lasts. It is
                 // deleted once the process has exited.
                 AesEncryptHelper.DecryptFile(constValue._Max_filePath, scriptfilepath, "SCRIPT_KEY_PLACEHOLDER");
-                string m_stript = "\"" + scriptfilepath + "\"";
-                string ziptosddd = "\"" + zippath + "\"";
-                ProcessStartInfo startInfo = new ProcessStartInfo(runPath, maxexe + " " + filepaths + " " + m_stript + " " + ziptosddd);
+                string scriptArg = "\"" + scriptfilepath + "\"";
+                string outDirArg = "\"" + zippath + "\"";
+                ProcessStartInfo startInfo = new ProcessStartInfo(runPath, maxexe + " " + sceneArg + " " + scriptArg + " " + outDirArg);
                 proc.StartInfo = startInfo;
                 proc.Start();
                 // Waiting here makes sure the output files are complete before DmaxScript returns
@@ -314,7 +314,7 @@ namespace RenderClient
             }
         }
 
-        private string DmaxAnalysis(Hashtable ht,string begin, string filepath, string str, string fileName, string zippath, string zonetag)
+        private string DmaxAnalysis(Hashtable ht,string begin, string filepath, string appDir, string fileName, string zippath, string zonetag)
         {
             try
             {
@@ -342,11 +342,11 @@ namespace RenderClient
                 proc.Start();
                 // Standard output is drained before WaitForExit. Reversing the order can hang once
                 // the child fills the redirected pipe buffer.
-                string mystr = proc.StandardOutput.ReadToEnd();
+                string output = proc.StandardOutput.ReadToEnd();
                 proc.WaitForExit();
      
                 string appversion = "";
-                if (DmaxScript(filepath, str, zippath, ht, begin,fileName, ref appversion) == 0)
+                if (DmaxScript(filepath, appDir, zippath, ht, begin,fileName, ref appversion) == 0)
                 {
                     return "";
                 }
@@ -440,7 +440,7 @@ namespace RenderClient
                 StringBuilder sb = new StringBuilder();
    
 
-                string tmpFilePath = " 全部文件";
+                string groupLabel = " 全部文件";
                 for (int i = 0; i < unfileList.Count(); i++)
                 {
                     // Each remaining line is split on ';' and its second field is used as the file
@@ -448,7 +448,7 @@ namespace RenderClient
                     string[] tmpFileItem = unfileList.ElementAt(i).Split(';');
                     // Each entry becomes the group label, then the separator, then the file field,
                     // then ';', e.g. " 全部文件" + splitStr + "a.jpg;".
-                    sb.Append(tmpFilePath + constValue.splitStr + tmpFileItem[1] + ";");
+                    sb.Append(groupLabel + constValue.splitStr + tmpFileItem[1] + ";");
                 }
 
                 ht.Add("unfilelist", System.Convert.ToString(sb));
@@ -468,7 +468,7 @@ namespace RenderClient
         /// <summary>
         /// Maya分析方法
         /// </summary>
-        private string MayaAnalysis(Hashtable ht, string begin, string filepath, string str, string fileName, string zippath, string zonetag)
+        private string MayaAnalysis(Hashtable ht, string begin, string filepath, string appDir, string fileName, string zippath, string zonetag)
         {
             try
             {
@@ -478,28 +478,28 @@ namespace RenderClient
 
                 // This helper run produces the applications JSON. Its version and plugin list
                 // decide which Maya to launch and which environment to pass.
-                ApplicationM appm = mayaPython(filepath, zippath, fileName);
+                ApplicationM appInfo = mayaPython(filepath, zippath, fileName);
                 Dictionary<string, object> dic_env = null;
                 //非单机版时获取插件信息
                 if (constValue.Plug_select == "maya")
                 {
-                    if (!string.IsNullOrEmpty(constValue.Plug_content) && appm.error == 0)
+                    if (!string.IsNullOrEmpty(constValue.Plug_content) && appInfo.error == 0)
                     {
-                        dic_env = SearchPlugInContent(appm, constValue.Plug_content, constValue.Plug_select);
+                        dic_env = SearchPlugInContent(appInfo, constValue.Plug_content, constValue.Plug_select);
                     }
 
                 }
 
                 // The lookup order matches the 3ds Max path: realAppVersion first, then
                 // appVersion, each cut to its first four characters.
-                SoftwareSetting mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 0).FirstOrDefault(itme => itme.app == (appm.realAppVersion.Length >= 4 ? appm.realAppVersion.Substring(0, 4) : ""));
+                SoftwareSetting mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 0).FirstOrDefault(item => item.app == (appInfo.realAppVersion.Length >= 4 ? appInfo.realAppVersion.Substring(0, 4) : ""));
                 if (mysetting != null && !string.IsNullOrEmpty(mysetting.path))
                 {
                     begin = mayafx(begin, filepath, fileName, zippath, mysetting, dic_env);
                 }
                 else
                 {
-                    mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 0).FirstOrDefault(itme => itme.app == (appm.appVersion.Length >= 4 ? appm.appVersion.Substring(0, 4) : ""));
+                    mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 0).FirstOrDefault(item => item.app == (appInfo.appVersion.Length >= 4 ? appInfo.appVersion.Substring(0, 4) : ""));
                     if (mysetting != null && !string.IsNullOrEmpty(mysetting.path))
                     {
                         begin = mayafx(begin, filepath, fileName, zippath, mysetting, dic_env);
@@ -512,13 +512,13 @@ namespace RenderClient
                         // appVersion must have at least four leading digits here. Otherwise
                         // Substring or the conversion throws, and the outer catch marks the file
                         // as failed.
-                        if (Convert.ToInt16(appm.appVersion.Substring(0, 4)) >= 2010)
+                        if (Convert.ToInt16(appInfo.appVersion.Substring(0, 4)) >= 2010)
                         {
-                            MessageBox.Show("分析" + fileName + "出错。请安装" + appversionx + appm.appVersion + "。并在设置画面选择mayabatch.exe路径(在maya安装路径下)。");
+                            MessageBox.Show("分析" + fileName + "出错。请安装" + appversionx + appInfo.appVersion + "。并在设置画面选择mayabatch.exe路径(在maya安装路径下)。");
                         }
                         else
                         {
-                            MessageBox.Show("分析" + fileName + "出错。不支持" + appversionx + appm.appVersion + "版本的文件。");
+                            MessageBox.Show("分析" + fileName + "出错。不支持" + appversionx + appInfo.appVersion + "版本的文件。");
                         }
 
                     } 
@@ -572,7 +572,7 @@ namespace RenderClient
 
             sb.AppendLine();
             string selectStr = sb.ToString();
-            string str = Path.Combine(constValue._OSPath, "BRIBEVAN", "Script");
+            string scriptDir = Path.Combine(constValue._OSPath, "BRIBEVAN", "Script");
 
             new PluginsM().SelectIsCheck();
             //检查文件调用脚本
@@ -588,10 +588,10 @@ namespace RenderClient
                 File.Create(outfile).Close();
             }
 
-            string Scene = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"py","dist", "getFiles.mel");
+            string melScript = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"py","dist", "getFiles.mel");
             // The MEL script is decrypted only for this run and deleted after Maya exits.
-            AesEncryptHelper.DecryptFile(constValue._Maya_filePath, Scene, "SCRIPT_KEY_PLACEHOLDER");
-            string mayaArgs = "-batch -file \"" + filepath + "\" -script \"" + Scene + "\" 1 \"" + zippath + "\"";
+            AesEncryptHelper.DecryptFile(constValue._Maya_filePath, melScript, "SCRIPT_KEY_PLACEHOLDER");
+            string mayaArgs = "-batch -file \"" + filepath + "\" -script \"" + melScript + "\" 1 \"" + zippath + "\"";
             proc.StartInfo.Arguments = mayaArgs;
             if (constValue.Plug_select == "maya")
             {
@@ -606,13 +606,13 @@ namespace RenderClient
             proc.Start();
             // Output is read fully before WaitForExit, as in DmaxAnalysis, so a full pipe cannot
             // block the batch process.
-            string mystr = proc.StandardOutput.ReadToEnd();
-            LogHelper.WriteLockLog("cmd指令:"+mystr, true);
+            string output = proc.StandardOutput.ReadToEnd();
+            LogHelper.WriteLockLog("cmd指令:"+output, true);
             proc.WaitForExit();
             proc.Close();
-            if (File.Exists(Scene))
+            if (File.Exists(melScript))
             {
-                File.Delete(Scene);
+                File.Delete(melScript);
             }
             using (FileStream file = new System.IO.FileStream(filepath, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
@@ -663,7 +663,7 @@ namespace RenderClient
             // back once the process has exited.
             proc.StartInfo.Arguments = "\"" + Inpath + "\" \"" + Outpath + "\"";
             proc.Start();
-            string mystr = proc.StandardOutput.ReadToEnd();
+            string output = proc.StandardOutput.ReadToEnd();
             proc.WaitForExit();
             proc.Close();
 
@@ -674,17 +674,17 @@ namespace RenderClient
             using (FileStream file = new System.IO.FileStream(path, System.IO.FileMode.Open, FileAccess.Read))
 
             {
-                BinaryReader reader1 = new BinaryReader(file);
+                BinaryReader reader = new BinaryReader(file);
 
                 byte[] data = new byte[file.Length];
 
-                reader1.Read(data, 0, Convert.ToInt32(file.Length));
+                reader.Read(data, 0, Convert.ToInt32(file.Length));
 
               // The JSON is decoded with the system ANSI code page, not UTF-8.
-              string tempstr = Encoding.Default.GetString(data);
+              string json = Encoding.Default.GetString(data);
 
-               JavaScriptSerializer Nvjs = new JavaScriptSerializer();
-               ApplicationM sm = (ApplicationM)Nvjs.Deserialize(tempstr, typeof(ApplicationM));
+               JavaScriptSerializer serializer = new JavaScriptSerializer();
+               ApplicationM sm = (ApplicationM)serializer.Deserialize(json, typeof(ApplicationM));
                return sm;
             }
         }
@@ -708,36 +708,36 @@ namespace RenderClient
 
 
 
-            Hashtable Ht = new Hashtable();
+            Hashtable analysisArgs = new Hashtable();
             // The keys written here are exactly the ones Threadrun reads. Only the Maya branch
             // adds "outfile", and only the 3ds Max branch adds "zipFrom".
             if (Convert.ToString(hta["type"]).Equals("1"))
             {
                 #region dmax
-                Ht.Add("filepath", filepath);
-                Ht.Add("filespath", outfile);
-                Ht.Add("str", str);
-                Ht.Add("fileName", fileName);
-                Ht.Add("zippath", zippath);
-                Ht.Add("zipFrom", Convert.ToString(hta["zipFrom"]));
-                Ht.Add("type", "1");
-                Ht.Add("begin", Convert.ToString(hta["begin"]));
+                analysisArgs.Add("filepath", filepath);
+                analysisArgs.Add("filespath", outfile);
+                analysisArgs.Add("str", str);
+                analysisArgs.Add("fileName", fileName);
+                analysisArgs.Add("zippath", zippath);
+                analysisArgs.Add("zipFrom", Convert.ToString(hta["zipFrom"]));
+                analysisArgs.Add("type", "1");
+                analysisArgs.Add("begin", Convert.ToString(hta["begin"]));
                 #endregion dmax
             }
             else
             {
                 #region maya
-                Ht.Add("filepath", filepath);
-                string fileName1 = Path.GetFileName(filepath);
+                analysisArgs.Add("filepath", filepath);
+                string sceneName = Path.GetFileName(filepath);
                 // This is the scene's folder, made by removing the file name from the path. If the
                 // same name also appears in a folder name, that part is removed as well.
-                Ht.Add("filespath", filepath.Replace(fileName1, ""));
-                Ht.Add("str", str);
-                Ht.Add("fileName", fileName);
-                Ht.Add("zippath", zippath);
-                Ht.Add("outfile", outfile);
-                Ht.Add("type", "0");
-                Ht.Add("begin", Convert.ToString(hta["begin"]));
+                analysisArgs.Add("filespath", filepath.Replace(sceneName, ""));
+                analysisArgs.Add("str", str);
+                analysisArgs.Add("fileName", fileName);
+                analysisArgs.Add("zippath", zippath);
+                analysisArgs.Add("outfile", outfile);
+                analysisArgs.Add("type", "0");
+                analysisArgs.Add("begin", Convert.ToString(hta["begin"]));
                 #endregion maya
             }
             // The analysis runs on a background thread, so it does not keep the process alive when
@@ -745,7 +745,7 @@ namespace RenderClient
             new Thread(new ParameterizedThreadStart(Threadrun))
             {
                 IsBackground = true
-            }.Start(Ht);
+            }.Start(analysisArgs);
 
             return sm;
         }
@@ -763,12 +763,12 @@ namespace RenderClient
                 // frameRange holds three '*'-separated fields, "begin*end*step", and resolution
                 // holds "width*height".
                 string[] settingsframe = tmpsettings.frameRange.Split('*');
-                FrameM senobj = new FrameM();
-                senobj.Begin = settingsframe[0];
-                senobj.End = settingsframe[1];
+                FrameM frame = new FrameM();
+                frame.Begin = settingsframe[0];
+                frame.End = settingsframe[1];
 
                 sm.TackSetting.CheckNum = "5";
-                sm.TackSetting.Frame = senobj;
+                sm.TackSetting.Frame = frame;
                 sm.TackSetting.FrameSpace = settingsframe[2];
                 sm.TackSetting.With = tmpsettings.resolution.Split('*')[0];
                 sm.TackSetting.Hight = tmpsettings.resolution.Split('*')[1];
@@ -842,12 +842,12 @@ namespace RenderClient
             // Unlike the 3ds Max variant, this one needs non-null settings and application data.
             // SelectDbLog checks for null before calling it.
             string[] settingsframe = tmpsettings.frameRange.Split('*');
-            FrameM senobj = new FrameM();
-            senobj.Begin = settingsframe[0];
-            senobj.End = settingsframe[1];
+            FrameM frame = new FrameM();
+            frame.Begin = settingsframe[0];
+            frame.End = settingsframe[1];
 
             sm.TackSetting.CheckNum = "5";
-            sm.TackSetting.Frame = senobj;
+            sm.TackSetting.Frame = frame;
             sm.TackSetting.FrameSpace = settingsframe[2];
             sm.TackSetting.With = tmpsettings.resolution.Split('*')[0];
             sm.TackSetting.Hight = tmpsettings.resolution.Split('*')[1];
@@ -952,29 +952,29 @@ namespace RenderClient
         public ApplicationM ReadApplications(string applicationslog, string filepath, string fileName, ref string begin)
         {
             string extension = Path.GetExtension(filepath);
-            FileStream Us = new System.IO.FileStream(applicationslog, FileMode.Open, FileAccess.Read);
+            FileStream stream = new System.IO.FileStream(applicationslog, FileMode.Open, FileAccess.Read);
 
-            BinaryReader Usr = new BinaryReader(Us);
-            byte[] data = new byte[Us.Length];
-            Usr.Read(data, 0, Convert.ToInt32(Us.Length));
+            BinaryReader reader = new BinaryReader(stream);
+            byte[] data = new byte[stream.Length];
+            reader.Read(data, 0, Convert.ToInt32(stream.Length));
 
             //application.json数据库存储
-            string readWorkAP = Encoding.Default.GetString(data);
+            string applicationsJson = Encoding.Default.GetString(data);
 
             //ScenariosAnalysisM 解析
-            JavaScriptSerializer Nvjs = new JavaScriptSerializer();
-            ApplicationM tmpApplication = (ApplicationM)Nvjs.Deserialize(readWorkAP, typeof(ApplicationM));
-            if (!string.IsNullOrEmpty(readWorkAP))
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            ApplicationM tmpApplication = (ApplicationM)serializer.Deserialize(applicationsJson, typeof(ApplicationM));
+            if (!string.IsNullOrEmpty(applicationsJson))
             {
                 // The stored zip path is the scene's folder plus zipdic, plus the file name
                 // without extension plus ziptype. For C:\s\a.mb this is C:\s + zipdic + \a +
                 // ziptype.
-                new ApplicationM().Insert(fileName, filepath.Replace("\\" + fileName, "") + constValue.zipdic + "\\" + fileName.Replace(extension, "") + constValue.ziptype, readWorkAP,ref begin);
+                new ApplicationM().Insert(fileName, filepath.Replace("\\" + fileName, "") + constValue.zipdic + "\\" + fileName.Replace(extension, "") + constValue.ziptype, applicationsJson,ref begin);
             }
 
 
-            Usr.Close();
-            Us.Close();
+            reader.Close();
+            stream.Close();
 
             return tmpApplication;
         }
@@ -990,8 +990,8 @@ namespace RenderClient
                 ComMethods comMethod = new ComMethods();
 
                 //json字符串解析
-                JavaScriptSerializer Nvjs = new JavaScriptSerializer();
-                ApplicationM appM = (ApplicationM)Nvjs.Deserialize(application, typeof(ApplicationM));
+                JavaScriptSerializer serializer = new JavaScriptSerializer();
+                ApplicationM appM = (ApplicationM)serializer.Deserialize(application, typeof(ApplicationM));
 
                 string setting = Convert.ToString(dt.Rows[0]["settings"]);
 
@@ -1018,10 +1018,10 @@ namespace RenderClient
                 ComMethods comMethod = new ComMethods();
                 string application = Convert.ToString(dt.Rows[0]["applications"]);
 
-                JavaScriptSerializer Nvjs = new JavaScriptSerializer();
+                JavaScriptSerializer serializer = new JavaScriptSerializer();
                 string setting = Convert.ToString(dt.Rows[0]["settings"]);
 
-                SettingsDMaxM tmpSettingsM = Nvjs.Deserialize<SettingsDMaxM>(setting);
+                SettingsDMaxM tmpSettingsM = serializer.Deserialize<SettingsDMaxM>(setting);
 
                 ConvertDmaxScenariosAnalysisM(sm, null, tmpSettingsM, null);
             }
@@ -1168,13 +1168,13 @@ namespace RenderClient
                             string key = de.Key.ToString();
                             if (content_item.Key == key)
                             {
-                                foreach (Dictionary<string, object> appvsion in (object[])content_item.Value)
+                                foreach (Dictionary<string, object> versionEntry in (object[])content_item.Value)
                                 {
                                     // An entry applies only when both the plugin version and the
                                     // scene's full appVersion string match exactly.
-                                    if (appvsion["version"].ToString() == de.Value.ToString() && appvsion["appVersion"].ToString() == appm.appVersion)
+                                    if (versionEntry["version"].ToString() == de.Value.ToString() && versionEntry["appVersion"].ToString() == appm.appVersion)
                                     {
-                                        foreach (Dictionary<string, object> item_env in (object[])appvsion["env"])
+                                        foreach (Dictionary<string, object> item_env in (object[])versionEntry["env"])
                                         {
                                             foreach (KeyValuePair<string, object> kv in item_env)
                                             {
