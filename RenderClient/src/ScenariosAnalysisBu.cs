@@ -31,8 +31,7 @@ namespace RenderClient
             {
                 setting = Convert.ToString(m_DataTable.Rows[0]["setting"]);
             }
-            ComMethods comMethod = new ComMethods();
-            return comMethod.Deserialize<SettingM>(setting);
+            return new ComMethods().Deserialize<SettingM>(setting);
         }
 
         /// <summary>
@@ -172,8 +171,7 @@ namespace RenderClient
                 ComMethods.ZoneTagState = "STORAGE_WUXI"; 
             }
             ScenariosAnalysisFileM analysisFiles = new ScenariosAnalysisFileM();
-            List<FileM> ussersM = analysisFiles.Select(ComMethods.ZoneTagState);
-            return new ObservableCollection<FileM>(ussersM);
+            return new ObservableCollection<FileM>(analysisFiles.Select(ComMethods.ZoneTagState));
         }
 
         public void SubmitTask(FileM fm)
@@ -223,10 +221,9 @@ namespace RenderClient
         private int DmaxScript(string filepath, string appDir, string zippath, Hashtable ht,string begin,string fileName,ref string appversion)
         {
             ApplicationM appm = new ApplicationM();
-            string zippaths = zippath;
             // The settings file was written by the earlier analyze run, and this run is only used
             // to learn the scene's app version.
-            using (FileStream settingUs = System.IO.File.Open(zippaths + Path.DirectorySeparatorChar + constValue.settings, FileMode.Open))
+            using (FileStream settingUs = System.IO.File.Open(zippath + Path.DirectorySeparatorChar + constValue.settings, FileMode.Open))
             {
                 BinaryReader settingUsr = new BinaryReader(settingUs, Encoding.GetEncoding("gb2312"));
                 byte[] data = new byte[settingUs.Length];
@@ -242,11 +239,10 @@ namespace RenderClient
                 settingUs.Dispose();
             }
 
-            SoftwareSetting mysetting = null;
             // First look for an installed 3ds Max whose version matches the first four characters
             // of realAppVersion. Versions shorter than four characters match only an entry whose
             // app is "".
-            mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 1).FirstOrDefault(c => c.app == (appm.realAppVersion.Length >= 4 ? appm.realAppVersion.Substring(0, 4) : ""));
+            SoftwareSetting mysetting = constValue.globalSetting.SoftwareSetting.Where(a => a.appType == 1).FirstOrDefault(c => c.app == (appm.realAppVersion.Length >= 4 ? appm.realAppVersion.Substring(0, 4) : ""));
             if (mysetting != null && !string.IsNullOrEmpty(mysetting.path))
             {
                 dmaxfx(filepath, zippath, mysetting);
@@ -355,12 +351,10 @@ namespace RenderClient
                 // as failed.
                 using (FileStream file = new System.IO.FileStream(filepath, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    FileStream browse = file;
-                    browse.Dispose();
+                    file.Dispose();
                 }
 
-                string zippaths = zippath + Path.DirectorySeparatorChar;
-                if (!ReadDmaxLog(zippaths, fileName, ref begin, ht, appversion))
+                if (!ReadDmaxLog(zippath + Path.DirectorySeparatorChar, fileName, ref begin, ht, appversion))
                 {
                     // A failed log import is turned into an exception, so it takes the same
                     // failure path as every other error.
@@ -507,8 +501,7 @@ namespace RenderClient
                     else
                     {
                         new ApplicationM().UpdateStart(ht, "-1", begin);
-                        String appversionx = "";
-                        appversionx = "MaYa";
+                        String appversionx = "MaYa";
                         // appVersion must have at least four leading digits here. Otherwise
                         // Substring or the conversion throws, and the outer catch marks the file
                         // as failed.
@@ -616,8 +609,7 @@ namespace RenderClient
             }
             using (FileStream file = new System.IO.FileStream(filepath, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
-                FileStream browse = file;
-                browse.Dispose();
+                file.Dispose();
             }
 
             string applications = zippath + @"\" + constValue.applications;
@@ -684,8 +676,7 @@ namespace RenderClient
               string json = Encoding.Default.GetString(data);
 
                JavaScriptSerializer serializer = new JavaScriptSerializer();
-               ApplicationM sm = (ApplicationM)serializer.Deserialize(json, typeof(ApplicationM));
-               return sm;
+               return (ApplicationM)serializer.Deserialize(json, typeof(ApplicationM));
             }
         }
 
@@ -820,8 +811,7 @@ namespace RenderClient
                     {
                         string key = Convert.ToString(de.Key);
                         Value = Convert.ToString(de.Value);
-                        string aa = key + " " + Value;
-                        mPI.PlugIn = aa;
+                        mPI.PlugIn = key + " " + Value;
                     }
                     sm.TackSetting.PlugIn.Add(mPI);
                 }
@@ -836,8 +826,7 @@ namespace RenderClient
         /// <returns>ScenariosAnalysisM</returns>
         private ScenariosAnalysisM ConvertScenariosAnalysisM(ScenariosAnalysisM sm, ApplicationM tmpApplication, SettingM tmpsettings)
         {
-            int Count = 0;
-            Count = sm.CheckRetroaction.Count;
+            int Count = sm.CheckRetroaction.Count;
             for (int i = 0; i < Count; i++) sm.CheckRetroaction.RemoveAt(0);
             // Unlike the 3ds Max variant, this one needs non-null settings and application data.
             // SelectDbLog checks for null before calling it.
@@ -915,8 +904,7 @@ namespace RenderClient
                 {
                     string key = Convert.ToString(de.Key);
                     Value = Convert.ToString(de.Value);
-                    string aa = key + " " + Value;
-                    mPI.PlugIn = aa;
+                    mPI.PlugIn = key + " " + Value;
                 }
                 sm.TackSetting.PlugIn.Add(mPI);
             }
@@ -1031,9 +1019,9 @@ namespace RenderClient
         private void ReadAnalysis(ApplicationM tmpApplication, string analysislog, string fileName, string begin)
         {
             string readAnalysis = File.ReadAllText(analysislog);
-            if (!string.IsNullOrEmpty(Convert.ToString(readAnalysis)))
+            if (!string.IsNullOrEmpty(readAnalysis))
             {
-                new AnalysisM().UpdateAnalysis(fileName, Convert.ToString(readAnalysis), begin);
+                new AnalysisM().UpdateAnalysis(fileName, readAnalysis, begin);
             }
         }
 
@@ -1042,8 +1030,7 @@ namespace RenderClient
             LogPageSetting lps = new LogPageSetting();
             lps.filename = fm.filename;
             lps.begin = fm.begin;
-            DataTable dtl = lps.Select();
-            return dtl;
+            return lps.Select();
         }
 
 
