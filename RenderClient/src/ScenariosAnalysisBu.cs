@@ -700,7 +700,7 @@ namespace RenderClient
 
 
             Hashtable analysisArgs = new Hashtable();
-            // The keys written here are exactly the ones Threadrun reads. Only the Maya branch
+            // Threadrun reads every key written here except "zipFrom". Only the Maya branch
             // adds "outfile", and only the 3ds Max branch adds "zipFrom".
             if (Convert.ToString(hta["type"]).Equals("1"))
             {
