@@ -134,7 +134,7 @@ namespace RenderClient
         {
             constValue.globalSetting.SoftwareSetting.Clear();
 
-            string registData;
+            string installDir;
             PluginsM plm = new PluginsM();
             //关键位置
             Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.Registry.LocalMachine;
@@ -148,18 +148,18 @@ namespace RenderClient
             }
             foreach (SoftWareDetail swd in constValue.RegistryKeyPaths.SoftWares)
             {
-                Microsoft.Win32.RegistryKey roles = hklm.OpenSubKey(swd.path);
-                if(roles != null)
+                Microsoft.Win32.RegistryKey mayaKey = hklm.OpenSubKey(swd.path);
+                if(mayaKey != null)
                 {
-                    registData = Convert.ToString(roles.GetValue("MAYA_INSTALL_LOCATION"));
-                    if (constValue.globalSetting.SoftwareSetting.Where(s => s.name == swd.name && s.path == registData + constValue.SoftWare).ToList().Count == 0)
+                    installDir = Convert.ToString(mayaKey.GetValue("MAYA_INSTALL_LOCATION"));
+                    if (constValue.globalSetting.SoftwareSetting.Where(s => s.name == swd.name && s.path == installDir + constValue.SoftWare).ToList().Count == 0)
                     {
                         SoftwareSetting ss = new SoftwareSetting();
                         ss.auto = swd.ischeck;
                         ss.appType = 0;
                         ss.name = swd.name;
                         ss.app = swd.path.Split('\\').Length == 6 ? swd.path.Split('\\')[3] : "";
-                        ss.path = registData + "bin\\" + constValue.SoftWare;
+                        ss.path = installDir + "bin\\" + constValue.SoftWare;
                         if (constValue.globalSetting.SoftwareSetting.Where(p => p.name == ss.name && p.path == ss.path).ToList().Count == 0)
                         {
                             constValue.globalSetting.SoftwareSetting.Add(ss);
@@ -178,31 +178,31 @@ namespace RenderClient
 
             foreach (SoftWareDetail swd in constValue.RegistryKeyPaths.SoftMaxWares)
             {
-                Microsoft.Win32.RegistryKey aimeri = hklm.OpenSubKey(swd.path);
-                if (aimeri != null)
-                    foreach (string str in aimeri.GetSubKeyNames())
+                Microsoft.Win32.RegistryKey maxKey = hklm.OpenSubKey(swd.path);
+                if (maxKey != null)
+                    foreach (string subKeyName in maxKey.GetSubKeyNames())
                     {
-                        if (str.Contains("MAX"))
+                        if (subKeyName.Contains("MAX"))
                         {
-                            swd.path = swd.path + "\\" + str;
+                            swd.path = swd.path + "\\" + subKeyName;
                         }
                     }
-                Microsoft.Win32.RegistryKey aimeriReal = hklm.OpenSubKey(swd.path);
-                if (aimeriReal != null)
+                Microsoft.Win32.RegistryKey maxInstallKey = hklm.OpenSubKey(swd.path);
+                if (maxInstallKey != null)
                 {
-                    registData = Convert.ToString(aimeriReal.GetValue("Installdir"));
-                    if (constValue.globalSetting.SoftwareSetting.Where(s => s.name == swd.name && s.path == registData + constValue.SoftWare).ToList().Count == 0)
+                    installDir = Convert.ToString(maxInstallKey.GetValue("Installdir"));
+                    if (constValue.globalSetting.SoftwareSetting.Where(s => s.name == swd.name && s.path == installDir + constValue.SoftWare).ToList().Count == 0)
                     {
                         SoftwareSetting ss = new SoftwareSetting();
                         ss.auto = swd.ischeck;
                         ss.appType = 1;
                         ss.name = swd.name;
                         string year = "";
-                        string start = "20";
-                        int end = Convert.ToInt32(swd.path.Split('\\')[3].Substring(0, 2)) - 2;
-                        year = start + end;
+                        string century = "20";
+                        int shortYear = Convert.ToInt32(swd.path.Split('\\')[3].Substring(0, 2)) - 2;
+                        year = century + shortYear;
                         ss.app = year;
-                        ss.path = registData + constValue.SoftMaxWare;
+                        ss.path = installDir + constValue.SoftMaxWare;
                         if (constValue.globalSetting.SoftwareSetting.Where(p => p.name == ss.name && p.path == ss.path).ToList().Count == 0)
                         {
                             constValue.globalSetting.SoftwareSetting.Add(ss);
@@ -221,7 +221,7 @@ namespace RenderClient
         public static PagingGdM DedlineTaskConvert(string str, int rqtype)
         {
             PagingGdM pm = new PagingGdM();
-            List<DedLineRM> dlm = new List<DedLineRM>();
+            List<DedLineRM> jobs = new List<DedLineRM>();
             if (!string.IsNullOrEmpty(str))
             {
                 if (str != "timeOut")
@@ -230,38 +230,38 @@ namespace RenderClient
                     var strs = System.Text.RegularExpressions.Regex.Split(str, "&", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                     if (strs.Length > 3)
                     {
-                        string tnum = strs[3];
-                        pm.Total = string.IsNullOrEmpty(tnum) ? 0 : Convert.ToInt32(tnum);
+                        string total = strs[3];
+                        pm.Total = string.IsNullOrEmpty(total) ? 0 : Convert.ToInt32(total);
                         if (!string.IsNullOrEmpty(strs[0]))
                         {
-                            string[] taskfirst = strs[0].Split(constValue.jobSplit, StringSplitOptions.RemoveEmptyEntries);
-                            foreach (var first in taskfirst)
+                            string[] jobTexts = strs[0].Split(constValue.jobSplit, StringSplitOptions.RemoveEmptyEntries);
+                            foreach (var jobText in jobTexts)
                             {
-                                var seconds = first.Split(constValue.jobSplitTwo, StringSplitOptions.RemoveEmptyEntries);
+                                var fields = jobText.Split(constValue.jobSplitTwo, StringSplitOptions.RemoveEmptyEntries);
                                 DedLineRM dlr = new DedLineRM();
-                                foreach (var item in seconds)
+                                foreach (var field in fields)
                                 {
-                                    var third = item.Split(constValue.jobSplitThree, StringSplitOptions.RemoveEmptyEntries);
-                                    foreach (PropertyInfo mesItem in dlr.GetType().GetProperties())
+                                    var keyValue = field.Split(constValue.jobSplitThree, StringSplitOptions.RemoveEmptyEntries);
+                                    foreach (PropertyInfo prop in dlr.GetType().GetProperties())
                                     {
-                                        if (third[0].Equals(mesItem.Name))
+                                        if (keyValue[0].Equals(prop.Name))
                                         {
-                                            if (third.Length <= 1)
+                                            if (keyValue.Length <= 1)
                                             {
                                                 break;
                                             }
-                                            if (mesItem.Name.Equals("loadUrl"))
+                                            if (prop.Name.Equals("loadUrl"))
                                             {
-                                                mesItem.SetValue(dlr, third[1] + ":" + third[2] + "=" + third[3]);
+                                                prop.SetValue(dlr, keyValue[1] + ":" + keyValue[2] + "=" + keyValue[3]);
                                                 break;
-                                            }else if (mesItem.Name.Equals("start_time"))
+                                            }else if (prop.Name.Equals("start_time"))
                                             {
-                                                mesItem.SetValue(dlr, third[1] + ":" + third[2] + ":" + third[3]);
+                                                prop.SetValue(dlr, keyValue[1] + ":" + keyValue[2] + ":" + keyValue[3]);
                                                 break;
                                             }
                                             else
                                             {
-                                                mesItem.SetValue(dlr, third[1]);
+                                                prop.SetValue(dlr, keyValue[1]);
                                                 break;
                                             }
 
@@ -269,7 +269,7 @@ namespace RenderClient
 
                                     }
                                 }
-                                dlm.Add(dlr);
+                                jobs.Add(dlr);
                             }
                         }
                         else
@@ -277,7 +277,7 @@ namespace RenderClient
                             return new PagingGdM();
                         }
                     }
-                    pm.DedLineRM = new ObservableCollection<DedLineRM>(dlm);
+                    pm.DedLineRM = new ObservableCollection<DedLineRM>(jobs);
                 }
                 else
                 {
