@@ -64,13 +64,11 @@ namespace RenderClient
             ht.Add("node_tag", wm.nodetag);
             ht.Add("filename", wm.name);
             ht.Add("pipeline", "draderia");
-            string json = cm.ScriptSerialize(ht);
-            request.AddParameter("sss", json, RestSharp.ParameterType.RequestBody);
+            request.AddParameter("sss", cm.ScriptSerialize(ht), RestSharp.ParameterType.RequestBody);
             request.AddHeader("token", UserMcs.token);
             request.AddHeader("userid", UserMcs.userId);
             RestSharp.IRestResponse response = client.Execute(request);
-            string str = response.Content;
-            return cm.ScriptDeserialize<Hashtable>(str);
+            return cm.ScriptDeserialize<Hashtable>(response.Content);
         }
         /// <summary>
         /// 底线入口文件上传
@@ -110,8 +108,7 @@ namespace RenderClient
                 string dType = Convert.ToString(dt.Rows[0]["type"]);
             }
             string address = path["url"].ToString();
-            string log = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "log\\" + wm.name;
-            ef.Log = log;
+            ef.Log = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "log\\" + wm.name;
             ef.address = address + "/file";
             ef.fileNamePath = wm.path;
             ef.saveName = wm.name;
@@ -312,8 +309,7 @@ namespace RenderClient
         public static int Time()
         {
             DateTime timeStampDate = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            int timeStamp = (int)(DateTime.Now - timeStampDate).TotalSeconds;
-            return timeStamp;
+            return (int)(DateTime.Now - timeStampDate).TotalSeconds;
         }
 
         public string JsonSerialize(object o)
@@ -322,8 +318,7 @@ namespace RenderClient
             {
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(o.GetType());
                 serializer.WriteObject(ms, o);
-                byte[] json = ms.ToArray();
-                return Encoding.UTF8.GetString(json);
+                return Encoding.UTF8.GetString(ms.ToArray());
             }
         }
         public T ScriptDeserialize<T>(string strJson)
@@ -331,8 +326,7 @@ namespace RenderClient
             JavaScriptSerializer serializer = new JavaScriptSerializer(); //实例化序列化对象
             try
             {
-                T datadetail = serializer.Deserialize<T>(strJson);
-                return datadetail;
+                return serializer.Deserialize<T>(strJson);
             }
             catch (Exception e)
             {
@@ -344,8 +338,7 @@ namespace RenderClient
         public string ScriptSerialize<T>(T t)
         {
             JavaScriptSerializer serializer = new JavaScriptSerializer(); //实例化序列化对象
-            string json = serializer.Serialize(t);
-            return json;
+            return serializer.Serialize(t);
         }
         /// <summary>
         /// JsonConvert.DeserializeObject<List<把数组里面的子类完全展开>>(jsonstr);
