@@ -338,7 +338,7 @@ namespace RenderClient
                         // RegionRendering "0" means a whole-frame render with no extra parameters.
                         // Any other value sends the region box as extra_parameters under
                         // applications.
-                        bool jsonrendtype = json.RegionRendering == "0" ? true : false;
+                        bool jsonrendtype = json.RegionRendering == "0";
                         if (jsonrendtype)
                         {
                             datadmax = JsonConvert.SerializeObject(new
@@ -512,7 +512,7 @@ namespace RenderClient
                 jsonStrMp = Encoding.Default.GetString(bty);
             }
             JavaScriptSerializer jsm = new JavaScriptSerializer();
-            ApplicationM applicationm = (ApplicationM)jsm.Deserialize<ApplicationM>(jsonStrMp);
+            ApplicationM applicationm = jsm.Deserialize<ApplicationM>(jsonStrMp);
             ScenariosAnalysisBu sab = new ScenariosAnalysisBu();
             settingM = sab.DbReadSettings(wm.name, wm.fxbegin);
             taskm.fileid = fileid;
@@ -589,7 +589,7 @@ namespace RenderClient
             brmd.Read(btymd, 0, Convert.ToInt32(fsmd.Length));
             string jsonStrMd = Encoding.Default.GetString(btymd);
             JavaScriptSerializer jsmd = new JavaScriptSerializer();
-            SettingsDMaxM dmaxM = (SettingsDMaxM)jsmd.Deserialize<SettingsDMaxM>(jsonStrMd);
+            SettingsDMaxM dmaxM = jsmd.Deserialize<SettingsDMaxM>(jsonStrMd);
             taskm.fileid = fileid;
             taskm.analysisfile = wm.name;
             taskm.slaves = Convert.ToInt32(constValue.cpuCount);
