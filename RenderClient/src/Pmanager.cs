@@ -161,11 +161,10 @@ namespace RenderClient
         /// <returns></returns>
         public static string QRender(string fileDir, UploadM wm, int rendertype, bool preTask, string pr)
         {
-            string fileUuId = fileDir;
             ComMethods cm = new ComMethods();
             RestClient client = new RestClient(constValue.DedLine + constValue.PostpreRending);
             RestRequest request = new RestRequest(Method.POST);
-            string data = ConvertSendMessage(fileUuId, wm, preTask, rendertype, pr);
+            string data = ConvertSendMessage(fileDir, wm, preTask, rendertype, pr);
             // Local upload files are removed only after a full render has been submitted
             // successfully. Preview jobs keep their files so that the full job can be sent later.
             if (data.Equals("0") && !preTask)
@@ -303,8 +302,7 @@ namespace RenderClient
                     {
                         task.analysisfile = wm.filetypename;
                     }
-                    string data = cm.ScriptSerialize<TaskM>(task);
-                    requestS.AddParameter("sss", data, ParameterType.RequestBody);
+                    requestS.AddParameter("sss", cm.ScriptSerialize<TaskM>(task), ParameterType.RequestBody);
                 }
                 else
                 {
@@ -364,8 +362,6 @@ namespace RenderClient
                         }
                         else
                         {
-                            string fileid1 = task.fileid;
-                            string analysisfile = task.analysisfile;
                             var r_type = json.RegionType;
                             var r_pad = json.RegionPadding;
                             var r_left = json.RegionLeft;
@@ -387,8 +383,8 @@ namespace RenderClient
 
                             datadmax = JsonConvert.SerializeObject(new
                             {
-                                fileid = fileid1,
-                                analysisfile = analysisfile,
+                                fileid = task.fileid,
+                                analysisfile = task.analysisfile,
                                 applications = new
                                 {
                                     extra_parameters = r_parameter,
@@ -468,8 +464,7 @@ namespace RenderClient
                         if (ComMethods.keyframearr?.Split('|').Count() > 1)
                         {
                             var arr = ComMethods.keyframearr?.Split('|');
-                            string josnData = JsonConvert.SerializeObject(new { frameStep = arr[1], startFrame = arr[0] });
-                            ht.Add("ignorecameraframes", josnData);
+                            ht.Add("ignorecameraframes", JsonConvert.SerializeObject(new { frameStep = arr[1], startFrame = arr[0] }));
                         }
                     }
                     requestS.AddParameter("sss", cm.ScriptSerialize<Hashtable>(ht), ParameterType.RequestBody);
@@ -1039,19 +1034,17 @@ namespace RenderClient
             request.AddHeader("token", Module.UserMcs.token);
             request.AddHeader("userid", Module.UserMcs.userId);
             IRestResponse resp = dedlineclient.Execute(request);
-            var content = string.Empty;
             // Only an HTTP 200 with no transport error counts. Backslashes and the surrounding
             // quotes are removed from the JSON string, and any other result returns an empty
             // string.
             if (resp.StatusCode == HttpStatusCode.OK && string.IsNullOrEmpty(resp.ErrorMessage))
             {
-                content = resp.Content.Replace("\\", "").Trim('"');
+                return resp.Content.Replace("\\", "").Trim('"');
             }
             else
             {
                 return "";
             }
-            return content;
         }
         /// <summary>
         /// 获取服务器上的渲染节点数据
