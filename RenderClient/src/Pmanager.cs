@@ -111,48 +111,48 @@ namespace RenderClient
         /// <returns></returns>
         public PagingGdM GetTaskAll(int type, int pageCount, int page = 1)
         {
-            PagingGdM json = new PagingGdM();
-            HttpRequest reqone = new HttpRequest();
+            PagingGdM jobPage = new PagingGdM();
+            HttpRequest req = new HttpRequest();
             String url = constValue.DedLine + constValue.refreshJobList;
-            string datas = "";
+            string body = "";
             if (type == 0)
             {
                 // Type 0 lists running, queued, paused and unpaid jobs, with a page size of
                 // PagMaxCount. Type 1 lists finished and stopped jobs, with a page size of
                 // PagCount. The status values are server keywords and must stay exactly as
                 // written.
-                datas = "{\"source\":\"client\",\"username\": \"" + Module.UserMcs.userId + "\",\"curPage\":" + page + ",\"perPage\":\"" + constValue.PagMaxCount + "\",\"jobStatus\":\"渲染中,队列中,暂停,待付费\"}";
+                body = "{\"source\":\"client\",\"username\": \"" + Module.UserMcs.userId + "\",\"curPage\":" + page + ",\"perPage\":\"" + constValue.PagMaxCount + "\",\"jobStatus\":\"渲染中,队列中,暂停,待付费\"}";
             }
             else
             {
-                datas = "{\"source\":\"client\",\"username\": \"" + Module.UserMcs.userId + "\",\"curPage\":" + page + ",\"perPage\":\"" + constValue.PagCount + "\",\"jobStatus\":\"完成,停止\"}";
+                body = "{\"source\":\"client\",\"username\": \"" + Module.UserMcs.userId + "\",\"curPage\":" + page + ",\"perPage\":\"" + constValue.PagCount + "\",\"jobStatus\":\"完成,停止\"}";
             }
-            string data = reqone.Invoke("POST", url, datas, 8000);
+            string data = req.Invoke("POST", url, body, 8000);
             // An invalid token or "err" triggers one token refresh and one retry. The retry uses
             // the default timeout instead of 8000 ms.
             if (data == constValue.INVALID_TOKEN || data.Equals("err"))
             {
                 CreateToken();
-                data = reqone.Invoke("POST", url, datas);
+                data = req.Invoke("POST", url, body);
             }
             if (!string.IsNullOrEmpty(data) && !data.Equals("err"))
             {
-                json = ComMethods.DedlineTaskConvert(data, type);
+                jobPage = ComMethods.DedlineTaskConvert(data, type);
             }
             else
             {
-                json = null;
+                jobPage = null;
             }
-            if (type == 1 && json != null)
+            if (type == 1 && jobPage != null)
             {
-                foreach (var item in json.DedLineRM)
+                foreach (var item in jobPage.DedLineRM)
                 {
                     // Finished jobs always start in the local "not downloaded" state. Any earlier
                     // download state is overwritten on each refresh.
                     item.start = "未下载";
                 }
             }
-            return json;
+            return jobPage;
         }
 
         /// <summary>
@@ -192,11 +192,11 @@ namespace RenderClient
                 file.fxbegin = wm.fxbegin;
                 ApplicationM application = new ApplicationM();
                 dataAll = file.SelectAllCol();
-                string filepaht = Convert.ToString(dataAll.Rows[0]["path"]);
+                string filePath = Convert.ToString(dataAll.Rows[0]["path"]);
                 string type = Convert.ToString(dataAll.Rows[0]["type"]);
                 LightRenderModel lightM = new LightRenderModel();
 
-                string savepath = Path.GetDirectoryName(filepaht);
+                string savepath = Path.GetDirectoryName(filePath);
                 // Strips the zip folder name from the end of the scene's directory to reach the
                 // parent upload folder. For example, if the directory ends in the zipdic name, the
                 // result is the same path without that suffix. The path must really end with that
@@ -251,22 +251,22 @@ namespace RenderClient
 
                     TaskSettingM taskSettingM = new TaskSettingM();
                     TaskRenderCameraM taskRenderCameraM = new TaskRenderCameraM();
-                    List<string> scencmea = new List<string>();
+                    List<string> cameras = new List<string>();
                     // renderCameras is assigned inside the loop, so it stays unset when the scene
                     // list is empty.
                     foreach (string item in lpsm.Scene)
                     {
-                        scencmea.Add(item);
-                        taskRenderCameraM.renderCameras = scencmea;
+                        cameras.Add(item);
+                        taskRenderCameraM.renderCameras = cameras;
                     }
                     taskSettingM.cameraconfig = taskRenderCameraM;
 
                     TasklayersM tasklayerM = new TasklayersM();
-                    List<string> scencml = new List<string>();
+                    List<string> layers = new List<string>();
                     foreach (string item in lpsm.Layer)
                     {
-                        scencml.Add(item);
-                        tasklayerM.renderLayers = scencml;
+                        layers.Add(item);
+                        tasklayerM.renderLayers = layers;
                     }
                     taskSettingM.layers = tasklayerM;
 
@@ -336,8 +336,8 @@ namespace RenderClient
                         // RegionRendering "0" means a whole-frame render with no extra parameters.
                         // Any other value sends the region box as extra_parameters under
                         // applications.
-                        bool jsonrendtype = json.RegionRendering == "0";
-                        if (jsonrendtype)
+                        bool wholeFrame = json.RegionRendering == "0";
+                        if (wholeFrame)
                         {
                             datadmax = JsonConvert.SerializeObject(new
                             {
@@ -434,26 +434,26 @@ namespace RenderClient
                     ht.Add("fileid", fileid);
                     if (!string.IsNullOrEmpty(pr))
                     {
-                        List<string> fram2 = new List<string>();
-                        var fram = pr.Split(',');
+                        List<string> prerenderFrames = new List<string>();
+                        var frames = pr.Split(',');
                         // Passes on at most three preview frames, in the order given. An input
                         // with more than three comma-separated values sends an empty frame list.
-                        if (fram.Length == 3)
+                        if (frames.Length == 3)
                         {
-                            fram2.Add(fram[0]);
-                            fram2.Add(fram[1]);
-                            fram2.Add(fram[2]);
+                            prerenderFrames.Add(frames[0]);
+                            prerenderFrames.Add(frames[1]);
+                            prerenderFrames.Add(frames[2]);
                         }
-                        if (fram.Length == 2)
+                        if (frames.Length == 2)
                         {
-                            fram2.Add(fram[0]);
-                            fram2.Add(fram[1]);
+                            prerenderFrames.Add(frames[0]);
+                            prerenderFrames.Add(frames[1]);
                         }
-                        if (fram.Length == 1)
+                        if (frames.Length == 1)
                         {
-                            fram2.Add(fram[0]);
+                            prerenderFrames.Add(frames[0]);
                         }
-                        ht.Add("prerenderframes", fram2);
+                        ht.Add("prerenderframes", prerenderFrames);
                     }
                     ht.Add("node_tag", wm.zonetag);
 
@@ -471,8 +471,8 @@ namespace RenderClient
 
                     requestS.AddHeader("token", Module.UserMcs.token);
                     requestS.AddHeader("userid", Module.UserMcs.userId);
-                    string conentData = clientS.Execute(requestS).Content;
-                    if (cm.ScriptDeserialize<Hashtable>(conentData)["notification"].Equals("success"))
+                    string submitReply = clientS.Execute(requestS).Content;
+                    if (cm.ScriptDeserialize<Hashtable>(submitReply)["notification"].Equals("success"))
                     {
                         // "0" is the success code that QRender and the callers check for. Any
                         // other value is either the analysis notification or an empty string.
@@ -543,11 +543,11 @@ namespace RenderClient
 
             TaskSettingM taskSettingM = new TaskSettingM();
             TaskRenderCameraM taskRenderCameraM = new TaskRenderCameraM();
-            List<string> scencmea = new List<string>();
+            List<string> cameras = new List<string>();
             foreach (string item in settingM.renderCameras)
             {
-                scencmea.Add(item);
-                taskRenderCameraM.renderCameras = scencmea;
+                cameras.Add(item);
+                taskRenderCameraM.renderCameras = cameras;
             }
             taskSettingM.cameraconfig = taskRenderCameraM;
 
@@ -611,14 +611,14 @@ namespace RenderClient
             //settings
             TaskSettingM taskSettingM = new TaskSettingM();
             TaskRenderCameraM taskRenderCameraM = new TaskRenderCameraM();
-            List<string> scencmea = new List<string>();
+            List<string> cameras = new List<string>();
             foreach (string item in dmaxM.renderCameras)
             {
                 // Empty camera names are skipped, so they never reach the server.
                 if (!string.IsNullOrEmpty(item))
                 {
-                    scencmea.Add(item);
-                    taskRenderCameraM.renderCameras = scencmea;
+                    cameras.Add(item);
+                    taskRenderCameraM.renderCameras = cameras;
                 }
             }
             taskSettingM.cameraconfig = taskRenderCameraM;
@@ -752,8 +752,8 @@ namespace RenderClient
             HttpRequest req = new HttpRequest();
             string url = constValue.DedLine + constValue.PostTaskStop;
             string job_id = Convert.ToString(ht["job_id"]);
-            string datas = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
-            return req.Invoke("POST", url, datas);
+            string body = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
+            return req.Invoke("POST", url, body);
         }
 
         /// <summary>
@@ -766,8 +766,8 @@ namespace RenderClient
             HttpRequest req = new HttpRequest();
             string url = constValue.DedLine + constValue.PostTaskUpSize;
             string job_id = Convert.ToString(ht["job_id"]);
-            string datas = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
-            return req.Invoke("POST", url, datas);
+            string body = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
+            return req.Invoke("POST", url, body);
         }
 
         /// <summary>
@@ -785,8 +785,8 @@ namespace RenderClient
             HttpRequest req = new HttpRequest();
             string url = constValue.DedLine + constValue.PostTaskContinue;
             string job_id = Convert.ToString(ht["job_id"]);
-            string datas = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
-            return req.Invoke("POST", url, datas);
+            string body = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
+            return req.Invoke("POST", url, body);
         }
 
         /// <summary>
@@ -795,22 +795,22 @@ namespace RenderClient
         /// </summary>
         public bool CheckUser()
         {
-            ByUserIdRM ByUserIdRM = GetByUserId();
-            if (ByUserIdRM != null)
+            ByUserIdRM account = GetByUserId();
+            if (account != null)
             {
-                if (ByUserIdRM.success.Equals("True"))
+                if (account.success.Equals("True"))
                 {
-                    bool balancebool = true;
-                    bool virtualmoney = true;
-                    if (Convert.ToDouble(ByUserIdRM.data.balance) <= 0)
+                    bool hasCash = true;
+                    bool hasVirtualMoney = true;
+                    if (Convert.ToDouble(account.data.balance) <= 0)
                     {
-                        balancebool = false;
+                        hasCash = false;
                     }
-                    if (Convert.ToDouble(ByUserIdRM.data.quantumcoinsBalance) <= 0)
+                    if (Convert.ToDouble(account.data.quantumcoinsBalance) <= 0)
                     {
-                        virtualmoney = false;
+                        hasVirtualMoney = false;
                     }
-                    if(balancebool==false && virtualmoney == false)
+                    if(hasCash==false && hasVirtualMoney == false)
                     {
                         return false;
                     }
@@ -829,8 +829,8 @@ namespace RenderClient
             HttpRequest req = new HttpRequest();
             string url = constValue.DedLine + constValue.PostTaskFailed;
             string job_id = Convert.ToString(ht["job_id"]);
-            string datas = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
-            return req.Invoke("POST", url, datas);
+            string body = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
+            return req.Invoke("POST", url, body);
         }
 
         /// <summary>
@@ -843,8 +843,8 @@ namespace RenderClient
             HttpRequest req = new HttpRequest();
             string url = constValue.DedLine + "qtask/delete";
             string job_id = Convert.ToString(ht["job_id"]);
-            string datas = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
-            req.Invoke("POST", url, datas);
+            string body = "{\"username\":\"" + Module.UserMcs.userId + "\",\"source\":\"client\",\"job_id\":\"" + job_id + "\"}";
+            req.Invoke("POST", url, body);
         }
 
 
@@ -865,16 +865,16 @@ namespace RenderClient
                 string userurl = constValue.DedLine + "/auth/getToken";
                 // Credentials are put into the JSON by string concatenation, so a quote in a user
                 // name or password changes the request body.
-                string datas = "{ \"username\":\"" + userName + "\",\"password\":\"" + passWord + "\",\"uclient\":\"qrclient\"}";
+                string body = "{ \"username\":\"" + userName + "\",\"password\":\"" + passWord + "\",\"uclient\":\"qrclient\"}";
                 string userData = string.Empty;
                 HttpRequest req = new HttpRequest();
-                string tokenJos = req.GetQueryList(userurl, Method.POST, datas, string.Empty, string.Empty);
+                string tokenJson = req.GetQueryList(userurl, Method.POST, body, string.Empty, string.Empty);
                 // A null response clears the token, and callers then see it as empty rather than
                 // null. Exceptions are only written to the console, and the old token is kept.
-                if (tokenJos != null)
+                if (tokenJson != null)
                 {
                     ComMethods cm = new ComMethods();
-                    Module.UserMcs.token = Convert.ToString(cm.ScriptDeserialize<Hashtable>(tokenJos)["token"]);
+                    Module.UserMcs.token = Convert.ToString(cm.ScriptDeserialize<Hashtable>(tokenJson)["token"]);
                 }
                 else
                 {
@@ -891,10 +891,10 @@ namespace RenderClient
         public string GetQueryTaskList(string username, string start, string count, string nodeTag)
         {
             string url = constValue.DedLine + "/qtask/list";
-            string limit = "/username/" + username + "/node_tag/" + nodeTag ?? "";
+            string query = "/username/" + username + "/node_tag/" + nodeTag ?? "";
             if (!string.IsNullOrEmpty(start) && !string.IsNullOrEmpty(count))
             {
-                limit = "/username/" + username + "/offset/" + start + "/pagesize/" + count ?? "";
+                query = "/username/" + username + "/offset/" + start + "/pagesize/" + count ?? "";
             }
             string token = Module.UserMcs.token;
             // A null token triggers one renewal through Billing. If it is still null, the call is
@@ -911,7 +911,7 @@ namespace RenderClient
                 return null;
             }
             HttpRequest req = new HttpRequest();
-            return req.GetQueryList(url, Method.GET, limit, token, username);
+            return req.GetQueryList(url, Method.GET, query, token, username);
         }
 
         /// <summary>
@@ -920,7 +920,7 @@ namespace RenderClient
         public string GetQueryTaskInfo(string fileId, string nodeTag)
         {
             string url = constValue.DedLine + "/qtask/list";
-            string limit = "/uid/" + fileId + "/node_tag/" + nodeTag ?? "";
+            string query = "/uid/" + fileId + "/node_tag/" + nodeTag ?? "";
             string token = Module.UserMcs.token;
             if (token == null)
             {
@@ -934,7 +934,7 @@ namespace RenderClient
                 return null;
             }
             HttpRequest req = new HttpRequest();
-            return req.GetQueryList(url, Method.GET, limit, token, Module.UserMcs.userId);
+            return req.GetQueryList(url, Method.GET, query, token, Module.UserMcs.userId);
         }
         /// <summary>
         /// 暂停任务方法
@@ -942,11 +942,11 @@ namespace RenderClient
         public string SuspendTaskbyFileID(string fileid, string userID, string token)
         {
             string url = constValue.DedLine + "/qtask/suspend";
-            string limit = "{ \"id\":\"" + fileid + "\"}";
+            string body = "{ \"id\":\"" + fileid + "\"}";
             string userData = string.Empty;
             string tkData = string.Empty;
             HttpRequest req = new HttpRequest();
-            return req.GetQueryList(url, Method.POST, limit, token, userID);
+            return req.GetQueryList(url, Method.POST, body, token, userID);
         }
 
         /// <summary>
@@ -955,11 +955,11 @@ namespace RenderClient
         public string ResumeTaskbyFileID(string fileid, string userID, string token)
         {
             string url = constValue.DedLine + "/qtask/resume";
-            string limit = "{ \"id\":\"" + fileid + "\"}";
+            string body = "{ \"id\":\"" + fileid + "\"}";
             string userData = string.Empty;
             string tkData = string.Empty;
             HttpRequest req = new HttpRequest();
-            return req.GetQueryList(url, Method.POST, limit, token, userID);
+            return req.GetQueryList(url, Method.POST, body, token, userID);
         }
 
         /// <summary>
@@ -968,11 +968,11 @@ namespace RenderClient
         public string StopTaskbyFileID(string fileid, string userID, string token)
         {
             string url = constValue.DedLine + "/qtask/stop";
-            string limit = "{ \"id\":\"" + fileid + "\"}";
+            string body = "{ \"id\":\"" + fileid + "\"}";
             string userData = string.Empty;
             string tkData = string.Empty;
             HttpRequest req = new HttpRequest();
-            return req.GetQueryList(url, Method.POST, limit, token, userID);
+            return req.GetQueryList(url, Method.POST, body, token, userID);
         }
 
         /// <summary>
@@ -981,13 +981,13 @@ namespace RenderClient
         public string DeleteTaskbyFileID(string fileid, string userID, string token)
         {
             string url = constValue.DedLine + "/qtask/delete";
-            string limit = "{ \"id\":\"" + fileid + "\"}";
+            string body = "{ \"id\":\"" + fileid + "\"}";
             string userData = string.Empty;
             string tkData = string.Empty;
             HttpRequest req = new HttpRequest();
             // Delete uses the DELETE verb. Suspend, resume, stop and accelerate use POST with the
             // same {"id": fileid} body.
-            return req.GetQueryList(url, Method.DELETE, limit, token, userID);
+            return req.GetQueryList(url, Method.DELETE, body, token, userID);
         }
 
         /// <summary>
@@ -996,11 +996,11 @@ namespace RenderClient
         public string AccelerateTaskbyFileID(string fileid, string userID, string token)
         {
             string url = constValue.DedLine + "/qtask/accelerate";
-            string limit = "{ \"id\":\"" + fileid + "\"}";
+            string body = "{ \"id\":\"" + fileid + "\"}";
             string userData = string.Empty;
             string tkData = string.Empty;
             HttpRequest req = new HttpRequest();
-            return req.GetQueryList(url, Method.POST, limit, token, userID);
+            return req.GetQueryList(url, Method.POST, body, token, userID);
         }
 
         /// <summary>
@@ -1011,11 +1011,11 @@ namespace RenderClient
             string userData = string.Empty;
             string tkData = string.Empty;
             string url = constValue.DedLine + "/qtask/download";
-            string limit = "/id/" + fileid ?? "";
+            string query = "/id/" + fileid ?? "";
             HttpRequest req = new HttpRequest();
             // Backslashes are stripped from the returned URL text. A null response would throw
             // here.
-            return req.GetQueryList(url, Method.GET, limit, token, username).Replace("\\", "");
+            return req.GetQueryList(url, Method.GET, query, token, username).Replace("\\", "");
         }
 
 
@@ -1029,11 +1029,11 @@ namespace RenderClient
         /// <returns></returns>
         public string GetDownLoadExcel(string username, string token, string nodetag)
         {
-            RestClient dedlineclient = new RestClient(constValue.DedLine + "qtask/excellist/status/10/taskname/0/node_tag/" + nodetag + "/username/" + username);
+            RestClient client = new RestClient(constValue.DedLine + "qtask/excellist/status/10/taskname/0/node_tag/" + nodetag + "/username/" + username);
             RestRequest request = new RestRequest(Method.GET);
             request.AddHeader("token", Module.UserMcs.token);
             request.AddHeader("userid", Module.UserMcs.userId);
-            IRestResponse resp = dedlineclient.Execute(request);
+            IRestResponse resp = client.Execute(request);
             // Only an HTTP 200 with no transport error counts. Backslashes and the surrounding
             // quotes are removed from the JSON string, and any other result returns an empty
             // string.
