@@ -23,9 +23,8 @@ namespace RenderClient
                 var request = new RestSharp.RestRequest(RestSharp.Method.POST);
                 request.AddParameter("aa", this.cm.ScriptSerialize(new { username = UserMcs.userId, password = UserMcs.pwd, uclient = "draderia" }), RestSharp.ParameterType.RequestBody);
                 RestSharp.IRestResponse response = client.Execute(request);
-                string str = response.Content;
                 ComMethods cm = new ComMethods();
-                Hashtable ht = cm.ScriptDeserialize<Hashtable>(str);
+                Hashtable ht = cm.ScriptDeserialize<Hashtable>(response.Content);
                 UserMcs.token = Convert.ToString(ht["token"]);
                 UserMcs.userId = ht["username"]?.ToString();   //这里更改为接口反馈情况
             }
