@@ -41,10 +41,10 @@ namespace RenderClient
             TokenCheckRM tm = new TokenCheckRM();
             string url = constValue.DedLine + constValue.checkToken;
             string body = cm.ScriptSerialize(new { username = UserMcs.userId, password = UserMcs.pwd, uclient = "draderia" });
-            string str = hr.Invoke("POST",url,body,5000);
+            string reply = hr.Invoke("POST",url,body,5000);
             try
             {
-                if(!string.IsNullOrEmpty(str) && str.Equals("valid"))
+                if(!string.IsNullOrEmpty(reply) && reply.Equals("valid"))
                 {
                     return true;
                 }
