@@ -89,25 +89,25 @@ namespace RenderClient.Views
                 PreRender = 0;
                 this.formtitle.Content = "任务配置信息";
 
-                var FileModel = new FileModel() { Filename = SelectUploadM.name, fxbegin = SelectUploadM.fxbegin };
+                var fileModel = new FileModel() { Filename = SelectUploadM.name, fxbegin = SelectUploadM.fxbegin };
 
-                var DtInfo = FileModel.SelectAllCol();
+                var DtInfo = fileModel.SelectAllCol();
                 // The file record must have at least one row, since its uploadfilename keys the
                 // pre-render frame request.
                 var fileHash = Convert.ToString(DtInfo.Rows[0]["uploadfilename"]);
 
-                var prRequest1 = new RestRequest(Method.GET);
+                var prRequest = new RestRequest(Method.GET);
 
-                var prClient1 = new RestClient(constValue.DedLine + "/qtask/prerendercameraframes/file_uid/"
+                var prClient = new RestClient(constValue.DedLine + "/qtask/prerendercameraframes/file_uid/"
                     + fileHash);
 
                 if (!string.IsNullOrEmpty(UserMcs.token))
                 {
-                    prRequest1.AddHeader("token", UserMcs.token);
+                    prRequest.AddHeader("token", UserMcs.token);
                 }
                 if (!string.IsNullOrEmpty(UserMcs.userId))
                 {
-                    prRequest1.AddHeader("userid", UserMcs.userId);
+                    prRequest.AddHeader("userid", UserMcs.userId);
                 }
 
 
@@ -116,24 +116,24 @@ namespace RenderClient.Views
 
                 // The request is synchronous, so the window does not finish constructing until the
                 // server answers.
-                IRestResponse response1 = prClient1.Execute(prRequest1);
+                IRestResponse response = prClient.Execute(prRequest);
 
 
-                if (response1.StatusCode == System.Net.HttpStatusCode.OK)
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var listHr = cmds.ScriptDeserialize<Hashtable>(response1.Content);
+                    var frameInfo = cmds.ScriptDeserialize<Hashtable>(response.Content);
                     // At least three comma-separated frames are required, e.g. "1,50,100". The
                     // Split count is lifted through ?., so a missing "frames" entry compares
                     // null >= 3, which is false, and leaves the checkbox disabled.
-                    if (listHr["frames"]?.ToString().Split(',').Count() >= 3)
+                    if (frameInfo["frames"]?.ToString().Split(',').Count() >= 3)
                     {
                         // The static value is stored as frames, then "|", then camera, e.g.
                         // "1,50,100|" followed by the "carema" value. Code outside this window
                         // reads it, so keep the separator.
-                        ComMethods.keyframearr = listHr["frames"]?.ToString() + "|" + listHr["carema"];
+                        ComMethods.keyframearr = frameInfo["frames"]?.ToString() + "|" + frameInfo["carema"];
 
                         ckisdeleteframe.IsEnabled = true;
-                        ckisdeleteframe.Content = string.Format("去掉预渲染的帧({0})", listHr["frames"]);
+                        ckisdeleteframe.Content = string.Format("去掉预渲染的帧({0})", frameInfo["frames"]);
                     }
 
 
@@ -163,39 +163,39 @@ namespace RenderClient.Views
                 this.tbxinterval.IsEnabled = false;
 
 
-                var k = new ScenariosAnalysisBu();
-                var setting = k.DbReadSettings(SelectUploadM.name, SelectUploadM.fxbegin);
+                var sab = new ScenariosAnalysisBu();
+                var setting = sab.DbReadSettings(SelectUploadM.name, SelectUploadM.fxbegin);
                 if (setting != null)
                 {
                     IsSettingsNull = false;
-                    string[] framkey = k.FrameRange(setting.frameRange);
+                    string[] frames = sab.FrameRange(setting.frameRange);
                     // One value shows only the first box, two show the first and last, and three
                     // show all. Other lengths leave the upload model unchanged but still bound.
-                    if (framkey.Length == 1)
+                    if (frames.Length == 1)
                     {
-                        SelectUploadM.prTop = framkey[0];
+                        SelectUploadM.prTop = frames[0];
                         SelectUploadM.prTopVisibility = "Visible";
                         SelectUploadM.prVisibility = "Collapsed";
                         SelectUploadM.prEndVisibility = "Collapsed";
                     }
                     else
-                    if (framkey.Length == 2)
+                    if (frames.Length == 2)
                     {
 
-                        SelectUploadM.prTop = framkey[0];
+                        SelectUploadM.prTop = frames[0];
                         SelectUploadM.prTopVisibility = "Visible";
                         SelectUploadM.prVisibility = "Collapsed";
                         SelectUploadM.prEndVisibility = "Visible";
-                        SelectUploadM.prEnd = framkey[1];
+                        SelectUploadM.prEnd = frames[1];
 
                     }
-                    else if (framkey.Length == 3)
+                    else if (frames.Length == 3)
                     {
-                        SelectUploadM.prTop = framkey[0];
+                        SelectUploadM.prTop = frames[0];
                         SelectUploadM.prTopVisibility = "Visible";
                         SelectUploadM.prVisibility = "Visible";
-                        SelectUploadM.pr = framkey[1];
-                        SelectUploadM.prEnd = framkey[2];
+                        SelectUploadM.pr = frames[1];
+                        SelectUploadM.prEnd = frames[2];
                         SelectUploadM.prEndVisibility = "Visible";
                     }
                     // textBox1 to textBox3 bind prTop, pr and prEnd on this model.
@@ -248,9 +248,9 @@ namespace RenderClient.Views
         /// <param name="plugInMessage"></param>
         private void FkConvertData(List<string> plugInMessage)
         {
-            ApplicationM pm = new ApplicationM();
+            ApplicationM application = new ApplicationM();
             DataTable dbresult = new DataTable();
-            dbresult = pm.Select(_SelectFileM.filename, _SelectFileM.begin);
+            dbresult = application.Select(_SelectFileM.filename, _SelectFileM.begin);
 
             string resultevent = "";
             if (dbresult.Rows.Count > 0)
@@ -275,9 +275,9 @@ namespace RenderClient.Views
             Hashtable ht = JsonConvert.DeserializeObject<Hashtable>(analysisstr);
             foreach (var key in ht.Keys)
             {
-                CkJgFkM tt = new CkJgFkM();
-                tt.Title = key.ToString();
-                Hashtable ht1 = JsonConvert.DeserializeObject<Hashtable>(ht[key].ToString());
+                CkJgFkM entry = new CkJgFkM();
+                entry.Title = key.ToString();
+                Hashtable section = JsonConvert.DeserializeObject<Hashtable>(ht[key].ToString());
 
                 // The "global" entry carries only the found/total count and gets an empty detail
                 // list.
@@ -285,53 +285,53 @@ namespace RenderClient.Views
                 {
                     // The count is only set when both values are present. For example allFiles 10
                     // and missingFiles 2 show "8/10".
-                    if (!string.IsNullOrEmpty(ht1["missingFiles"]?.ToString()) &&
-                        !string.IsNullOrEmpty(ht1["allFiles"]?.ToString()))
-                        tt.Description = (Convert.ToInt32(ht1["allFiles"]) - Convert.ToInt32(ht1["missingFiles"])).ToString() + "/" + ht1["allFiles"];
+                    if (!string.IsNullOrEmpty(section["missingFiles"]?.ToString()) &&
+                        !string.IsNullOrEmpty(section["allFiles"]?.ToString()))
+                        entry.Description = (Convert.ToInt32(section["allFiles"]) - Convert.ToInt32(section["missingFiles"])).ToString() + "/" + section["allFiles"];
 
                     var ObservableColl = new ObservableCollection<CkJgFkMDetails>();
-                    tt.Details = ObservableColl;
-                    ckjgFm.Add(tt);
+                    entry.Details = ObservableColl;
+                    ckjgFm.Add(entry);
                 }
                 else
                 {
-                    foreach (var keyJson in ht1.Keys)
+                    foreach (var keyJson in section.Keys)
                     {
                         if (keyJson.Equals("summary"))
                         {
-                            Hashtable summaryht = JsonConvert.DeserializeObject<Hashtable>(ht1[keyJson].ToString());
-                            if (!string.IsNullOrEmpty(summaryht["missingFiles"]?.ToString()) &&
-                                        !string.IsNullOrEmpty(summaryht["allFiles"]?.ToString()))
-                                tt.Description = (Convert.ToInt32(summaryht["allFiles"]) - Convert.ToInt32(summaryht["missingFiles"])).ToString() + "/"
-                                    + summaryht["allFiles"];
+                            Hashtable summary = JsonConvert.DeserializeObject<Hashtable>(section[keyJson].ToString());
+                            if (!string.IsNullOrEmpty(summary["missingFiles"]?.ToString()) &&
+                                        !string.IsNullOrEmpty(summary["allFiles"]?.ToString()))
+                                entry.Description = (Convert.ToInt32(summary["allFiles"]) - Convert.ToInt32(summary["missingFiles"])).ToString() + "/"
+                                    + summary["allFiles"];
                         }
                         else
                         {
                             // Every key other than "summary" must hold an array of entries with
                             // "filename" and "checkResult".
-                            JArray ja = JsonConvert.DeserializeObject<JArray>(ht1[keyJson].ToString());
-                            for (int i = 0; i < ja.Count(); i++)
+                            JArray files = JsonConvert.DeserializeObject<JArray>(section[keyJson].ToString());
+                            for (int i = 0; i < files.Count(); i++)
                             {
-                                CkJgFkMDetails ctd = new CkJgFkMDetails();
-                                var Existch = ja[i]["checkResult"]?.ToString();
-                                ctd.Description = ja[i]["filename"]?.ToString();
-                                ctd.Exist = Existch;
+                                CkJgFkMDetails detail = new CkJgFkMDetails();
+                                var checkResult = files[i]["checkResult"]?.ToString();
+                                detail.Description = files[i]["filename"]?.ToString();
+                                detail.Exist = checkResult;
                                 // Every entry must carry checkResult, since Equals is called on it
                                 // directly. Only "missing" is marked as type 1 and gets the
                                 // highlight colour.
-                                if (Existch.Equals("missing"))
+                                if (checkResult.Equals("missing"))
                                 {
-                                    ctd.ExistType = 1;
-                                    ctd.ExistForeground = RenderClient.Module.constValue.startF1;
+                                    detail.ExistType = 1;
+                                    detail.ExistForeground = RenderClient.Module.constValue.startF1;
                                 }
                                 else
-                                    ctd.ExistType = 0;
+                                    detail.ExistType = 0;
 
-                                tt.Details.Add(ctd);
+                                entry.Details.Add(detail);
                             }
                         }
                     }
-                    ckjgFm.Add(tt);
+                    ckjgFm.Add(entry);
                 }
             }
 
@@ -363,8 +363,8 @@ namespace RenderClient.Views
 
                         FkConvertData(plugmessage);
 
-                        UCDataScreen winSendTask = new UCDataScreen(ckjgFm);
-                        panelScreen.Children.Add(winSendTask);
+                        UCDataScreen dataScreen = new UCDataScreen(ckjgFm);
+                        panelScreen.Children.Add(dataScreen);
                         tabScreen.Visibility = Visibility.Collapsed;
                     }
                 }
@@ -392,7 +392,7 @@ namespace RenderClient.Views
 
                             FkConvertData(plugmessage);
 
-                            UCDataScreen winSendTask = new UCDataScreen(ckjgFm);
+                            UCDataScreen dataScreen = new UCDataScreen(ckjgFm);
 
                             TabItem tabitem = new TabItem()
                             {
@@ -401,7 +401,7 @@ namespace RenderClient.Views
                                 Style = this.FindResource("SettingTabItemStyle") as Style
                             };
                             StackPanel sp = new StackPanel();
-                            sp.Children.Add(winSendTask);
+                            sp.Children.Add(dataScreen);
                             tabitem.Padding = new Thickness(10, 0, 10, 0);
                             tabitem.Background = null;
                             tabitem.BorderThickness = new Thickness(1, 1, 0, 1);
@@ -594,10 +594,10 @@ namespace RenderClient.Views
                 }
 
                 //帧范围
-                FrameM fm1 = new FrameM();
-                fm1.Begin = lps.Frame.Begin;
-                fm1.End = lps.Frame.End;
-                _Scenariosdata.TackSetting.Frame = fm1;
+                FrameM frame = new FrameM();
+                frame.Begin = lps.Frame.Begin;
+                frame.End = lps.Frame.End;
+                _Scenariosdata.TackSetting.Frame = frame;
                 _Scenariosdata.TackSetting.FrameSpace = lps.Frame.FrameSpace;
 
                 _Scenariosdata.TackSetting.With = lps.With;
@@ -653,8 +653,8 @@ namespace RenderClient.Views
             // The plugin list is filtered by the VersionCurrent that DmaxSelectDbLog left in
             // place, before the saved lps.Version replaces it below, so the rows belong to the
             // analysed version.
-            var test1 = new ObservableCollection<PluginsNr>(constValue.pjm.dsMax.Where(people =>
-                        people.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
+            var maxPlugins = new ObservableCollection<PluginsNr>(constValue.pjm.dsMax.Where(p =>
+                        p.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
 
             if (dtlog.Rows.Count > 0)
             {
@@ -670,7 +670,7 @@ namespace RenderClient.Views
 
                     ObservableCollection<PlugInM> plst = new ObservableCollection<PlugInM>();
 
-                    foreach (var ps in test1)
+                    foreach (var ps in maxPlugins)
                     {
                         PlugInM plmt = new PlugInM();
                         plmt.PlugIn = ps.name + " " + ps.version;
@@ -703,10 +703,10 @@ namespace RenderClient.Views
                         }
                     }
                     //帧范围
-                    FrameM fm1 = new FrameM();
-                    fm1.Begin = lps.Frame.Begin;
-                    fm1.End = lps.Frame.End;
-                    _Scenariosdata.TackSetting.Frame = fm1;
+                    FrameM frame = new FrameM();
+                    frame.Begin = lps.Frame.Begin;
+                    frame.End = lps.Frame.End;
+                    _Scenariosdata.TackSetting.Frame = frame;
                     _Scenariosdata.TackSetting.FrameSpace = lps.Frame.FrameSpace;
 
                     _Scenariosdata.TackSetting.With = lps.With;
@@ -781,7 +781,7 @@ namespace RenderClient.Views
                 _Scenariosdata, wm.begin);
             var dt = sda.LogSettingSelect(wm);
 
-            var test1 = new ObservableCollection<PluginsNr>(constValue.pjm.maya.Where(people => people.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
+            var mayaPlugins = new ObservableCollection<PluginsNr>(constValue.pjm.maya.Where(p => p.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
 
             if (dt.Rows.Count > 0)
             {
@@ -796,23 +796,23 @@ namespace RenderClient.Views
                     _Scenariosdata.TackSetting.CheckNum = lps.cpu;
                     _Scenariosdata.TackSetting.VersionCurrent = lps.Version;
 
-                    foreach (var ps in test1)
+                    foreach (var ps in mayaPlugins)
                     {
-                        PlugInM pm = new PlugInM();
-                        pm.PlugIn = ps.name + " " + ps.version;
+                        PlugInM plmt = new PlugInM();
+                        plmt.PlugIn = ps.name + " " + ps.version;
 
                         var qx = "false";
-                        if (lps.PlugIn.FirstOrDefault(itme => itme == ps.name + " " + ps.version) != null)
+                        if (lps.PlugIn.FirstOrDefault(item => item == ps.name + " " + ps.version) != null)
                         {
                             qx = "True";
                         }
-                        pm.CurrentPlugIn = qx;
+                        plmt.CurrentPlugIn = qx;
                         // Ticked Maya plugins go only into TackSetting.PlugIn and dgPlugIn is not
                         // filled here. btnRjbb_SelectionChanged later builds the grid and ticks
                         // rows found in TackSetting.PlugIn.
                         if (qx == "True")
                         {
-                            _Scenariosdata.TackSetting.PlugIn.Add(pm);
+                            _Scenariosdata.TackSetting.PlugIn.Add(plmt);
                         }
                     }
 
@@ -840,10 +840,10 @@ namespace RenderClient.Views
                         }
                     }
                     //帧范围
-                    FrameM fm1 = new FrameM();
-                    fm1.Begin = lps.Frame.Begin;
-                    fm1.End = lps.Frame.End;
-                    _Scenariosdata.TackSetting.Frame = fm1;
+                    FrameM frame = new FrameM();
+                    frame.Begin = lps.Frame.Begin;
+                    frame.End = lps.Frame.End;
+                    _Scenariosdata.TackSetting.Frame = frame;
                     _Scenariosdata.TackSetting.FrameSpace = lps.Frame.FrameSpace;
                     _Scenariosdata.TackSetting.With = lps.With;
                     _Scenariosdata.TackSetting.Hight = lps.Hight;
@@ -869,17 +869,17 @@ namespace RenderClient.Views
                 plst.Clear();
                 // This requires at least one added item. A selection change that only removes an
                 // item would leave AddedItems empty and fail on index 0.
-                var test1 = new ObservableCollection<PluginsNr>(constValue.pjm.maya.Where(people => people.appVersion ==
+                var mayaPlugins = new ObservableCollection<PluginsNr>(constValue.pjm.maya.Where(p => p.appVersion ==
                  Convert.ToString(e.AddedItems[0])).ToList());
 
-                foreach (var ps in test1)
+                foreach (var ps in mayaPlugins)
                 {
                     PlugInM plmt = new PlugInM();
                     plmt.PlugIn = ps.name + " " + ps.version;
 
                     string qx = "false";
 
-                    if (Scenariosdata.TackSetting.PlugIn.FirstOrDefault(itme => itme.PlugIn == ps.name + " " + ps.version) != null)
+                    if (Scenariosdata.TackSetting.PlugIn.FirstOrDefault(item => item.PlugIn == ps.name + " " + ps.version) != null)
                     {
                         qx = "true";
                     }
@@ -891,8 +891,8 @@ namespace RenderClient.Views
 
                 // The Maya and 3ds Max lists are both filtered by the same version string, so only
                 // the application whose appVersion equals it contributes rows.
-                var test2 = new ObservableCollection<PluginsNr>(constValue.pjm.dsMax.Where(people =>
-                    people.appVersion == Convert.ToString(e.AddedItems[0])).ToList());
+                var maxPlugins = new ObservableCollection<PluginsNr>(constValue.pjm.dsMax.Where(p =>
+                    p.appVersion == Convert.ToString(e.AddedItems[0])).ToList());
 
                 // Unless set from outside, dtlog is filled only by DmaxRequest, which this isskip
                 // "1" path never calls. Here the 3ds Max rows therefore normally start unticked.
@@ -900,7 +900,7 @@ namespace RenderClient.Views
                 {
                     if (!string.IsNullOrEmpty(Convert.ToString(dtlog.Rows[0]["value"])))
                     {
-                        foreach (var ps1 in test2)
+                        foreach (var ps1 in maxPlugins)
                         {
                             PlugInM plmt = new PlugInM();
                             plmt.PlugIn = ps1.name + " " + ps1.version;
@@ -920,7 +920,7 @@ namespace RenderClient.Views
                 }
                 else
                 {
-                    foreach (var ps in test2)
+                    foreach (var ps in maxPlugins)
                     {
                         PlugInM plmt = new PlugInM();
                         plmt.PlugIn = ps.name + " " + ps.version;
@@ -943,16 +943,16 @@ namespace RenderClient.Views
                     // This reads the bound VersionCurrent rather than the event args, so the
                     // SelectedItem binding must have written the new version before this handler
                     // runs.
-                    var test1 = new ObservableCollection<PluginsNr>(constValue.pjm.maya.Where(people =>
-                     people.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
+                    var mayaPlugins = new ObservableCollection<PluginsNr>(constValue.pjm.maya.Where(p =>
+                     p.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
 
-                    foreach (var ps in test1)
+                    foreach (var ps in mayaPlugins)
                     {
                         PlugInM plmt = new PlugInM();
                         plmt.PlugIn = ps.name + " " + ps.version;
 
                         string qx = "false";
-                        if (Scenariosdata.TackSetting.PlugIn.FirstOrDefault(itme => itme.PlugIn == ps.name + " " + ps.version) != null)
+                        if (Scenariosdata.TackSetting.PlugIn.FirstOrDefault(item => item.PlugIn == ps.name + " " + ps.version) != null)
                         {
                             qx = "true";
                         }
@@ -966,14 +966,14 @@ namespace RenderClient.Views
 
                 else
                 {
-                    var test1 = new ObservableCollection<PluginsNr>(constValue.pjm.dsMax.Where(people =>
-                        people.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
+                    var maxPlugins = new ObservableCollection<PluginsNr>(constValue.pjm.dsMax.Where(p =>
+                        p.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
 
                     if (dtlog.Rows.Count > 0)
                     {
                         if (!string.IsNullOrEmpty(Convert.ToString(dtlog.Rows[0]["value"])))
                         {
-                            foreach (var ps in test1)
+                            foreach (var ps in maxPlugins)
                             {
                                 PlugInM plmt = new PlugInM();
                                 plmt.PlugIn = ps.name + " " + ps.version;
@@ -993,12 +993,12 @@ namespace RenderClient.Views
                     }
                     else
                     {
-                        // test3 uses the same filter as test1. With no saved setting every row
+                        // unsavedMaxPlugins uses the same filter as maxPlugins. With no saved setting every row
                         // starts unticked and dgPlugIn_LoadingRow may tick them later.
-                        var test3 = new ObservableCollection<PluginsNr>(constValue.pjm.dsMax.Where(people =>
-                        people.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
+                        var unsavedMaxPlugins = new ObservableCollection<PluginsNr>(constValue.pjm.dsMax.Where(p =>
+                        p.appVersion == _Scenariosdata.TackSetting.VersionCurrent).ToList());
 
-                        foreach (var ps in test3)
+                        foreach (var ps in unsavedMaxPlugins)
                         {
                             PlugInM plmt = new PlugInM();
                             plmt.PlugIn = ps.name + " " + ps.version;
@@ -1048,11 +1048,11 @@ namespace RenderClient.Views
 
                 // Only nodetag is written back for this file and begin value, and the rest of the
                 // saved setting is untouched.
-                var lpss = new LogPageSetting();
-                lpss.nodetag = ComMethods.NodeTagState;
-                lpss.begin = _SelectFileM.begin;
-                lpss.filename = _SelectFileM.filename;
-                lpss.Update();
+                var setting = new LogPageSetting();
+                setting.nodetag = ComMethods.NodeTagState;
+                setting.begin = _SelectFileM.begin;
+                setting.filename = _SelectFileM.filename;
+                setting.Update();
             }
             else
             {
@@ -1077,11 +1077,11 @@ namespace RenderClient.Views
                         }
                     }
 
-                    var lpss = new LogPageSetting();
-                    lpss.nodetag = ComMethods.NodeTagState;
-                    lpss.begin = item.begin;
-                    lpss.filename = item.filename;
-                    lpss.Update();
+                    var setting = new LogPageSetting();
+                    setting.nodetag = ComMethods.NodeTagState;
+                    setting.begin = item.begin;
+                    setting.filename = item.filename;
+                    setting.Update();
                 }
 
             }
@@ -1238,9 +1238,9 @@ namespace RenderClient.Views
 
             }
 
-            List<string> plseletname = new List<string>();
+            List<string> selectedPluginTypes = new List<string>();
 
-            int chaxuncount = 0;
+            int tickedCount = 0;
 
             // dgPlugIn.ItemsSource must already be an ObservableCollection<PlugInM>. Every path
             // that fills the grid sets that type.
@@ -1255,13 +1255,13 @@ namespace RenderClient.Views
                     // Only the text before the first space counts as the plugin type. For example
                     // "vray 3.6" and "vray 4.1" both give "vray" and are rejected below as two
                     // versions of one type.
-                    plseletname.Add(item.PlugIn.Split(' ')[0]);
-                    chaxuncount++;
+                    selectedPluginTypes.Add(item.PlugIn.Split(' ')[0]);
+                    tickedCount++;
                 }
 
             }
 
-            if (plseletname.GroupBy(p => p.ToString()).Where(g => g.Count() > 1).Count() > 0)
+            if (selectedPluginTypes.GroupBy(p => p.ToString()).Where(g => g.Count() > 1).Count() > 0)
             {
                 ShowMessageCurrent("同类型插件只能选择一个版本");
                 return;
@@ -1295,51 +1295,51 @@ namespace RenderClient.Views
             //预渲染多帧文件保存
             if (_SelectFileM.isskip.Equals("1"))
             {
-                LogPageSetting ST1 = new LogPageSetting();
+                LogPageSetting pageSetting = new LogPageSetting();
 
                 // StrPr ends with a comma, e.g. textBox1 "10" and textBox3 "50" give "10,50,",
                 // which is stored as "10,50".
-                ST1.PrerenderingFrame = this.StrPr?.TrimEnd(',');
+                pageSetting.PrerenderingFrame = this.StrPr?.TrimEnd(',');
 
 
-                ST1.begin = _SelectFileM.begin;
-                ST1.filename = _SelectFileM.filename;
-                ST1.nodetag = _SelectFileM.nodetag;
-                ST1.Version = btnRjbb.Text;
+                pageSetting.begin = _SelectFileM.begin;
+                pageSetting.filename = _SelectFileM.filename;
+                pageSetting.nodetag = _SelectFileM.nodetag;
+                pageSetting.Version = btnRjbb.Text;
 
 
                 // The file type comes from the version text. Versions built by InitialCombox carry
                 // a lowercase "maya " prefix.
                 if (btnRjbb.Text.Contains("maya"))
                 {
-                    ST1.UpdateFileType("0");
+                    pageSetting.UpdateFileType("0");
                 }
                 else
-                    ST1.UpdateFileType("1");
+                    pageSetting.UpdateFileType("1");
 
-                ST1.cpu = tbNum.Text;
+                pageSetting.cpu = tbNum.Text;
 
                 foreach (PlugInM st1 in qxlst)
                 {
                     if (st1.CurrentPlugIn.ToUpper().Equals("TRUE"))
                     {
-                        ST1.PlugIn.Add(st1.PlugIn);
+                        pageSetting.PlugIn.Add(st1.PlugIn);
                     }
                 }
 
-                ST1.With = tbxoutwidth.Text;
-                ST1.Hight = tbxoutheight.Text;
+                pageSetting.With = tbxoutwidth.Text;
+                pageSetting.Hight = tbxoutheight.Text;
 
-                LogPageFrame ST = new LogPageFrame();
-                ST.FrameSpace = tbxinterval.Text;
-                ST.Begin = tbxBeginFrameRange.Text;
-                ST.End = tbxEndFrameRange.Text;
+                LogPageFrame frame = new LogPageFrame();
+                frame.FrameSpace = tbxinterval.Text;
+                frame.Begin = tbxBeginFrameRange.Text;
+                frame.End = tbxEndFrameRange.Text;
 
-                ST1.Frame = ST;
-                ST1.LightRenderModel = this.lrm;
+                pageSetting.Frame = frame;
+                pageSetting.LightRenderModel = this.lrm;
 
 
-                ST1.Insert();
+                pageSetting.Insert();
 
                 this.DialogResult = true;
                 this.Close();
@@ -1353,8 +1353,8 @@ namespace RenderClient.Views
             if (_SelectFileM.type.Equals("0"))
             {
                 //检查插件是否选中
-                bool flagseletplugs = Ckanalysis(_SelectFileM.filename, _SelectFileM.begin, chaxuncount);
-                if (!flagseletplugs)
+                bool pluginsOk = Ckanalysis(_SelectFileM.filename, _SelectFileM.begin, tickedCount);
+                if (!pluginsOk)
                 {
                     ShowMessageCurrent("请选择插件再进行渲染！");
                     return;
@@ -1366,8 +1366,8 @@ namespace RenderClient.Views
 
             else if (_SelectFileM.type.Equals("1"))
             {
-                bool flagseletplugs = Ckmax(_SelectFileM.filename, _SelectFileM.begin, chaxuncount);
-                if (!flagseletplugs)
+                bool pluginsOk = Ckmax(_SelectFileM.filename, _SelectFileM.begin, tickedCount);
+                if (!pluginsOk)
                 {
                     ShowMessageCurrent("请选择插件再进行渲染！");
                     return;
@@ -1386,8 +1386,8 @@ namespace RenderClient.Views
             // open while the message shows centred under the header and closes itself.
             this.Dispatcher.BeginInvoke((Action)(() =>
                  {
-                     var win1 = Window.GetWindow(this);
-                     Point p2 = gdHeader.TransformToAncestor(win1).Transform(new Point(0, 0));
+                     var win = Window.GetWindow(this);
+                     Point headerOrigin = gdHeader.TransformToAncestor(win).Transform(new Point(0, 0));
                      MessageM msm = new MessageM();
                      msm.messagLbl = mess;
                      msm.timerCount = constValue.timerClose;
@@ -1396,8 +1396,8 @@ namespace RenderClient.Views
 
                      var p = this.PointToScreen(new Point(0, 0));
                      MessageBoxWin mbw = new MessageBoxWin(msm);
-                     mbw.Left = win1.Left + p2.X + (gdHeader.ActualWidth - mbw.Width) / 2;
-                     mbw.Top = win1.Top + p2.Y + gdHeader.ActualHeight;
+                     mbw.Left = win.Left + headerOrigin.X + (gdHeader.ActualWidth - mbw.Width) / 2;
+                     mbw.Top = win.Top + headerOrigin.Y + gdHeader.ActualHeight;
 
                      mbw.ShowDialog();
                  }));
@@ -1405,7 +1405,7 @@ namespace RenderClient.Views
 
         private Boolean ShowWarningCurrent(string mess)
         {
-            bool RequestValue = false;
+            bool result = false;
             // Invoke blocks until the warning closes, so its result can be returned. It does not
             // close itself.
             this.Dispatcher.Invoke(
@@ -1413,7 +1413,7 @@ namespace RenderClient.Views
                {
 
                    var win = Window.GetWindow(this);
-                   Point p2 = gdHeader.TransformToAncestor(win).Transform(new Point(0, 0));
+                   Point headerOrigin = gdHeader.TransformToAncestor(win).Transform(new Point(0, 0));
                    MessageM msm = new MessageM();
                    msm.messagLbl = mess;
                    msm.timerCount = constValue.timerClose;
@@ -1421,22 +1421,22 @@ namespace RenderClient.Views
 
                    var p = this.PointToScreen(new Point(0, 0));
                    WarningWin mbw = new WarningWin(msm);
-                   mbw.Left = win.Left + p2.X + (gdHeader.ActualWidth - mbw.Width) / 2;
-                   mbw.Top = win.Top + p2.Y + (gdHeader.ActualHeight - mbw.Height) / 2;
+                   mbw.Left = win.Left + headerOrigin.X + (gdHeader.ActualWidth - mbw.Width) / 2;
+                   mbw.Top = win.Top + headerOrigin.Y + (gdHeader.ActualHeight - mbw.Height) / 2;
 
                    mbw.ShowDialog();
 
-                   RequestValue = mbw.resultValue;
+                   result = mbw.resultValue;
                }));
-            return RequestValue;
+            return result;
         }
         private Boolean Ckanalysis(string name, string begin, int ischeckcount)
         {
             string[] pluginarr = new string[] { "AbcImport", "physx", "gpuCache", "MayaMuscle", "Turtle", "Mayatomr", "bullet", "stereoCamera", "bifrostvisplugin", "xgenToolkit", "mayaHIK1.0_HIK" };
             ComMethods cm = new ComMethods();
-            ApplicationM pm = new ApplicationM();
+            ApplicationM application = new ApplicationM();
             DataTable dbresult = new DataTable();
-            dbresult = pm.Select(name, begin);
+            dbresult = application.Select(name, begin);
             if (dbresult.Rows.Count > 0)
             {
                 string strplugin = Convert.ToString(dbresult.Rows[0]["applications"]);
@@ -1504,9 +1504,9 @@ namespace RenderClient.Views
         private Boolean Ckmax(string name, string begin, int ischeckcount)
         {
             ComMethods cm = new ComMethods();
-            ApplicationM pm = new ApplicationM();
+            ApplicationM application = new ApplicationM();
             DataTable dbresult = new DataTable();
-            dbresult = pm.Select(name, begin);
+            dbresult = application.Select(name, begin);
             if (dbresult.Rows.Count > 0)
             {
                 // 3ds Max plugins come from the "settings" column, not "applications". The check
@@ -1715,32 +1715,32 @@ namespace RenderClient.Views
         private void PhotonRendering_Click(object sender, RoutedEventArgs e)
         {
             // The selected text is captured before Items.Clear, which drops the selection.
-            var seletioncontent = cbxoutputformat.SelectionBoxItem?.ToString();
+            var selectedFormat = cbxoutputformat.SelectionBoxItem?.ToString();
             RadioButton rbn = sender as RadioButton;
             cbxoutputformat.Items.Clear();
 
-            string[] typearr;
+            string[] formats;
 
 
             if (rbn.Tag.Equals("local_photons") || rbn.Tag.Equals("render_photons"))
             {
-                typearr = new string[] { "tga", "tif", "jpg", "png", "exr" };
+                formats = new string[] { "tga", "tif", "jpg", "png", "exr" };
             }
             else
             {
-                typearr = new string[] {
+                formats = new string[] {
                     "default","tga", "tif", "jpg", "png", "rla", "rpf", "exr", "avi", "bmp", "cin",
                          "Eps","rgb", "dds", "vrimg", "hdr"};
             }
             int i = 0, selectid = 0;
-            foreach (var type in typearr)
+            foreach (var type in formats)
             {
                 ComboBoxItem cbxItem = new ComboBoxItem();
                 cbxItem.Content = type;
                 // selectid stays 0 when the previous format is absent from the new list. For
                 // example, "exr" moves to index 4 in the photon list, while "bmp" falls back to
                 // index 0 ("tga").
-                if (type.Equals(seletioncontent))
+                if (type.Equals(selectedFormat))
                 {
                     selectid = i;
                 }
@@ -1758,7 +1758,7 @@ namespace RenderClient.Views
             }
 
             // With no previous selection the rebuilt list is left with nothing selected.
-            if (!string.IsNullOrEmpty(seletioncontent))
+            if (!string.IsNullOrEmpty(selectedFormat))
             {
                 this.cbxoutputformat.SelectedIndex = selectid;
             }
