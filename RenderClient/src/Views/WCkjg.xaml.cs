@@ -91,10 +91,9 @@ namespace RenderClient.Views
 
                 var fileModel = new FileModel() { Filename = SelectUploadM.name, fxbegin = SelectUploadM.fxbegin };
 
-                var DtInfo = fileModel.SelectAllCol();
                 // The file record must have at least one row, since its uploadfilename keys the
                 // pre-render frame request.
-                var fileHash = Convert.ToString(DtInfo.Rows[0]["uploadfilename"]);
+                var fileHash = Convert.ToString(fileModel.SelectAllCol().Rows[0]["uploadfilename"]);
 
                 var prRequest = new RestRequest(Method.GET);
 
@@ -289,8 +288,7 @@ namespace RenderClient.Views
                         !string.IsNullOrEmpty(section["allFiles"]?.ToString()))
                         entry.Description = (Convert.ToInt32(section["allFiles"]) - Convert.ToInt32(section["missingFiles"])).ToString() + "/" + section["allFiles"];
 
-                    var ObservableColl = new ObservableCollection<CkJgFkMDetails>();
-                    entry.Details = ObservableColl;
+                    entry.Details = new ObservableCollection<CkJgFkMDetails>();
                     ckjgFm.Add(entry);
                 }
                 else
@@ -350,10 +348,9 @@ namespace RenderClient.Views
             {
                 List<string> plugmessage = new List<string>();
 
-                var fmu = _SelectFileM;
-                if (fmu != null)
+                if (_SelectFileM != null)
                 {
-                    if (!fmu.start.Equals("完成"))
+                    if (!_SelectFileM.start.Equals("完成"))
                     {
                         MessageBox.Show("当前正在分析中，请等分析完成后再查看结果。");
 
@@ -379,10 +376,9 @@ namespace RenderClient.Views
                     this._SelectFileM = item;
                     List<string> plugmessage = new List<string>();
 
-                    var fmu = item;
-                    if (fmu != null)
+                    if (item != null)
                     {
-                        if (!fmu.start.Equals("完成"))
+                        if (!item.start.Equals("完成"))
                         {
                             MessageBox.Show("当前正在分析中，请等分析完成后再查看结果。");
 
@@ -396,7 +392,7 @@ namespace RenderClient.Views
 
                             TabItem tabitem = new TabItem()
                             {
-                                Header = fmu.filename,
+                                Header = item.filename,
                                 Height = 30,
                                 Style = this.FindResource("SettingTabItemStyle") as Style
                             };
@@ -429,8 +425,7 @@ namespace RenderClient.Views
             {
                 List<string> plugmessage = new List<string>();
 
-                var fmu = _SelectFileM;
-                if (fmu != null)
+                if (_SelectFileM != null)
                 {
                     if (_SelectFileM.isskip.Equals("0") && _SelectFileM.type.Equals("0"))
                     {
@@ -642,8 +637,7 @@ namespace RenderClient.Views
             var sda = new ScenariosAnalysisBu();
             _Scenariosdata.FileName = wm.filename;
 
-            var versionlist = new ObservableCollection<string>(constValue.pjm.dsMax.Select(p => p.appVersion).Distinct().ToList());
-            btnRjbb.ItemsSource = versionlist;
+            btnRjbb.ItemsSource = new ObservableCollection<string>(constValue.pjm.dsMax.Select(p => p.appVersion).Distinct().ToList());
 
             sda.DmaxSelectDbLog(wm.filename, _Scenariosdata, wm.begin);
             // dtlog is kept in the field because btnRjbb_SelectionChanged uses its rows to decide
@@ -774,8 +768,7 @@ namespace RenderClient.Views
             var sda = new ScenariosAnalysisBu();
             _Scenariosdata.FileName = wm.filename;
 
-            var versionlist = new ObservableCollection<string>(constValue.pjm.maya.Select(p => p.appVersion).Distinct().ToList());
-            btnRjbb.ItemsSource = versionlist;
+            btnRjbb.ItemsSource = new ObservableCollection<string>(constValue.pjm.maya.Select(p => p.appVersion).Distinct().ToList());
 
             sda.SelectDbLog(wm.filename,
                 _Scenariosdata, wm.begin);
@@ -1261,7 +1254,7 @@ namespace RenderClient.Views
 
             }
 
-            if (selectedPluginTypes.GroupBy(p => p.ToString()).Where(g => g.Count() > 1).Count() > 0)
+            if (selectedPluginTypes.GroupBy(p => p).Where(g => g.Count() > 1).Count() > 0)
             {
                 ShowMessageCurrent("同类型插件只能选择一个版本");
                 return;
@@ -1360,8 +1353,7 @@ namespace RenderClient.Views
                     return;
                 }
 
-                var b = _SelectFileM;
-                sabu.LogSettingUpdate(b, this.Scenariosdata, qxlst);
+                sabu.LogSettingUpdate(_SelectFileM, this.Scenariosdata, qxlst);
             }
 
             else if (_SelectFileM.type.Equals("1"))
@@ -1372,8 +1364,7 @@ namespace RenderClient.Views
                     ShowMessageCurrent("请选择插件再进行渲染！");
                     return;
                 }
-                var b = _SelectFileM;
-                sabu.LogDmaxSettingUpdate(b, this.Scenariosdata, qxlst, lrm);
+                sabu.LogDmaxSettingUpdate(_SelectFileM, this.Scenariosdata, qxlst, lrm);
             }
 
             this.DialogResult = true;
