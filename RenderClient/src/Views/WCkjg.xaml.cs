@@ -20,7 +20,7 @@ namespace RenderClient.Views
 
     public partial class WCkjg : Window
     {
-        public int SelectMultiple { get; set; }
+        public int DisplayMode { get; set; }
         public int PreRender { get; set; }
         public string StartFrame { get; set; }
         public string EndFrame { get; set; }
@@ -343,7 +343,7 @@ namespace RenderClient.Views
         /// </summary>
         private void InitData(int type)
         {
-            SelectMultiple = type;
+            DisplayMode = type;
             if (type == 0)
             {
                 List<string> plugmessage = new List<string>();
@@ -1012,9 +1012,9 @@ namespace RenderClient.Views
 
         private void btnSubmit_Click(object sender, RoutedEventArgs e)
         {
-            // SelectMultiple holds the InitData type, so any value other than 0 takes the list
+            // DisplayMode holds the InitData type, so any value other than 0 takes the list
             // path.
-            if (SelectMultiple == 0)
+            if (DisplayMode == 0)
             {
                 _SelectFileM.zonetag = ComMethods.ZoneTagState;
                 _SelectFileM.nodetag = ComMethods.NodeTagState;
