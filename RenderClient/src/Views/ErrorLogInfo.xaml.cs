@@ -20,9 +20,9 @@ namespace RenderClient.Views
         {
             InitializeComponent();
             var httpclient = new HttpRequest();
-            var Url = constValue.DedLine + "qtask/errorInfo/";
+            var url = constValue.DedLine + "qtask/errorInfo/";
             var param = "jobid/" + taskmodel.r_jobid;
-            var content = httpclient.GetQueryList(Url, RestSharp.Method.GET, param, RenderClient.Module.UserMcs.token, RenderClient.Module.UserMcs.userId);
+            var content = httpclient.GetQueryList(url, RestSharp.Method.GET, param, RenderClient.Module.UserMcs.token, RenderClient.Module.UserMcs.userId);
             // An empty or missing response leaves the list blank instead of failing to parse.
             if (string.IsNullOrEmpty(content))
             {
@@ -32,20 +32,20 @@ namespace RenderClient.Views
             var data = JsonConvert.DeserializeObject<List<string>>(content);
             // Counts from 1 so odd rows are white and even rows grey, e.g. errors 1, 3 white and
             // 2, 4 grey.
-            int d = 1;
-            foreach (string rStr in data)
+            int number = 1;
+            foreach (string error in data)
             {
-                DockPanel dockPanelAnimate = new DockPanel();
+                DockPanel dockPanel = new DockPanel();
                 // Fixed 30-pixel rows, so wrapped text is cut off and trimmed; the tooltip carries
                 // the full message.
-                dockPanelAnimate.Height = 30;
-                if (d % 2 != 0)
+                dockPanel.Height = 30;
+                if (number % 2 != 0)
                 {
-                    dockPanelAnimate.Background = new SolidColorBrush(Color.FromRgb(255, 255, 255));
+                    dockPanel.Background = new SolidColorBrush(Color.FromRgb(255, 255, 255));
                 }
                 else
                 {
-                    dockPanelAnimate.Background = new SolidColorBrush(Color.FromRgb(221, 221, 221));
+                    dockPanel.Background = new SolidColorBrush(Color.FromRgb(221, 221, 221));
                 }
                 TextBlock textBlock = new TextBlock();
                 textBlock.Margin = new Thickness(10, 0, 0, 0);
@@ -53,12 +53,12 @@ namespace RenderClient.Views
                 textBlock.TextTrimming = TextTrimming.WordEllipsis;
                 textBlock.VerticalAlignment = VerticalAlignment.Center;
                 textBlock.Foreground = new SolidColorBrush(Color.FromRgb(85, 85, 85));
-                textBlock.Text = string.Format("错误{0} : {1}", d, rStr);
-                textBlock.ToolTip = string.Format("错误{0} : {1}", d, rStr);
-                dockPanelAnimate.Children.Add(textBlock);
+                textBlock.Text = string.Format("错误{0} : {1}", number, error);
+                textBlock.ToolTip = string.Format("错误{0} : {1}", number, error);
+                dockPanel.Children.Add(textBlock);
 
-                splErrInfo.Children.Add(dockPanelAnimate);
-                d++;
+                splErrInfo.Children.Add(dockPanel);
+                number++;
             }
         }
 

@@ -19,16 +19,16 @@ namespace RenderClient.Views
 
         public void Assignmenttextbox()
         {
-            var a = Convert.ToInt32(outheight) / Convert.ToInt32(photonsheight);
-            var b = Convert.ToInt32(outwidth) / Convert.ToInt32(photonswidth);
-            if (a == b)
+            var heightRatio = Convert.ToInt32(outheight) / Convert.ToInt32(photonsheight);
+            var widthRatio = Convert.ToInt32(outwidth) / Convert.ToInt32(photonswidth);
+            if (heightRatio == widthRatio)
             {
                 foreach (var i in gdsetting.Children)
                 {
                     var btn = i as Button;
                     if (btn != null && btn.Name != "btnSave")
                     {
-                        if (Convert.ToInt32(btn.Tag) == a)
+                        if (Convert.ToInt32(btn.Tag) == heightRatio)
                         {
                             btn.Style = FindResource("btnPhotonsisSelect") as System.Windows.Style;
                         }

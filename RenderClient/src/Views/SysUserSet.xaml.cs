@@ -19,9 +19,9 @@ namespace RenderClient.Views
         /// </summary>
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            string meg = "";
-            pluginSetting.SaveSetting(ref meg);
-            MessageBox.Show(meg);
+            string message = "";
+            pluginSetting.SaveSetting(ref message);
+            MessageBox.Show(message);
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
