@@ -20,11 +20,11 @@ namespace RenderClient.Views
         private string zoneTag = string.Empty;
         private TaskDataModel TaskInfo;
         private DispatcherTimer timer = new DispatcherTimer();
-        private TaskManage TaskManage;
+        private TaskManage taskManage;
         public PreviewRender(TaskManage taskmanage, string uid, string _zoneTag)
         {
             this.InitializeComponent();
-            this.TaskManage = taskmanage;
+            this.taskManage = taskmanage;
             this.taskuid = uid;
             this.zoneTag = _zoneTag;
 
@@ -52,23 +52,23 @@ namespace RenderClient.Views
             }
 
             //图片的更改
-            VerticalWipeTransition bar = new VerticalWipeTransition();
-            mainp.Transition = bar;
+            VerticalWipeTransition transition = new VerticalWipeTransition();
+            mainp.Transition = transition;
             //图片资源
-            Image da = new Image();
-            BitmapImage ass = null;
+            Image image = new Image();
+            BitmapImage bitmap = null;
             if (!string.IsNullOrEmpty(TaskInfo.thumb_url))
             {
                 // The time query value makes each URL different, so the image is fetched again
                 // rather than served from cache.
-                ass = new BitmapImage(new Uri(TaskInfo.thumb_url + "?tm=" + DateTime.Now));
+                bitmap = new BitmapImage(new Uri(TaskInfo.thumb_url + "?tm=" + DateTime.Now));
             }
             else
             {
-                ass = new BitmapImage(new Uri("http://static.example/images/login.png?tm=" + DateTime.Now));
+                bitmap = new BitmapImage(new Uri("http://static.example/images/login.png?tm=" + DateTime.Now));
             }
-            da.Source = ass;
-            mainp.Content = da;
+            image.Source = bitmap;
+            mainp.Content = image;
 
 
         }
@@ -79,7 +79,7 @@ namespace RenderClient.Views
         /// </summary>
         private void GetTaskInfo()
         {
-            if (TaskManage.taskData != null)
+            if (taskManage.taskData != null)
             {
                 if (!this.IsTaskUidExisted(taskuid))
                 {
@@ -102,9 +102,9 @@ namespace RenderClient.Views
         /// </summary>
         private bool IsTaskUidExisted(string taskUid)
         {
-            if (TaskManage.taskData != null)
+            if (taskManage.taskData != null)
             {
-                foreach (var task in TaskManage.taskData)
+                foreach (var task in taskManage.taskData)
                 {
                     if (task.uid == taskUid)
                     {
@@ -142,10 +142,10 @@ namespace RenderClient.Views
             if (this.ShowWarningCurrent("确认要停止任务吗？停止后无法恢复！"))
             {
                 TaskManageBu taskmanageBu = new TaskManageBu();
-                string decresult = taskmanageBu.StopTask(this.TaskInfo.uid);
+                string result = taskmanageBu.StopTask(this.TaskInfo.uid);
                 // The job counts as stopped only when the result is non-empty and not the error
                 // constant; otherwise the window stays open.
-                if(!string.IsNullOrEmpty(decresult) && !decresult.Equals(constValue.err))
+                if(!string.IsNullOrEmpty(result) && !result.Equals(constValue.err))
                 {
                     timer?.Stop();
                     this.Close();
@@ -160,20 +160,20 @@ namespace RenderClient.Views
             // Offset of this element inside its top-level window, used to center the dialog over
             // it.
             Point relativePoint = this.TransformToAncestor(win).Transform(new Point(0, 0));
-            Module.MessageM mVal = new Module.MessageM();
-            mVal.messagLbl = mess;
-            mVal.timerCount = constValue.timerClose;
-            mVal.autoClose = false;
+            Module.MessageM message = new Module.MessageM();
+            message.messagLbl = mess;
+            message.timerCount = constValue.timerClose;
+            message.autoClose = false;
 
             Point relativePoint1 = this.PointToScreen(new Point(0, 0));
             //得到顶级容器相对屏幕的位置
-            WarningWin mes = new WarningWin(mVal);
+            WarningWin dialog = new WarningWin(message);
             //根据顶级容器在設置对话框的位置计算顶级容器应该定位的位置
-            mes.Left = (win.Left + relativePoint.X + (this.ActualWidth - mes.Width) / 2);
-            mes.Top = (win.Top + relativePoint.Y + (this.ActualHeight - mes.Height) / 2);
-            mes.ShowDialog();
+            dialog.Left = (win.Left + relativePoint.X + (this.ActualWidth - dialog.Width) / 2);
+            dialog.Top = (win.Top + relativePoint.Y + (this.ActualHeight - dialog.Height) / 2);
+            dialog.ShowDialog();
 
-            return mes.resultValue;
+            return dialog.resultValue;
         }
 
     }
