@@ -128,11 +128,11 @@ namespace RenderClient.Views
                 {
                     UnZipFile(zipFilePath, tempDir);
 
-                    CopyFile obj = new CopyFile(() =>
+                    CopyFile copyFiles = new CopyFile(() =>
                     {
                         CopyDirectory(tempDir, appDir);
                     });
-                    obj();
+                    copyFiles();
                 }
                 catch (Exception ex)
                 {
@@ -156,11 +156,11 @@ namespace RenderClient.Views
                     try
                     {
                         //删除临时文件
-                        foreach (string var in Directory.EnumerateDirectories(updateFileDir))
+                        foreach (string dir in Directory.EnumerateDirectories(updateFileDir))
                         {
-                            if (var.ToLower().Equals(tempDir.ToLower()))
+                            if (dir.ToLower().Equals(tempDir.ToLower()))
                             {
-                                Directory.Delete(var, true);
+                                Directory.Delete(dir, true);
                             }
                         }
                     }
@@ -173,7 +173,7 @@ namespace RenderClient.Views
                 this.Dispatcher.Invoke(action);
 
                 IsComplete = true;
-                Action<bool> obj2 = (bool value) =>
+                Action<bool> checkUpdateStatus = (bool value) =>
                 {
                     Assembly assembly = Assembly.LoadFile(appDir + "\\AutoUpdater.exe");
                     Type type = assembly.GetType("Lorrario.AutoUpdater.Updater");
@@ -182,7 +182,7 @@ namespace RenderClient.Views
                     System.Reflection.MethodInfo methodInfo = type.GetMethod("CheckUpdateStatus");
                     methodInfo.Invoke(instance, new object[] { Convert.ToBoolean(value) });
                 };
-                obj2(_auto);
+                checkUpdateStatus(_auto);
             });
         }
 
@@ -206,12 +206,12 @@ namespace RenderClient.Views
                         {
                             //每次读取的字节大小
                             int readCount = 2048;
-                            byte[] datas = new byte[2048];
+                            byte[] buffer = new byte[2048];
                             while (true)
                             {
-                                if ((readCount = inputStream.Read(datas, 0, datas.Length)) > 0)
+                                if ((readCount = inputStream.Read(buffer, 0, buffer.Length)) > 0)
                                 {
-                                    fs.Write(datas, 0, readCount);
+                                    fs.Write(buffer, 0, readCount);
                                 }
                                 else
                                 {
