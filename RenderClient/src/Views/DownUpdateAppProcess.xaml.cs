@@ -45,8 +45,7 @@ namespace RenderClient.Views
             this.appDir = appDir;
             this.appName = appName;
             this.appVersion = appVersion;
-            string str1 = desc;
-            if (str1.ToLower().Equals("null")) {
+            if (desc.ToLower().Equals("null")) {
                 this.desc = "";
             } else {
                 this.desc = "更新内容如下:\r\n"+desc;
@@ -180,7 +179,7 @@ namespace RenderClient.Views
 
                     object instance = assembly.CreateInstance("Lorrario.AutoUpdater.Updater");
                     System.Reflection.MethodInfo methodInfo = type.GetMethod("CheckUpdateStatus");
-                    methodInfo.Invoke(instance, new object[] { Convert.ToBoolean(value) });
+                    methodInfo.Invoke(instance, new object[] { value });
                 };
                 checkUpdateStatus(_auto);
             });
