@@ -98,7 +98,7 @@ namespace RenderClient.Views
                     ShowMessageCurrent("此数据为历史数据,只能进行查看！");
                     return;
                 }
-                ResultFileM rfm = new ResultFileM();
+                ResultFileM resultFile = new ResultFileM();
                 DataTable dt = rdb.SelectFile(dm);
                 // Jobs without a stored address get one from the server. The returned URL is
                 // decoded before use, and an empty URL stops the download.
@@ -159,8 +159,8 @@ namespace RenderClient.Views
                                 File.Delete(zipPath);
                             }
                             rdb.DeleteOldDownload(dm);
-                            DownThreadCurrent trend = constValue.downPool.ThreadList.Find(t => t.ThreadName == dm.job_id);
-                            constValue.downPool.ThreadList.Remove(trend);
+                            DownThreadCurrent thread = constValue.downPool.ThreadList.Find(t => t.ThreadName == dm.job_id);
+                            constValue.downPool.ThreadList.Remove(thread);
                         }
                         else
                         {
@@ -181,7 +181,7 @@ namespace RenderClient.Views
                         }
                     }
                     ShowMessageCurrent("开始下载等耐心等待。");
-                    rfm.DedLineRMUpdateStart(dm, "1");
+                    resultFile.DedLineRMUpdateStart(dm, "1");
                     EFDown efd = new EFDown();
                     // Colons are replaced because Windows does not allow them in file names.
                     efd.dfilename = dm.jobName.Replace(":", "_");
@@ -219,7 +219,7 @@ namespace RenderClient.Views
                         efd.job_id = dm.job_id;
                         efd.start = dm.start;
                         ShowMessageCurrent("开始下载等耐心等待。");
-                        rfm.DedLineRMUpdateStart(dm, "1");
+                        resultFile.DedLineRMUpdateStart(dm, "1");
                         rdb.FileDownUpload(efd, dm);
                     }
                 }
@@ -465,10 +465,10 @@ namespace RenderClient.Views
 
         public void FileTimerPageLoad()
         {
-            List<ResultFileM> guidList = new ResultFileM().SelectAll();
+            List<ResultFileM> localList = new ResultFileM().SelectAll();
             List<ResultDataModel> dbresults = Context.EnableDownloadDb;
-            List<DedLineRM> serverLslot = DataTranOtherData(dbresults);
-            FileTimer_extend(guidList, serverLslot);
+            List<DedLineRM> serverList = DataTranOtherData(dbresults);
+            FileTimer_extend(localList, serverList);
         }
 
         public void FileTimer_extend(List<ResultFileM> localDb, List<DedLineRM> serverDb)
@@ -685,8 +685,8 @@ namespace RenderClient.Views
 
         private void btnExport_Click(object sender, RoutedEventArgs e)
         {
-            Billing obj = new Billing();
-            string url = obj.GetDownLoadExcel(UserMcs.userId, UserMcs.token, ComMethods.ZoneTagState);
+            Billing billing = new Billing();
+            string url = billing.GetDownLoadExcel(UserMcs.userId, UserMcs.token, ComMethods.ZoneTagState);
             if (string.IsNullOrEmpty(url))
             {
                 ShowMessageCurrent("获取下载地址失败！");
