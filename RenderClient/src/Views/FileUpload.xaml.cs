@@ -24,7 +24,7 @@ namespace RenderClient.Views
     {
         FileUploadM fum;
 
-        FileUploadBu fubsuess;
+        FileUploadBu fub;
 
         TaskManageBu tmg;
         /// <summary>
@@ -47,9 +47,9 @@ namespace RenderClient.Views
                 fum = new FileUploadM();
             }
 
-            if (fubsuess == null)
+            if (fub == null)
             {
-                fubsuess = new FileUploadBu();
+                fub = new FileUploadBu();
             }
             if (tmg == null)
             {
@@ -61,7 +61,7 @@ namespace RenderClient.Views
             }
             if (typeF == 0)
             {
-                fubsuess.LoadInit(fum);
+                fub.LoadInit(fum);
                 OrderByFum();
                 this.DataContext = fum;
             }
@@ -73,7 +73,7 @@ namespace RenderClient.Views
 
         private void Tblnodetag_Rush(string tag)
         {
-            FileUploadM temp = fubsuess.ReLoadInit();
+            FileUploadM temp = fub.ReLoadInit();
             this.Dispatcher.Invoke(new Action(() =>
             {
                 if (this.DataContext == null || (this.DataContext as FileUploadM).FileUpload.Count == 0)
@@ -95,7 +95,7 @@ namespace RenderClient.Views
             {
                 try
                 {
-                    FileUploadM temp = fubsuess.ReLoadInit();
+                    FileUploadM temp = fub.ReLoadInit();
 
                     this.Dispatcher.Invoke(new Action(() =>
                     {
@@ -117,58 +117,58 @@ namespace RenderClient.Views
 
         private void DiffData(FileUploadM fumNew)
         {
-            foreach (UploadM UploadM in fum.FileUpload)
+            foreach (UploadM upload in fum.FileUpload)
             {
                 //如果是当前上传位置进度没发生变化的话，将不做变更，如果发生变化刷新页面
-                string filename = UploadM.name;
-                List<UploadM> temp = fumNew.FileUpload.Where<UploadM>(p => p.name == filename && p.fxbegin == UploadM.fxbegin).ToList();
-                if (temp.Count > 0)
+                string filename = upload.name;
+                List<UploadM> matches = fumNew.FileUpload.Where<UploadM>(p => p.name == filename && p.fxbegin == upload.fxbegin).ToList();
+                if (matches.Count > 0)
                 {
-                    int splitlen = Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(temp[0].splitlen)) ? Convert.ToString(temp[0].splitlen) : "0");
+                    int splitlen = Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(matches[0].splitlen)) ? Convert.ToString(matches[0].splitlen) : "0");
 
-                    int curentline = Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(temp[0].curentline)) ? Convert.ToString(temp[0].curentline) : "0");
+                    int curentline = Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(matches[0].curentline)) ? Convert.ToString(matches[0].curentline) : "0");
 
-                    string start = Convert.ToString(temp[0].start);
+                    string start = Convert.ToString(matches[0].start);
 
                     if (splitlen == 0)
                     {
-                        UploadM.curentline = "0%";
+                        upload.curentline = "0%";
                     }
                     else
                     {
-                        double c = (Convert.ToDouble(curentline)) / Convert.ToDouble(splitlen);
-                        string r = c.ToString("0%");
+                        double ratio = (Convert.ToDouble(curentline)) / Convert.ToDouble(splitlen);
+                        string percent = ratio.ToString("0%");
 
                         if (("2").Equals(start))
                         {
-                            UploadM.curentline = "100%";
+                            upload.curentline = "100%";
                         }
-                        else if (r.Equals("100%"))
+                        else if (percent.Equals("100%"))
                         {
-                            UploadM.curentline = "99%";
+                            upload.curentline = "99%";
                         }
                         else
                         {
-                            UploadM.curentline = r;
+                            upload.curentline = percent;
                         }
                     }
-                    UploadM.start = start;
-                    UploadM.startCode = start;
+                    upload.start = start;
+                    upload.startCode = start;
 
-                    string startime = Convert.ToString(temp[0].startime);
-                    UploadM.startime = startime;
-                    string endtime = Convert.ToString(temp[0].endtime);
-                    UploadM.endtime = endtime;
+                    string startime = Convert.ToString(matches[0].startime);
+                    upload.startime = startime;
+                    string endtime = Convert.ToString(matches[0].endtime);
+                    upload.endtime = endtime;
                 }
             }
         }
 
         private void OrderByFum()
         {
-            List<UploadM> list1 = fum.FileUpload.Where<UploadM>(a => a.startCode == constValue.UploadStart.UploadIng.ToString()).ToList<UploadM>();
-            List<UploadM> list2 = fum.FileUpload.Where<UploadM>(a => a.startCode != constValue.UploadStart.UploadIng.ToString()).OrderBy(a =>a.startCode).ThenByDescending(b => b.endtime).ToList<UploadM>();
-            list1.AddRange(list2);
-            fum.FileUpload = new ObservableCollection<UploadM>(list1);
+            List<UploadM> uploading = fum.FileUpload.Where<UploadM>(a => a.startCode == constValue.UploadStart.UploadIng.ToString()).ToList<UploadM>();
+            List<UploadM> others = fum.FileUpload.Where<UploadM>(a => a.startCode != constValue.UploadStart.UploadIng.ToString()).OrderBy(a =>a.startCode).ThenByDescending(b => b.endtime).ToList<UploadM>();
+            uploading.AddRange(others);
+            fum.FileUpload = new ObservableCollection<UploadM>(uploading);
         }
 
         /// <summary>
@@ -309,7 +309,7 @@ namespace RenderClient.Views
                         return;
                     }
                 }
-                Ef pm = new Ef();
+                Ef ef = new Ef();
 
                 FileModel fb = new FileModel();
                 fb.UpdateStart(wm.name, "1", wm.fxbegin);
@@ -330,7 +330,7 @@ namespace RenderClient.Views
                 {
                     if (!string.IsNullOrEmpty(Convert.ToString(dtable.Rows[0]["uploadfilename"])))
                     {
-                        pm.uploadfilename = Convert.ToString(dtable.Rows[0]["uploadfilename"]);
+                        ef.uploadfilename = Convert.ToString(dtable.Rows[0]["uploadfilename"]);
                     }
                     else
                     {
@@ -338,7 +338,7 @@ namespace RenderClient.Views
 
                         fb.UpdateUploadFileName(upload, wm);
 
-                        pm.uploadfilename = upload;
+                        ef.uploadfilename = upload;
                     }
 
                     string type = Convert.ToString(dtable.Rows[0]["type"]);
@@ -346,24 +346,24 @@ namespace RenderClient.Views
 
                 string log = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "log\\" + wm.name;
 
-                pm.Log = log;
+                ef.Log = log;
 
-                string taskId = hst["url"].ToString();
+                string address = hst["url"].ToString();
 
-                pm.address = taskId + "/file";
-                pm.fileNamePath = wm.path;
-                pm.saveName = wm.name;
+                ef.address = address + "/file";
+                ef.fileNamePath = wm.path;
+                ef.saveName = wm.name;
 
                 
                 DateTime fxbeginDateTime = Convert.ToDateTime(wm.fxbegin);
 
-                pm.splitSavePath = wm.path.Substring(0, wm.path.Length - wm.name.Length - 1) + "\\o";
-                pm.serverSavePath = pm.uploadfilename;
-                pm.serverType = "2";
-                pm.fromdir = pm.serverSavePath;
-                pm.PostMessage = taskId;
-                pm.fxbegin = wm.fxbegin;
-                fubsuess.FileSplitUpload(pm);
+                ef.splitSavePath = wm.path.Substring(0, wm.path.Length - wm.name.Length - 1) + "\\o";
+                ef.serverSavePath = ef.uploadfilename;
+                ef.serverType = "2";
+                ef.fromdir = ef.serverSavePath;
+                ef.PostMessage = address;
+                ef.fxbegin = wm.fxbegin;
+                fub.FileSplitUpload(ef);
             }
             catch (System.Exception )
             {
@@ -396,11 +396,11 @@ namespace RenderClient.Views
             if (sureDelete)
             {
 
-                foreach (UploadM a in this.fum.FileUpload)
+                foreach (UploadM item in this.fum.FileUpload)
                 {
-                    if (a.name.Equals(wm.name) && a.fxbegin.Equals(wm.fxbegin))
+                    if (item.name.Equals(wm.name) && item.fxbegin.Equals(wm.fxbegin))
                     {
-                        this.fum.FileUpload.Remove(a);
+                        this.fum.FileUpload.Remove(item);
                         break;
                     }
                 }
@@ -411,15 +411,15 @@ namespace RenderClient.Views
                 Hashtable hst = cmm.uploadFilePath(wm);
                 if (dt1.Rows.Count > 0)
                 {
-                    string up = Convert.ToString(dt1.Rows[0]["uploadfilename"]);
-                    if (!string.IsNullOrEmpty(up))
+                    string uploadFileName = Convert.ToString(dt1.Rows[0]["uploadfilename"]);
+                    if (!string.IsNullOrEmpty(uploadFileName))
                     {
-                        var taskId = hst?["url"];
-                        string page = taskId + "/dirDelete";
+                        var address = hst?["url"];
+                        string page = address + "/dirDelete";
                         HttpRequest dl = new HttpRequest();
                         NameValueCollection nvc = new NameValueCollection()
                         {
-                            { "src", up},
+                            { "src", uploadFileName},
                             { "userId",constValue.usrm.LIST.People.id},
                         };
                         dl.PostMessage(page, nvc);
@@ -468,18 +468,18 @@ namespace RenderClient.Views
             }
             else
             {
-                string flag = "";
+                string reply = "";
                 try
                 {
                     //提交渲染任务
-                    flag = this.tmg.PostTask(wm);
+                    reply = this.tmg.PostTask(wm);
 
-                    if (flag.Equals(constValue.PostTaskRequest))
+                    if (reply.Equals(constValue.PostTaskRequest))
                     {
                         this.fum.FileUpload.Remove(wm);
                         ShowMessageCurrent("任务已转至任务管理队列!");
                     }
-                    else if (flag.Equals(constValue.Pmanager.NoBalance))
+                    else if (reply.Equals(constValue.Pmanager.NoBalance))
                     {
                         ShowMessageCurrent("账户余额不足!");
                     }
@@ -558,17 +558,17 @@ namespace RenderClient.Views
                 } 
             }
 
-            string flag = "";
+            string reply = "";
             try
             {
                 //提交预渲染任务
-                flag = this.tmg.PostPrTask(wm);
+                reply = this.tmg.PostPrTask(wm);
 
-                if (flag.Equals(constValue.PostTaskRequest))
+                if (reply.Equals(constValue.PostTaskRequest))
                 {
                     ShowMessageCurrent("任务已转至任务管理队列!");
                 }
-                else if (flag.Equals(constValue.Pmanager.NoBalance))
+                else if (reply.Equals(constValue.Pmanager.NoBalance))
                 {
                     ShowMessageCurrent("账户余额不足!");
                 }
