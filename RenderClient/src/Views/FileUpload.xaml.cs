@@ -124,11 +124,11 @@ namespace RenderClient.Views
                 List<UploadM> matches = fumNew.FileUpload.Where<UploadM>(p => p.name == filename && p.fxbegin == upload.fxbegin).ToList();
                 if (matches.Count > 0)
                 {
-                    int splitlen = Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(matches[0].splitlen)) ? Convert.ToString(matches[0].splitlen) : "0");
+                    int splitlen = Convert.ToInt32(!string.IsNullOrEmpty(matches[0].splitlen) ? matches[0].splitlen : "0");
 
-                    int curentline = Convert.ToInt32(!string.IsNullOrEmpty(Convert.ToString(matches[0].curentline)) ? Convert.ToString(matches[0].curentline) : "0");
+                    int curentline = Convert.ToInt32(!string.IsNullOrEmpty(matches[0].curentline) ? matches[0].curentline : "0");
 
-                    string start = Convert.ToString(matches[0].start);
+                    string start = matches[0].start;
 
                     if (splitlen == 0)
                     {
@@ -155,10 +155,8 @@ namespace RenderClient.Views
                     upload.start = start;
                     upload.startCode = start;
 
-                    string startime = Convert.ToString(matches[0].startime);
-                    upload.startime = startime;
-                    string endtime = Convert.ToString(matches[0].endtime);
-                    upload.endtime = endtime;
+                    upload.startime = matches[0].startime;
+                    upload.endtime = matches[0].endtime;
                 }
             }
         }
@@ -344,9 +342,7 @@ namespace RenderClient.Views
                     string type = Convert.ToString(dtable.Rows[0]["type"]);
                 }
 
-                string log = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "log\\" + wm.name;
-
-                ef.Log = log;
+                ef.Log = AppDomain.CurrentDomain.BaseDirectory + constValue.pypath + "log\\" + wm.name;
 
                 string address = hst["url"].ToString();
 
