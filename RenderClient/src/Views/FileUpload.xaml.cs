@@ -191,7 +191,7 @@ namespace RenderClient.Views
 
             try
             {
-                FileModel fm = new FileModel() { Filename = wm.name, Start = 0, Md5 = "1aa", fxbegin = wm.fxbegin };
+                FileModel fm = new FileModel() { Filename = wm.name, Start = constValue.UploadStart.UploadStop, Md5 = "1aa", fxbegin = wm.fxbegin };
                 fm.UpdateStop();
             }
             catch (Exception ex)
