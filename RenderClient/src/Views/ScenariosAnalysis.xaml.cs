@@ -77,10 +77,10 @@ namespace RenderClient.Views
             //初始化数据列表
             this.olist = sabu.ReLoadFileStart();
 
-            Binding bd2 = new Binding();
-            bd2.Source = this.olist;
-            bd2.Mode = BindingMode.OneWay;
-            this.dataGridTop.SetBinding(DataGrid.ItemsSourceProperty, bd2);
+            Binding binding = new Binding();
+            binding.Source = this.olist;
+            binding.Mode = BindingMode.OneWay;
+            this.dataGridTop.SetBinding(DataGrid.ItemsSourceProperty, binding);
             this.DataContext = Scenariosdata;
         }
 
@@ -97,17 +97,17 @@ namespace RenderClient.Views
                     bool isHas = false;
                     for (int i = 0; i < olist.Count; i++)
                     {
-                        FileM ttem = olist[i];
+                        FileM existing = olist[i];
                         // A row is identified by filename plus begin together. The same scene
                         // analysed twice therefore shows as two rows that differ only in begin.
-                        if (ttem.filename.Equals(item.filename) && ttem.begin.Equals(item.begin))
+                        if (existing.filename.Equals(item.filename) && existing.begin.Equals(item.begin))
                         {
-                            ttem.start = item.start;
-                            ttem.startBackground = item.startBackground;
-                            ttem.begin = item.begin;
-                            ttem.end = item.end;
-                            ttem.unfilelist = item.unfilelist;
-                            ttem.fxfile = item.fxfile;
+                            existing.start = item.start;
+                            existing.startBackground = item.startBackground;
+                            existing.begin = item.begin;
+                            existing.end = item.end;
+                            existing.unfilelist = item.unfilelist;
+                            existing.fxfile = item.fxfile;
                             isHas = true;
                             break;
                         }
@@ -150,15 +150,15 @@ namespace RenderClient.Views
                         bool isHas = false;
                         for (int i = 0; i < olist.Count; i++)
                         {
-                            FileM ttem = olist[i];
-                            if (ttem.filename.Equals(item.filename) && ttem.begin.Equals(item.begin))
+                            FileM existing = olist[i];
+                            if (existing.filename.Equals(item.filename) && existing.begin.Equals(item.begin))
                             {
-                                ttem.start = item.start;
-                                ttem.startBackground = item.startBackground;
-                                ttem.begin = item.begin;
-                                ttem.end = item.end;
-                                ttem.unfilelist = item.unfilelist;
-                                ttem.fxfile = item.fxfile;
+                                existing.start = item.start;
+                                existing.startBackground = item.startBackground;
+                                existing.begin = item.begin;
+                                existing.end = item.end;
+                                existing.unfilelist = item.unfilelist;
+                                existing.fxfile = item.fxfile;
                                 isHas = true;
                                 break;
                             }
@@ -214,7 +214,7 @@ namespace RenderClient.Views
                 ShowMessageCurrent("正在下载场景分析所需的插件，请稍等。。。");
                 return;
             }
-            FileM m_filem = olist.ToList().FirstOrDefault(itme => itme.start == "分析中");
+            FileM m_filem = olist.ToList().FirstOrDefault(item => item.start == "分析中");
             // Only one analysis runs at a time, judged by both the row states and
             // ComMethods.ExistAnalysis.
             if (m_filem != null || ComMethods.ExistAnalysis)
@@ -309,28 +309,28 @@ namespace RenderClient.Views
                     DirFile.DeleteFile(Convert.ToString(item), true);
                 }
             }
-            string[] fileList2 = Directory.GetFiles(uploadpath, "*", SearchOption.AllDirectories);
-            string temp2 = "";
-            foreach (var fileName in fileList2)
+            string[] extractedFiles = Directory.GetFiles(uploadpath, "*", SearchOption.AllDirectories);
+            string sceneFile = "";
+            foreach (var fileName in extractedFiles)
             {
                 string filetype = Path.GetExtension(fileName);
                 // Only .ma and .mb are looked for, and the comparison is case-sensitive. If
-                // nothing matches, temp2 stays empty and no analysis is started.
+                // nothing matches, sceneFile stays empty and no analysis is started.
                 if (filetype.Equals(".ma") || filetype.Equals(".mb"))
                 {
-                    temp2 = fileName;
+                    sceneFile = fileName;
                     break;
                 }
             }
-            if (string.IsNullOrEmpty(temp2))
+            if (string.IsNullOrEmpty(sceneFile))
             {
                 ShowMessageCurrent("压缩包中没有ma/mb场景文件！");
                 return;
             }
 
-            string fileName2 = Path.GetFileName(temp2);
+            string sceneName = Path.GetFileName(sceneFile);
             // Type 1 passes fm as null, so the record's begin is stored as null.
-            FileAnalysis(temp2, fileName2, 1, strSafeFileName,strFileName, null);
+            FileAnalysis(sceneFile, sceneName, 1, strSafeFileName,strFileName, null);
         }
 
         /// <summary>
@@ -382,14 +382,14 @@ namespace RenderClient.Views
                 // The folder name has 17 digits at millisecond resolution, so analyses started
                 // one after another in the same second (the pause below parts them) each get a
                 // folder of their own, and the delete below wipes no other row's copy.
-                string date1 = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                string stamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
                 hs.Add("type", "0");
                 hs.Add("fileName", m_SafeFileName);
                 hs.Add("filepath", filepath);
                 hs.Add("str", strPyPath);
                 hs.Add("dirpath", m_FileOutpath);
-                hs.Add("zippath", constValue.TempPath + "\\Upload\\" + date1 + constValue.zipdic + "\\" + dirType.Replace(hzm_FileName, "") + constValue.ziptype);
-                hs.Add("outfile", constValue.TempPath + "\\Upload\\" + date1);
+                hs.Add("zippath", constValue.TempPath + "\\Upload\\" + stamp + constValue.zipdic + "\\" + dirType.Replace(hzm_FileName, "") + constValue.ziptype);
+                hs.Add("outfile", constValue.TempPath + "\\Upload\\" + stamp);
                 //创建存放文件的临时目录
                 if (Directory.Exists(Convert.ToString(hs["outfile"])))
                 {
@@ -470,19 +470,19 @@ namespace RenderClient.Views
             String dirType = strSafeFileName;
 
             LogHelper.WriteLockLog("开始探索zip中第一个资源文件", true);
-            string strFile2 = string.Empty;
-            strFile2 = GetZipByFileName(m_FileName);
-            LogHelper.WriteLockLog(string.Format("结束探索zip中第一个资源文件,文件名为{0}",strFile2), true);
+            string sceneName = string.Empty;
+            sceneName = GetZipByFileName(m_FileName);
+            LogHelper.WriteLockLog(string.Format("结束探索zip中第一个资源文件,文件名为{0}",sceneName), true);
             Hashtable hs = new Hashtable();
-            string date1 = DateTime.Now.ToString("yyyyMMddHHmmss");
+            string stamp = DateTime.Now.ToString("yyyyMMddHHmmss");
             hs.Add("type", "3");
             hs.Add("fileName", m_SafeFileName);
-            hs.Add("filetypename", strFile2);
+            hs.Add("filetypename", sceneName);
             hs.Add("filepath", filepath);
             hs.Add("str", strPyPath);
             hs.Add("dirpath", m_FileOutpath);
-            hs.Add("zippath", constValue.TempPath + "\\Upload\\" + date1 + constValue.zipdic + "\\" + dirType.Replace(hzm_FileName, "") + constValue.ziptype);
-            hs.Add("outfile", constValue.TempPath + "\\Upload\\" + date1);
+            hs.Add("zippath", constValue.TempPath + "\\Upload\\" + stamp + constValue.zipdic + "\\" + dirType.Replace(hzm_FileName, "") + constValue.ziptype);
+            hs.Add("outfile", constValue.TempPath + "\\Upload\\" + stamp);
             //创建存放文件的临时目录
             if (Directory.Exists(Convert.ToString(hs["outfile"])))
             {
@@ -622,8 +622,8 @@ namespace RenderClient.Views
                 }
                 return;
             }
-            Window win2 = Window.GetWindow(this);
-            Point point2 = gdCjfxBody.TransformToAncestor(win2).Transform(new Point(0, 0));
+            Window win = Window.GetWindow(this);
+            Point point = gdCjfxBody.TransformToAncestor(win).Transform(new Point(0, 0));
             // Every checked row must be in the "完成" state. A single unfinished one blocks the
             // whole submission.
             if (this.olist.Where(c => !c.start.Equals("完成") && c.ischeck == "True").Count() > 0)
@@ -640,8 +640,8 @@ namespace RenderClient.Views
                 List<FileM> fqFileList = this.olist.Where(p => p.ischeck == "True").ToList();
                 WCkjg wck = new WCkjg(fqFileList, this.Scenariosdata);
                 this.PointToScreen(new Point(0, 0));
-                wck.Left = win2.Left + point2.X + ((gdCjfxBody.ActualWidth - wck.Width) / 2);
-                wck.Top = win2.Top + point2.Y + ((gdCjfxBody.ActualHeight - wck.Height) / 2);
+                wck.Left = win.Left + point.X + ((gdCjfxBody.ActualWidth - wck.Width) / 2);
+                wck.Top = win.Top + point.Y + ((gdCjfxBody.ActualHeight - wck.Height) / 2);
 
                 bool? result = wck.ShowDialog();
                 // Files that were rejected are reported whatever the dialog returned.
@@ -719,14 +719,14 @@ namespace RenderClient.Views
                 ComMethods cm = new ComMethods();
                 // The loop walks a copy of the list as it was submitted, whose checked rows stay
                 // checked whatever the page then does to its own list.
-                List<FileM> olist = this.olist.ToList();
-                for (int i = 0; i < olist.Count; i++)
+                List<FileM> submitted = this.olist.ToList();
+                for (int i = 0; i < submitted.Count; i++)
                 {
-                    if (olist[i].ischeck.Equals("True"))
+                    if (submitted[i].ischeck.Equals("True"))
                     {
-                        if (!olist[i].start.Equals("完成"))
+                        if (!submitted[i].start.Equals("完成"))
                         {
-                            ShowMessageCurrent("当前" + olist[i].filename + "文件还没分析完，请分析完以后再进行上传！");
+                            ShowMessageCurrent("当前" + submitted[i].filename + "文件还没分析完，请分析完以后再进行上传！");
                         }
                         else
                         {
@@ -734,7 +734,7 @@ namespace RenderClient.Views
                             {
                                 // The row is read again from the database by filename and begin,
                                 // so the paths used for zipping are the stored ones.
-                                FileM m_fileM = new ScenariosAnalysisFileM().Select(olist[i].filename, olist[i].begin);
+                                FileM m_fileM = new ScenariosAnalysisFileM().Select(submitted[i].filename, submitted[i].begin);
                                 if (constValue.isAutoObjectToFile)
                                 {
                                     sabu.SearchObjectFile(m_fileM);
@@ -767,7 +767,7 @@ namespace RenderClient.Views
                             }
                             catch (Exception ex)
                             {
-                                ShowMessageCurrent("当前" + olist[i].filename + "文件提交失败：" + ex.Message);
+                                ShowMessageCurrent("当前" + submitted[i].filename + "文件提交失败：" + ex.Message);
                             }
                         }
                     }
@@ -783,18 +783,18 @@ namespace RenderClient.Views
             }
         }
 
-        private static void zipFile (FileM s)
+        private static void zipFile (FileM file)
         {
-            String name2 = Path.GetFileName(s.path);
+            String fileName = Path.GetFileName(file.path);
             // This keeps the directory part of path, including the trailing separator. The folder
             // is created so the zip tool can write into it.
-            String name = s.path.Remove(s.path.Length - name2.Length);
-            if (!Directory.Exists(name))
+            String folder = file.path.Remove(file.path.Length - fileName.Length);
+            if (!Directory.Exists(folder))
             {
-                Directory.CreateDirectory(name);
+                Directory.CreateDirectory(folder);
             }
-            PluginsM pm = new PluginsM();
-            pm.SelectIsCheck();
+            PluginsM plugins = new PluginsM();
+            plugins.SelectIsCheck();
             string strShellPath = AppDomain.CurrentDomain.BaseDirectory;
             strShellPath = strShellPath + constValue.pypath + constValue.pyzipexe;
 
@@ -805,7 +805,7 @@ namespace RenderClient.Views
             p.StartInfo.FileName = strShellPath;
 
             //设定参数
-            p.StartInfo.Arguments = "\"" + s.path + "\" \"" + s.suopath + "\"";
+            p.StartInfo.Arguments = "\"" + file.path + "\" \"" + file.suopath + "\"";
 
             //关闭Shell的使用
             p.StartInfo.UseShellExecute = false;
@@ -838,15 +838,15 @@ namespace RenderClient.Views
 
         private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
-            FileM button = (FileM)((Button)sender).CommandParameter;
+            FileM file = (FileM)((Button)sender).CommandParameter;
             // Rows that are still being analysed cannot be deleted. A null row skips this check
             // and goes straight to the confirm dialog.
-            if (button != null && button.start.Equals("分析中"))
+            if (file != null && file.start.Equals("分析中"))
             {
                 ShowMessageCurrent("分析中的文件不能删除！");
                 return;
             }
-            ShowWarningCurrent("您确定要删除该项目吗？", button);
+            ShowWarningCurrent("您确定要删除该项目吗？", file);
         }
 
         private void dataGridTop_Drop(object sender, System.Windows.DragEventArgs e)
@@ -896,7 +896,7 @@ namespace RenderClient.Views
         /// <param name="e"></param>
         private void btnRevAnalyze_Click(object sender, RoutedEventArgs e)
         {
-            FileM m_filem = olist.ToList().FirstOrDefault(itme => itme.start == "分析中");
+            FileM m_filem = olist.ToList().FirstOrDefault(item => item.start == "分析中");
             if (m_filem != null)
             {
                 ShowMessageCurrent("当前有正在分析的场景文件！");
@@ -1038,8 +1038,8 @@ namespace RenderClient.Views
                 ww.Left = win.Left + point.X + ((gdCjfxBody.ActualWidth - ww.Width) / 2);
                 ww.Top = win.Top + point.Y + ((gdCjfxBody.ActualHeight - ww.Height) / 2);
                 ww.ShowDialog();
-                bool issub = ww.resultValue;
-                if (issub)
+                bool confirmed = ww.resultValue;
+                if (confirmed)
                 {
                     ScenariosAnalysisBu sb = new ScenariosAnalysisBu();
                     sb.DeleteFile(s);
@@ -1111,21 +1111,21 @@ namespace RenderClient.Views
         private void btnRjbb_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ObservableCollection<PluginsNr> pluginsNr = new ObservableCollection<PluginsNr>(constValue.pjm.maya
-                .Where(people => people.appVersion == Convert.ToString(e.AddedItems[0])).ToList());
-            ObservableCollection<PlugInM> plublist = new ObservableCollection<PlugInM>();
+                .Where(plugin => plugin.appVersion == Convert.ToString(e.AddedItems[0])).ToList());
+            ObservableCollection<PlugInM> plugInList = new ObservableCollection<PlugInM>();
             foreach (PluginsNr item in pluginsNr)
             {
-                PlugInM plubind = new PlugInM();
+                PlugInM plugIn = new PlugInM();
                 // A plugin is matched by name, a space, then version, and the same key is compared
                 // against TackSetting.PlugIn.
-                plubind.PlugIn = item.name + " " + item.version;
+                plugIn.PlugIn = item.name + " " + item.version;
                 string m_ischeck = "false";
-                if (Scenariosdata.TackSetting.PlugIn.FirstOrDefault(itme => itme.PlugIn == (item.name + " " + item.version)) != null)
+                if (Scenariosdata.TackSetting.PlugIn.FirstOrDefault(selected => selected.PlugIn == (item.name + " " + item.version)) != null)
                 {
                     m_ischeck = "true";
                 }
-                plubind.CurrentPlugIn = m_ischeck;
-                plublist.Add(plubind);
+                plugIn.CurrentPlugIn = m_ischeck;
+                plugInList.Add(plugIn);
             }
         }
 
