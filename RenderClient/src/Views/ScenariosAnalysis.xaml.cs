@@ -662,8 +662,8 @@ namespace RenderClient.Views
                     // one gets its own handlers.
                     constValue.ScenariosAnalysis.TaskSubmitWork = new BackgroundWorker();
                     constValue.ScenariosAnalysis.TaskSubmitWork.WorkerReportsProgress = true;
-                    constValue.ScenariosAnalysis.TaskSubmitWork.DoWork += new DoWorkEventHandler(bgMeet_DoWork);
-                    constValue.ScenariosAnalysis.TaskSubmitWork.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bgMeet_RunWorkerCompleted);
+                    constValue.ScenariosAnalysis.TaskSubmitWork.DoWork += new DoWorkEventHandler(TaskSubmitWork_DoWork);
+                    constValue.ScenariosAnalysis.TaskSubmitWork.RunWorkerCompleted += new RunWorkerCompletedEventHandler(TaskSubmitWork_RunWorkerCompleted);
                     constValue.ScenariosAnalysis.TaskSubmitWork.RunWorkerAsync();
                 }
                 else if (result != null)
@@ -685,7 +685,7 @@ namespace RenderClient.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void bgMeet_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        void TaskSubmitWork_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Completed may arrive off the UI thread when the worker was started from one, so UI
             // changes go through the dispatcher.
@@ -703,7 +703,7 @@ namespace RenderClient.Views
         /// This runs on a worker thread. Controls are touched only through BeginInvoke, and
         /// ShowMessageCurrent already marshals to the UI thread.
         /// </summary>
-        void bgMeet_DoWork(object sender, DoWorkEventArgs e)
+        void TaskSubmitWork_DoWork(object sender, DoWorkEventArgs e)
         {
             constValue.aTimerScenariosAnalysis.Stop();
             try
@@ -990,14 +990,14 @@ namespace RenderClient.Views
                     bool? result = wck.ShowDialog();
                     if (result != null && (bool)result)
                     {
-                        // The row is checked so that bgMeet_DoWork picks it up. DoWork processes
+                        // The row is checked so that TaskSubmitWork_DoWork picks it up. DoWork processes
                         // every checked row, not just this one.
                         btnContext.ischeck = "True";
                         constValue.ScenariosAnalysis.TaskSubmitWork = new BackgroundWorker();
                         constValue.ScenariosAnalysis.TaskSubmitWork.WorkerReportsProgress = true;
-                        constValue.ScenariosAnalysis.TaskSubmitWork.DoWork += new DoWorkEventHandler(bgMeet_DoWork);
-                        constValue.ScenariosAnalysis.TaskSubmitWork.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bgMeet_RunWorkerCompleted);
-                        // The "0" argument is never read by bgMeet_DoWork.
+                        constValue.ScenariosAnalysis.TaskSubmitWork.DoWork += new DoWorkEventHandler(TaskSubmitWork_DoWork);
+                        constValue.ScenariosAnalysis.TaskSubmitWork.RunWorkerCompleted += new RunWorkerCompletedEventHandler(TaskSubmitWork_RunWorkerCompleted);
+                        // The "0" argument is never read by TaskSubmitWork_DoWork.
                         constValue.ScenariosAnalysis.TaskSubmitWork.RunWorkerAsync("0");
                     }
                     else if (result != null)
