@@ -502,8 +502,6 @@ namespace RenderClient.Views
             hs.Add("begin", DateTime.Now.ToString());
             hs.Add("zonetag", ComMethods.ZoneTagState);
             hs.Add("nodetag", ComMethods.NodeTagState);
-            // Per the existing note, 0 means a normal render upload and 1 means an upload that
-            // skipped analysis.
             hs.Add("isskip", "1");//0：表示常规渲染上传，1表示跳过分析上传
             File.Copy(m_FileName, Convert.ToString(hs["outfile"]) + "un\\" + dirType);
             //文件信息存入本地数据库
