@@ -421,19 +421,17 @@ namespace RenderClient.Views
         /// <param name="si">分析参数集</param>
         private void AddAStudent(Hashtable si)
         {
-            Hashtable hs = si;
             ScenariosAnalysisBu sb = new ScenariosAnalysisBu();
-            sb.LogSetting(this.Scenariosdata, Convert.ToString(hs["fileName"]), Convert.ToString(hs["filepath"]), Convert.ToString(hs["str"]), Convert.ToString(hs["outfile"]), Convert.ToString(hs["zippath"]), si);
+            sb.LogSetting(this.Scenariosdata, Convert.ToString(si["fileName"]), Convert.ToString(si["filepath"]), Convert.ToString(si["str"]), Convert.ToString(si["outfile"]), Convert.ToString(si["zippath"]), si);
             dataGridTop.ItemsSource = sb.ReLoadFileStart();
         }
 
         /// <summary>
         /// 记录场景分析信息
         /// </summary>
-        /// <param name="message">分析参数集</param>
-        public void Threadrun(System.Collections.Hashtable message)
+        /// <param name="hs">分析参数集</param>
+        public void Threadrun(System.Collections.Hashtable hs)
         {
-            Hashtable hs = message;
             ScenariosAnalysisBu sb = new ScenariosAnalysisBu();
             sb.LogSetting(this.Scenariosdata, Convert.ToString(hs["fileName"]), Convert.ToString(hs["filepath"]), Convert.ToString(hs["str"]), Convert.ToString(hs["outfile"]), Convert.ToString(hs["zippath"]), hs);
         }
@@ -470,8 +468,7 @@ namespace RenderClient.Views
             String dirType = strSafeFileName;
 
             LogHelper.WriteLockLog("开始探索zip中第一个资源文件", true);
-            string sceneName = string.Empty;
-            sceneName = GetZipByFileName(m_FileName);
+            string sceneName = GetZipByFileName(m_FileName);
             LogHelper.WriteLockLog(string.Format("结束探索zip中第一个资源文件,文件名为{0}",sceneName), true);
             Hashtable hs = new Hashtable();
             string stamp = DateTime.Now.ToString("yyyyMMddHHmmss");
