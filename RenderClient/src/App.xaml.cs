@@ -16,7 +16,7 @@ namespace RenderClient
     /// </summary>
     public partial class App : Application
     {
-        private ComMethods cmd = new ComMethods();
+        private ComMethods comMethods = new ComMethods();
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -43,8 +43,8 @@ namespace RenderClient
                 // MaxNodesNum is read back from the file rather than assigned directly, so
                 // constValue matches what the file holds. A value that does not parse as an
                 // integer becomes 0.
-                Int32 MaxNodesNum;
-                constValue.MaxNodesNum = Int32.TryParse(OperateIniFile.ReadIniData("MaxNodesNum", "Num", "", "Config.ini"), out MaxNodesNum) ? MaxNodesNum : 0;
+                Int32 nodesNum;
+                constValue.MaxNodesNum = Int32.TryParse(OperateIniFile.ReadIniData("MaxNodesNum", "Num", "", "Config.ini"), out nodesNum) ? nodesNum : 0;
                 // Paths are stored as absolute paths under the program folder. Later starts take
                 // them from the file, so editing Config.ini moves the working folders.
                 OperateIniFile.WriteIniData("Path", "TempPath", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Path\TempPath"), "Config.ini");
@@ -160,8 +160,8 @@ namespace RenderClient
                 // Later starts only read. The two paths resolve against the program folder, as
                 // the first run writes them; an absolute one stays as it is, and a key removed
                 // from the file comes back as "", which is the program folder itself.
-                Int32 MaxNodesNum;
-                constValue.MaxNodesNum = Int32.TryParse(OperateIniFile.ReadIniData("MaxNodesNum", "Num", "", "Config.ini"), out MaxNodesNum) ? MaxNodesNum : 0;
+                Int32 nodesNum;
+                constValue.MaxNodesNum = Int32.TryParse(OperateIniFile.ReadIniData("MaxNodesNum", "Num", "", "Config.ini"), out nodesNum) ? nodesNum : 0;
                 constValue.TempPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, OperateIniFile.ReadIniData("Path", "TempPath", "", "Config.ini"));
                 constValue.DownloadPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, OperateIniFile.ReadIniData("Path", "DownloadPath", "", "Config.ini"));
                 if (!Directory.Exists(constValue.TempPath))
@@ -246,11 +246,11 @@ namespace RenderClient
             // An updater process that is already running stops this start. Shutdown ends the
             // application after this method finishes, unlike Environment.Exit below, which ends
             // the process at once.
-            if (cmd.GetProcesses(constValue.AutoUpdater) > 0)
+            if (comMethods.GetProcesses(constValue.AutoUpdater) > 0)
             {
                 Application.Current.Shutdown();
             }
-            else if (cmd.GetProcesses("RenderClient") > 1)
+            else if (comMethods.GetProcesses("RenderClient") > 1)
             {
                 ExitExeSend();
                 Environment.Exit(0);
@@ -296,7 +296,7 @@ namespace RenderClient
                 }
                 // Blocks until the peer sends data or closes. Up to 1024 bytes are read, and their
                 // content is not used here.
-                constValue.clientSocket.Receive(ExitExeResult);
+                constValue.clientSocket.Receive(receiveBuffer);
             }
             catch
             {
@@ -328,20 +328,20 @@ namespace RenderClient
         /// <summary>
         /// A single static buffer is shared by every call to ExitExeSend.
         /// </summary>
-        private static byte[] ExitExeResult = new byte[1024];
+        private static byte[] receiveBuffer = new byte[1024];
         /// <summary>
         /// Reads seven keys from the given section and five keys from the Links section into
         /// constValue. Each missing key yields "".
         /// </summary>
-        private void GetSettingToModel(string _section)
+        private void GetSettingToModel(string section)
         {
-            constValue.jsonFile = OperateIniFile.ReadIniData(_section, "jsonFile", "", "Config.ini");
-            constValue.DedLine = OperateIniFile.ReadIniData(_section, "DedLine", "", "Config.ini");
-            constValue.uploadFile = OperateIniFile.ReadIniData(_section, "uploadFile", "", "Config.ini");
-            constValue.DedLineFilePath = OperateIniFile.ReadIniData(_section, "DedLineFilePath", "", "Config.ini");
-            constValue.Script_maya = OperateIniFile.ReadIniData(_section, "Script_maya", "", "Config.ini");
-            constValue.Script_Max = OperateIniFile.ReadIniData(_section, "Script_Max", "", "Config.ini");
-            constValue.RemoteUrl = OperateIniFile.ReadIniData(_section, "RemoteUrl", "", "Config.ini");
+            constValue.jsonFile = OperateIniFile.ReadIniData(section, "jsonFile", "", "Config.ini");
+            constValue.DedLine = OperateIniFile.ReadIniData(section, "DedLine", "", "Config.ini");
+            constValue.uploadFile = OperateIniFile.ReadIniData(section, "uploadFile", "", "Config.ini");
+            constValue.DedLineFilePath = OperateIniFile.ReadIniData(section, "DedLineFilePath", "", "Config.ini");
+            constValue.Script_maya = OperateIniFile.ReadIniData(section, "Script_maya", "", "Config.ini");
+            constValue.Script_Max = OperateIniFile.ReadIniData(section, "Script_Max", "", "Config.ini");
+            constValue.RemoteUrl = OperateIniFile.ReadIniData(section, "RemoteUrl", "", "Config.ini");
             constValue.LoginLinkWeb = OperateIniFile.ReadIniData("Links", "Web", "", "Config.ini");
             constValue.Charge = OperateIniFile.ReadIniData("Links", "Charge", "", "Config.ini");
             constValue.Help = OperateIniFile.ReadIniData("Links", "Help", "", "Config.ini");
