@@ -38,7 +38,7 @@ namespace RenderClient
                     // overrides the caller's value.
                     if (wm.isskip == "1")
                     {
-                        wm.type = dt.Rows[0]["type"]?.ToString(); ;
+                        wm.type = dt.Rows[0]["type"]?.ToString();
                     }
 
                     // fileDir carries the name the file was stored under on the server, not the
@@ -142,9 +142,9 @@ namespace RenderClient
         /// 根据指定页码获取任务列表数据
         /// </summary>
         /// <param name="pageIndex">指定获取的页码</param>
-        /// <param name="pageCount">每页数据量</param>
+        /// <param name="pageSize">每页数据量</param>
         /// <returns>任务抽象类对象</returns>
-        public TaskDataModelNotify GetTaskDataByPageIndex(string username, string pageIndex, string pageCount, string zoneTag)
+        public TaskDataModelNotify GetTaskDataByPageIndex(string username, string pageIndex, string pageSize, string zoneTag)
         {
             // An empty zone tag falls back to the current global zone.
             if (string.IsNullOrEmpty(zoneTag))
@@ -152,12 +152,12 @@ namespace RenderClient
                 zoneTag = ComMethods.ZoneTagState;
             }
             Billing bill = new Billing();
-            TaskDataModelNotify _notify = new TaskDataModelNotify();
+            TaskDataModelNotify notify = new TaskDataModelNotify();
             int count = 0;
             string strResult = string.Empty;
             try
             {
-                strResult = bill.GetQueryTaskList(username, pageIndex, pageCount, zoneTag);
+                strResult = bill.GetQueryTaskList(username, pageIndex, pageSize, zoneTag);
             }
             catch (Exception e)
             {
@@ -177,14 +177,14 @@ namespace RenderClient
                     try
                     {
                         bill.CreateToken();
-                        strResult = bill.GetQueryTaskList(username, pageIndex, pageCount, zoneTag);
+                        strResult = bill.GetQueryTaskList(username, pageIndex, pageSize, zoneTag);
                         ++count;
                         if (count <= 3 || !string.IsNullOrEmpty(strResult)) continue;
-                        _notify = null;
+                        notify = null;
                     }
                     catch(Exception e)
                     { }
-                    return _notify;
+                    return notify;
                 }
             }
             try
@@ -192,7 +192,7 @@ namespace RenderClient
                 // The server's empty-list reply is matched by exact text and mapped to null.
                 if (strResult == "{\"notification\":\"Qtask list is empty\"}")
                 {
-                    _notify = null;
+                    notify = null;
                 }
                 else
                 {
@@ -205,7 +205,7 @@ namespace RenderClient
                     // collection.
                     if (details.Count > 0)
                     {
-                        _notify.TaskDataModel = new ObservableCollection<TaskDataModel>(details);
+                        notify.TaskDataModel = new ObservableCollection<TaskDataModel>(details);
                     }
                 }
             }
@@ -213,7 +213,7 @@ namespace RenderClient
             {
             }
             
-            return _notify;
+            return notify;
         }
 
         /// <summary>
@@ -261,8 +261,8 @@ namespace RenderClient
             }
             else
             {
-                ComMethods _temp = new ComMethods();
-                var dto = _temp.ScriptDeserialize<System.Collections.Hashtable>(strResult);
+                ComMethods comMethods = new ComMethods();
+                var dto = comMethods.ScriptDeserialize<System.Collections.Hashtable>(strResult);
                 // Code "0" means success. "-3" becomes the no-balance message so the caller can
                 // tell it apart, and every other code becomes null.
                 if (!dto["code"].ToString().Equals("0"))
@@ -287,7 +287,7 @@ namespace RenderClient
         public String StopTask(String fileID)
         {
             Billing b = new Billing();
-            ComMethods _temp = new ComMethods();
+            ComMethods comMethods = new ComMethods();
             string strResult = b.StopTaskbyFileID(fileID,UserMcs.userId, UserMcs.token);
             // Null means the call failed, so the token is refreshed and the call is tried once
             // more.
@@ -302,7 +302,7 @@ namespace RenderClient
             }
             else
             {
-                var dto = _temp.ScriptDeserialize<System.Collections.Hashtable>(strResult);
+                var dto = comMethods.ScriptDeserialize<System.Collections.Hashtable>(strResult);
                 // The key is spelled "notefication" as the response uses it, and the text must
                 // match exactly; any other reply yields null.
                 if (!dto["notefication"].Equals("Qtask is stoped."))
@@ -332,8 +332,8 @@ namespace RenderClient
             }
             else
             {
-                ComMethods _temp = new ComMethods();
-                var dto = _temp.ScriptDeserialize<System.Collections.Hashtable>(strResult);
+                ComMethods comMethods = new ComMethods();
+                var dto = comMethods.ScriptDeserialize<System.Collections.Hashtable>(strResult);
                 // Success here is a substring match, unlike the exact match in StopTask.
                 if (!dto["notefication"].ToString().Contains("Qtask is deleted"))
                 {
@@ -363,8 +363,8 @@ namespace RenderClient
             }
             else
             {
-                ComMethods _temp = new ComMethods();
-                var dto = _temp.ScriptDeserialize<System.Collections.Hashtable>(strResult);
+                ComMethods comMethods = new ComMethods();
+                var dto = comMethods.ScriptDeserialize<System.Collections.Hashtable>(strResult);
                 // Same substring test as DeleteTask, applied to the accelerate reply.
                 if (!dto["notefication"].ToString().Contains("Accelerating qtask"))
                 {
