@@ -67,35 +67,35 @@ namespace RenderClient
                 fs = new FileStream(outpath + "\\" + constValue.applications, FileMode.Create, FileAccess.ReadWrite);
                 sw = new StreamWriter(fs);
                 sr = new StreamReader(path, Encoding.UTF8);
-                string fStr;
-                string regxStr = "fileInfo \"version\" \"(.+)\";";
+                string line;
+                string versionPattern = "fileInfo \"version\" \"(.+)\";";
                 string patternPlugin = "^requires.* \"(.+)\" \"(.+)\";$";
-                StringBuilder linetemp = new StringBuilder();
-                while ((fStr = sr.ReadLine()) != null)
+                StringBuilder statement = new StringBuilder();
+                while ((line = sr.ReadLine()) != null)
                 {
                     // Scanning stops at the first createNode, because version and requires
                     // statements come before the node data; short and empty lines are read on.
-                    if (fStr.StartsWith("createNode") || fStr.ToLower().IndexOf("createnode") > 0)
+                    if (line.StartsWith("createNode") || line.ToLower().IndexOf("createnode") > 0)
                     {
                         break;
                     }
                     // Comment lines are left out of the statement buffer.
-                    if (!fStr.StartsWith("//"))
+                    if (!line.StartsWith("//"))
                     {
-                        linetemp.Append(fStr);
+                        statement.Append(line);
                         // The buffer holds the statement built so far, so a fileInfo or requires
                         // statement spread over several lines can still match once complete.
-                        MatchCollection versions = Regex.Matches(Convert.ToString(linetemp), regxStr);
+                        MatchCollection versions = Regex.Matches(Convert.ToString(statement), versionPattern);
                         for (int j = 0; j < versions.Count; j++)
                         {
                             application.appVersion = Convert.ToString(versions[j].Groups[1]);
                         }
-                        MatchCollection m = Regex.Matches(Convert.ToString(linetemp), patternPlugin);
+                        MatchCollection requiresMatches = Regex.Matches(Convert.ToString(statement), patternPlugin);
 
-                        for (int j = 0; j < m.Count; j++)
+                        for (int j = 0; j < requiresMatches.Count; j++)
                         {
-                            var key = Convert.ToString(m[j].Groups[1]);
-                            var value = Convert.ToString(m[j].Groups[2]);
+                            var key = Convert.ToString(requiresMatches[j].Groups[1]);
+                            var value = Convert.ToString(requiresMatches[j].Groups[2]);
 
                             Hashtable hashtable = new Hashtable();
                             hashtable.Add(key, value);
@@ -103,14 +103,14 @@ namespace RenderClient
                         }
                         // A line ending in ';' completes the statement and clears the buffer;
                         // otherwise the line is appended again, so the buffer holds it twice.
-                        if (fStr.EndsWith(";"))
+                        if (line.EndsWith(";"))
                         {
-                            linetemp.Clear();
+                            statement.Clear();
                         }
                         else {
-                            linetemp.Append(fStr);
+                            statement.Append(line);
                         }
-                        fStr = "";
+                        line = "";
                     }
                 }
                 application.plugins = plugins;
@@ -152,26 +152,26 @@ namespace RenderClient
             FileStream fs = new FileStream(outpath + "\\" + constValue.applications, FileMode.Create, FileAccess.ReadWrite);
             StreamWriter sw = new StreamWriter(fs);
 
-            int ioverflow = 4;
-            FileStream fscr = new FileStream(path, FileMode.Open);
+            int tagSize = 4;
+            FileStream scene = new FileStream(path, FileMode.Open);
 
-            byte[] bysCheck = new byte[ioverflow];
+            byte[] tagBytes = new byte[tagSize];
             List<Hashtable> plugins = new List<Hashtable>();
 
-            int reallyLong = ioverflow;
-            while (reallyLong > 0)
+            int bytesRead = tagSize;
+            while (bytesRead > 0)
             {
                 // The loop ends when Read returns 0 at end of file; a short last read leaves old
-                // bytes in bysCheck.
-                reallyLong = fscr.Read(bysCheck, 0, ioverflow);
-                string bysStrT = Encoding.Default.GetString(bysCheck);
+                // bytes in tagBytes.
+                bytesRead = scene.Read(tagBytes, 0, tagSize);
+                string text = Encoding.Default.GetString(tagBytes);
                 // FOR8 and FOR4 tags only set the alignment; the loop then reads the next tag, so
                 // splitCount must be set before any FINF or PLUG chunk is handled.
-                if (bysStrT.Equals("FOR8"))
+                if (text.Equals("FOR8"))
                 {
                     this.splitCount = 8;
                 }
-                else if (bysStrT.Equals("FOR4"))
+                else if (text.Equals("FOR4"))
                 {
                     this.splitCount = 4;
                 }
@@ -179,51 +179,51 @@ namespace RenderClient
                 {
                     // Reading stops at the first XFRM chunk, so only the header chunks before it
                     // are scanned.
-                    if (bysStrT.Equals("XFRM"))
+                    if (text.Equals("XFRM"))
                     {
                         break;
                     }
-                    else if (bysStrT.Equals("FINF"))//文件信息
+                    else if (text.Equals("FINF"))//文件信息
                     {
                         // In FOR8 files the length field is 8 bytes, so after the 4-byte tag this
                         // skips the 4 extra header bytes; with FOR4 it skips nothing.
-                        fscr.Seek(this.splitCount - 4, SeekOrigin.Current);
-                        byte[] bisCC = new byte[this.splitCount];
-                        fscr.Read(bisCC, 0, this.splitCount);
-                        int bisStart = this.startLeng(bisCC);
+                        scene.Seek(this.splitCount - 4, SeekOrigin.Current);
+                        byte[] lengthBytes = new byte[this.splitCount];
+                        scene.Read(lengthBytes, 0, this.splitCount);
+                        int chunkLength = this.startLeng(lengthBytes);
                         // Stops parsing when the declared length is negative or runs past the end
                         // of the file, so no buffer is sized from a corrupt length.
-                        if (bisStart < 0 || bisStart > fscr.Length - fscr.Position)
+                        if (chunkLength < 0 || chunkLength > scene.Length - scene.Position)
                         {
                             break;
                         }
-                        byte[] bysInfoBig = new byte[bisStart];
-                        fscr.Read(bysInfoBig, 0, bisStart);
-                        bysStrT = Encoding.Default.GetString(bysInfoBig);
+                        byte[] payload = new byte[chunkLength];
+                        scene.Read(payload, 0, chunkLength);
+                        text = Encoding.Default.GetString(payload);
                         char[] splitChar = new char[1];
                         // Payload fields are separated by NUL characters, since the one-element
                         // char array holds '\0'; empty entries are dropped.
-                        string[] strTemp = bysStrT.Replace("/r", "").Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
+                        string[] fields = text.Replace("/r", "").Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
                         // Skips the padding after the payload so the next 4-byte read lands on a
-                        // tag; e.g. bisStart 13 with splitCount 8 rounds up to 16 and skips 3
+                        // tag; e.g. chunkLength 13 with splitCount 8 rounds up to 16 and skips 3
                         // bytes.
-                        fscr.Seek(Convert.ToInt32((Math.Ceiling(bisStart / Convert.ToDouble(this.splitCount)) * this.splitCount) - bisStart), SeekOrigin.Current);
+                        scene.Seek(Convert.ToInt32((Math.Ceiling(chunkLength / Convert.ToDouble(this.splitCount)) * this.splitCount) - chunkLength), SeekOrigin.Current);
                         // The entry naming the application is passed over; only an entry whose
                         // first field is "version" sets appVersion.
-                        if (!(strTemp[0].Equals("application") && strTemp[1].Equals("maya")))
+                        if (!(fields[0].Equals("application") && fields[1].Equals("maya")))
                         {
-                            if (strTemp[0].Equals("version"))
+                            if (fields[0].Equals("version"))
                             {
-                                //strTemp[1] 是版本号 
-                                if (strTemp[1].IndexOf("x64") > 0 || strTemp[1].IndexOf("x86") > 0)
+                                //fields[1] 是版本号 
+                                if (fields[1].IndexOf("x64") > 0 || fields[1].IndexOf("x86") > 0)
                                 {
-                                    application.appVersion = strTemp[1];
+                                    application.appVersion = fields[1];
                                 }
                                 else
                                 {
                                     // A version string without an "x64" or "x86" part after its
                                     // first character gets " x64" appended.
-                                    application.appVersion = strTemp[1] + " x64";
+                                    application.appVersion = fields[1] + " x64";
                                 }
                             }
                         }
@@ -233,33 +233,33 @@ namespace RenderClient
                         // Matches any 4-byte tag with "LUG" after its first character, which
                         // includes "PLUG"; each match adds one key-value pair of plugin name and
                         // version.
-                        if (bysStrT.IndexOf("LUG") > 0)
+                        if (text.IndexOf("LUG") > 0)
                         {
-                            fscr.Seek(this.splitCount - 4, SeekOrigin.Current);
-                            byte[] bisCC = new byte[this.splitCount];
-                            fscr.Read(bisCC, 0, this.splitCount);//PLUG对应的长度
-                            int bisStart = this.startLeng(bisCC);//转换wei长度
-                            if (bisStart < 0 || bisStart > fscr.Length - fscr.Position)
+                            scene.Seek(this.splitCount - 4, SeekOrigin.Current);
+                            byte[] lengthBytes = new byte[this.splitCount];
+                            scene.Read(lengthBytes, 0, this.splitCount);//PLUG对应的长度
+                            int chunkLength = this.startLeng(lengthBytes);//转换wei长度
+                            if (chunkLength < 0 || chunkLength > scene.Length - scene.Position)
                             {
                                 break;
                             }
-                            byte[] bysInfoBig = new byte[bisStart];
-                            fscr.Read(bysInfoBig, 0, bisStart);//pluginkey-pluginvalue
-                            bysStrT = Encoding.Default.GetString(bysInfoBig);
+                            byte[] payload = new byte[chunkLength];
+                            scene.Read(payload, 0, chunkLength);//pluginkey-pluginvalue
+                            text = Encoding.Default.GetString(payload);
                             char[] splitChar = new char[1];
-                            string[] strTemp = bysStrT.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
+                            string[] fields = text.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
                             Hashtable hashtable = new Hashtable();
                             // The first two NUL-separated fields become the plugin name and
                             // version, so each plugin is a separate single-entry table in the
                             // list.
-                            hashtable.Add(strTemp[0], strTemp[1]);
+                            hashtable.Add(fields[0], fields[1]);
                             plugins.Add(hashtable);
-                            fscr.Seek(Convert.ToInt32((Math.Ceiling(bisStart / Convert.ToDouble(this.splitCount)) * this.splitCount) - bisStart), SeekOrigin.Current);
+                            scene.Seek(Convert.ToInt32((Math.Ceiling(chunkLength / Convert.ToDouble(this.splitCount)) * this.splitCount) - chunkLength), SeekOrigin.Current);
                         }
                     }
                 }
             }
-            fscr.Close();
+            scene.Close();
             application.plugins = plugins;
 
             JavaScriptSerializer serializer = new JavaScriptSerializer();
@@ -274,26 +274,26 @@ namespace RenderClient
         /// <summary>
         /// Reads a big-endian chunk length
         /// </summary>
-        /// <param name="byDatabig"></param>
+        /// <param name="lengthBytes"></param>
         /// <returns></returns>
-        public int startLeng(byte[] byDatabig)
+        public int startLeng(byte[] lengthBytes)
         {
             // With a 4-byte field the value is big-endian, so it is reversed before BitConverter
             // reads it on a little-endian machine; e.g. 00 00 00 0D gives 13.
-            if (byDatabig.Length < 8)
+            if (lengthBytes.Length < 8)
             {
-                byte[] shortArray = new byte[] { byDatabig[0], byDatabig[1], byDatabig[2], byDatabig[3] };
+                byte[] shortArray = new byte[] { lengthBytes[0], lengthBytes[1], lengthBytes[2], lengthBytes[3] };
                 Array.Reverse(shortArray);
                 return BitConverter.ToInt32(shortArray, 0);
             }
-            byte b = byDatabig[0];
-            byte b2 = byDatabig[1];
-            byte b3 = byDatabig[2];
-            byte b4 = byDatabig[3];
-            byte b5 = byDatabig[4];
-            byte b6 = byDatabig[5];
-            byte b7 = byDatabig[6];
-            byte b8 = byDatabig[7];
+            byte b = lengthBytes[0];
+            byte b2 = lengthBytes[1];
+            byte b3 = lengthBytes[2];
+            byte b4 = lengthBytes[3];
+            byte b5 = lengthBytes[4];
+            byte b6 = lengthBytes[5];
+            byte b7 = lengthBytes[6];
+            byte b8 = lengthBytes[7];
             byte[] array2 = new byte[]
             {
                 b,
@@ -332,7 +332,7 @@ namespace RenderClient
             {
                 // Each full path ends with ';', and subfolders are searched recursively after the
                 // files in the current folder.
-                filenames += f.FullName.ToString() + ";";
+                filenames += f.FullName + ";";
             }
             foreach (DirectoryInfo d in directory.GetDirectories())
             {
