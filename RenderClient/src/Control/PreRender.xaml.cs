@@ -11,7 +11,7 @@ namespace RenderClient.Control
     {
         public UploadM SelectUploadM { get { return _SelectUploadM; } set { _SelectUploadM = value; } }
         private UploadM _SelectUploadM = new UploadM();
-        private TaskManageBu tmg = new TaskManageBu();
+        private TaskManageBu taskBu = new TaskManageBu();
         /// <summary>
         /// Static, so the caller reads the outcome after the window closes. It holds Close on
         /// dismiss, "" after an exception, otherwise the PostPrTask result.
@@ -21,48 +21,48 @@ namespace RenderClient.Control
         public ScenariosAnalysisM Scenariosdata { get { return _Scenariosdata; } set { _Scenariosdata = value; } }
         private ScenariosAnalysisM _Scenariosdata = new ScenariosAnalysisM();
 
-        public PreRender(UploadM SelecUploadM)
+        public PreRender(UploadM uploadM)
         {
             InitializeComponent();
-            InitData(SelecUploadM);
+            InitData(uploadM);
         }
 
-        private void InitData(UploadM SelecUploadM)
+        private void InitData(UploadM uploadM)
         {
             ScenariosAnalysisBu bu = new ScenariosAnalysisBu();
-            SettingM tempSet = bu.DbReadSettings(SelecUploadM.name, SelecUploadM.fxbegin);
+            SettingM settings = bu.DbReadSettings(uploadM.name, uploadM.fxbegin);
 
             // One part shows only the first box, two parts show first and last, and three show
             // all. Any other count leaves DataContext unset.
-            string[] referans = bu.FrameRange(tempSet.frameRange);
-            if (referans.Length == 1)
+            string[] frameParts = bu.FrameRange(settings.frameRange);
+            if (frameParts.Length == 1)
             {
-                SelecUploadM.prTop = referans[0];
-                SelecUploadM.prTopVisibility = "Visible";
-                SelecUploadM.prVisibility = "Collapsed";
-                SelecUploadM.prEndVisibility = "Collapsed";
-                _SelectUploadM = SelecUploadM;
+                uploadM.prTop = frameParts[0];
+                uploadM.prTopVisibility = "Visible";
+                uploadM.prVisibility = "Collapsed";
+                uploadM.prEndVisibility = "Collapsed";
+                _SelectUploadM = uploadM;
                 this.DataContext = _SelectUploadM;
             }
-            else if (referans.Length == 2)
+            else if (frameParts.Length == 2)
             {
-                SelecUploadM.prTop = referans[0];
-                SelecUploadM.prTopVisibility = "Visible";
-                SelecUploadM.prVisibility = "Collapsed";
-                SelecUploadM.prEndVisibility = "Visible";
-                SelecUploadM.prEnd = referans[1];
-                _SelectUploadM = SelecUploadM;
+                uploadM.prTop = frameParts[0];
+                uploadM.prTopVisibility = "Visible";
+                uploadM.prVisibility = "Collapsed";
+                uploadM.prEndVisibility = "Visible";
+                uploadM.prEnd = frameParts[1];
+                _SelectUploadM = uploadM;
                 this.DataContext = _SelectUploadM;
             }
-            else if (referans.Length == 3)
+            else if (frameParts.Length == 3)
             {
-                SelecUploadM.prTop = referans[0];
-                SelecUploadM.prTopVisibility = "Visible";
-                SelecUploadM.pr = referans[1];
-                SelecUploadM.prVisibility = "Visible";
-                SelecUploadM.prEnd = referans[2];
-                SelecUploadM.prEndVisibility = "Visible";
-                _SelectUploadM = SelecUploadM;
+                uploadM.prTop = frameParts[0];
+                uploadM.prTopVisibility = "Visible";
+                uploadM.pr = frameParts[1];
+                uploadM.prVisibility = "Visible";
+                uploadM.prEnd = frameParts[2];
+                uploadM.prEndVisibility = "Visible";
+                _SelectUploadM = uploadM;
                 this.DataContext = _SelectUploadM;
             }
         }
@@ -83,7 +83,7 @@ namespace RenderClient.Control
             }
             try
             {
-                requestValue = tmg.PostPrTask(_SelectUploadM);
+                requestValue = taskBu.PostPrTask(_SelectUploadM);
                 if (requestValue.Equals(constValue.Pmanager.NoBalance))
                 {
                     requestValue = constValue.Pmanager.NoBalance;
@@ -137,12 +137,12 @@ namespace RenderClient.Control
         /// Null or empty gives false. Char.IsDigit also accepts non-ASCII decimal digits; "12a"
         /// gives false.
         /// </summary>
-        public static bool isNumeric(string _string)
+        public static bool isNumeric(string text)
         {
 
-            if (string.IsNullOrEmpty(_string))
+            if (string.IsNullOrEmpty(text))
                 return false;
-            foreach (char c in _string)
+            foreach (char c in text)
             {
                 if (!Char.IsDigit(c))
                     return false;
