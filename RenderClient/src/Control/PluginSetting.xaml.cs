@@ -65,32 +65,32 @@ namespace RenderClient.Control
                         }
                     }
 
-                    // blr only becomes false from UpdatePluginContent in the server branch, and it
-                    // alone picks the success or failure message.
-                    bool blr = true;
-                    ComMethods comMet = new ComMethods();
-                    string seset = string.Empty;
-                    // seset stays empty unless rbMaya is checked, and Insert below is called either
-                    // way.
+                    // saved only becomes false from UpdatePluginContent in the server branch, and
+                    // it alone picks the success or failure message.
+                    bool saved = true;
+                    ComMethods comMethods = new ComMethods();
+                    string settingsJson = string.Empty;
+                    // settingsJson stays empty unless rbMaya is checked, and Insert below is called
+                    // either way.
                     if (rbMaya.IsChecked == true)
                     {
                         if (rb_server.IsChecked == true)
                         {
                             //插件内容保存到服务器
-                            blr = constValue.globalSetting.UpdatePluginContent(constValue.maya.Trim(), txtPlugin.Text);
+                            saved = constValue.globalSetting.UpdatePluginContent(constValue.maya.Trim(), txtPlugin.Text);
                             //plugin 选择类型2017.11.15
 
                             constValue.globalSetting.UserSetting.pluginSelect = constValue.maya.Trim();
-                            seset = comMet.ScriptSerialize<SysSetting>(constValue.globalSetting);
+                            settingsJson = comMethods.ScriptSerialize<SysSetting>(constValue.globalSetting);
                         }
                         else
                         {
                             constValue.globalSetting.UserSetting.pluginSelect = "0";
-                            seset = comMet.ScriptSerialize<SysSetting>(constValue.globalSetting);
+                            settingsJson = comMethods.ScriptSerialize<SysSetting>(constValue.globalSetting);
                         }
                     }
-                    syssetting.Insert(constValue.userKey, seset);
-                    if (blr)
+                    syssetting.Insert(constValue.userKey, settingsJson);
+                    if (saved)
                     {
                         Window win = Window.GetWindow(this);
                         // Offset of plugForm inside the window, used to align the message box with
@@ -202,19 +202,19 @@ namespace RenderClient.Control
             }
         }
 
-        private string GetContent(string pluginTyle)
+        private string GetContent(string pluginType)
         {
             string content = string.Empty;
 
-            string ip = string.Empty;
+            string updatedAt = string.Empty;
             try
             {
                 //插件内容获取
-                content = syssetting.GetPluginContent(pluginTyle.Trim(), ref ip);
+                content = syssetting.GetPluginContent(pluginType.Trim(), ref updatedAt);
                 
-                // GetPluginContent fills ip through ref. The text is black when ip is non-empty
-                // and LightGray otherwise, until the user clicks the box.
-                if (!string.IsNullOrEmpty(ip))
+                // GetPluginContent fills updatedAt through ref. The text is black when updatedAt
+                // is non-empty and LightGray otherwise, until the user clicks the box.
+                if (!string.IsNullOrEmpty(updatedAt))
                 {
                   System.Windows.Media.Color color = (System.Windows.Media.Color)ColorConverter.ConvertFromString("black");
                     txtPlugin.Foreground = new SolidColorBrush(color);
@@ -264,12 +264,12 @@ namespace RenderClient.Control
         }
 
         /// <summary>
-        /// Reports through meg: "success", or "error: " plus the exception message or the failed
+        /// Reports through message: "success", or "error: " plus the exception message or the failed
         /// content upload. It is still "success" when rbMaya is unchecked and nothing was saved.
         /// </summary>
-        public void SaveSetting(ref string meg)
+        public void SaveSetting(ref string message)
         {
-            ComMethods comMet = new ComMethods();
+            ComMethods comMethods = new ComMethods();
             try
             {
                 if (rbMaya.IsChecked == true)
@@ -281,8 +281,8 @@ namespace RenderClient.Control
                         // Local mode drops any cached server content.
                         constValue.Plug_content = string.Empty;
                         constValue.globalSetting.UserSetting.pluginSelect = "0";
-                        string seset = comMet.ScriptSerialize<SysSetting>(constValue.globalSetting);
-                        syssetting.Insert(constValue.userKey, seset);
+                        string settingsJson = comMethods.ScriptSerialize<SysSetting>(constValue.globalSetting);
+                        syssetting.Insert(constValue.userKey, settingsJson);
                     }
 
                     if (rb_server.IsChecked == true)
@@ -291,23 +291,23 @@ namespace RenderClient.Control
                         constValue.Plug_content = txtPlugin.Text;
                         //更新本地插件为服务器插件2017.11.15
                         constValue.globalSetting.UserSetting.pluginSelect = constValue.maya.Trim();
-                        string seset = comMet.ScriptSerialize<SysSetting>(constValue.globalSetting);
-                        syssetting.Insert(constValue.userKey, seset);
+                        string settingsJson = comMethods.ScriptSerialize<SysSetting>(constValue.globalSetting);
+                        syssetting.Insert(constValue.userKey, settingsJson);
 
                         // The settings are stored before the content upload, so a failing upload
                         // still leaves pluginSelect switched to server.
                         if (!syssetting.UpdatePluginContent(constValue.maya.Trim(), txtPlugin.Text))
                         {
-                            meg = "error: 插件内容保存失败";
+                            message = "error: 插件内容保存失败";
                             return;
                         }
                     } 
                 }
-                meg =  "success";
+                message =  "success";
             }
             catch (Exception ex)
             {
-                meg = "error: " + ex.Message;
+                message = "error: " + ex.Message;
             }
         }
 
