@@ -106,13 +106,13 @@ namespace RenderClient.Control
             if (ofd.ShowDialog() == DialogResult.OK)
             {
                 string file = ofd.FileName;
-                string extesion = System.IO.Path.GetFileName(file);
-                string exeextesion = System.IO.Path.GetExtension(file);
+                string fileName = System.IO.Path.GetFileName(file);
+                string extension = System.IO.Path.GetExtension(file);
                 string shortfile = System.IO.Path.GetFileNameWithoutExtension(file);
                 // Only the folder of the chosen exe is kept. The stored path is
                 // constValue.SoftWare in that same folder, and the row is left unchanged if that
                 // file is not there.
-                file = file.Substring(0, file.Length - extesion.Length) + constValue.SoftWare;
+                file = file.Substring(0, file.Length - fileName.Length) + constValue.SoftWare;
                 if (!File.Exists(file))
                 {
                     MessageBox.Show("请选择mayabatch.exe！");
@@ -124,19 +124,19 @@ namespace RenderClient.Control
                     // The version comes from the third-from-last path segment. For
                     // C:\Apps\R2018\bin\x.exe the segments are C:, Apps, R2018, bin and the file
                     // name, so "R2018" is read.
-                    string SoftWareVersion = file.Split('\\')[file.Split('\\').Length - 3];
+                    string versionSegment = file.Split('\\')[file.Split('\\').Length - 3];
                     System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(@"[0-9]+");
-                    string verions = "";
+                    string version = "";
                     // Only the first run of digits is kept: "R2018v2" gives "2018".
-                    foreach (System.Text.RegularExpressions.Match ma in reg.Matches(SoftWareVersion))
+                    foreach (System.Text.RegularExpressions.Match match in reg.Matches(versionSegment))
                     {
-                        verions = ma.Value;
+                        version = match.Value;
                         break;
                     }
                     // If the segment has no digits, app keeps its previous value.
-                    if (!string.IsNullOrEmpty(verions))
+                    if (!string.IsNullOrEmpty(version))
                     {
-                        ss.app = verions;
+                        ss.app = version;
                     }
                 }
                 this.DataContext = constValue.globalSetting;
