@@ -33,7 +33,7 @@ namespace RenderClient.Control
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             string path = constValue.globalSetting.TempPath;
-            OpenFilePath(ref path);
+            SelectFolder(ref path);
             constValue.globalSetting.TempPath = path;
             // The bound setting and constValue are both updated so they stay in step.
             constValue.TempPath = path;
@@ -47,7 +47,7 @@ namespace RenderClient.Control
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
             string path = constValue.globalSetting.DownloadPath;
-            OpenFilePath(ref path);
+            SelectFolder(ref path);
             constValue.globalSetting.DownloadPath = path;
             constValue.DownloadPath = path;
         }
@@ -59,7 +59,7 @@ namespace RenderClient.Control
         /// <summary>
         /// 选择缓存安装路径
         /// </summary>
-        private void OpenFilePath(ref string path)
+        private void SelectFolder(ref string path)
         {
             // On cancel, path keeps the folder that the button passed in.
             FolderBrowserDialog dialog = new FolderBrowserDialog();
