@@ -27,26 +27,26 @@ namespace RenderClient.Control
 
         private void Btn_Click(object sender, RoutedEventArgs e)
         {
-            Button tb = sender as Button;
+            Button btn = sender as Button;
             // Every toolbar item must be a Button, or this cast throws; initialNodeList only adds
             // Buttons.
-            foreach (Button s in toolbar.Items)
+            foreach (Button item in toolbar.Items)
             {
-                if (s.Content == tb.Content)
+                if (item.Content == btn.Content)
                 {
-                    s.Style = (Style)this.FindResource("btnGroupStyleS");
+                    item.Style = (Style)this.FindResource("btnGroupStyleS");
                 }
                 else
                 {
-                    s.Style = (Style)this.FindResource("btnGroupStyle");
+                    item.Style = (Style)this.FindResource("btnGroupStyle");
                 }
             }
             // The tag is saved so the same group is preselected on the next start.
-            WriteFileNodeTag(tb.Tag?.ToString());
-            ComMethods.ZoneTagState = tb.Tag?.ToString();
-            ComMethods.NodeTagState = tb.Tag?.ToString();
-            tbkTitle.Text = tb.Content + "渲染集群：";
-            Rush?.Invoke(tb.Tag?.ToString());
+            WriteFileNodeTag(btn.Tag?.ToString());
+            ComMethods.ZoneTagState = btn.Tag?.ToString();
+            ComMethods.NodeTagState = btn.Tag?.ToString();
+            tbkTitle.Text = btn.Content + "渲染集群：";
+            Rush?.Invoke(btn.Tag?.ToString());
         }
         public event ComMethods.RushGrid Rush;
         public void GetNodeList()
@@ -55,7 +55,7 @@ namespace RenderClient.Control
             // service.
             if (ComMethods.NodeTagList == null)
             {
-                GetNodeListAsync();
+                FetchNodeList();
                 return;
             }
             initialNodeList(ComMethods.NodeTagList);
@@ -109,7 +109,7 @@ namespace RenderClient.Control
             File.WriteAllText(fileName, nodeTag);
         }
 
-        private void GetNodeListAsync()
+        private void FetchNodeList()
         {
             var client = new Billing();
             ComMethods.NodeTagList = ComMethods.JsonDeserializeMethod<RenderNodeModel>(client.GetRenderNode(""));
