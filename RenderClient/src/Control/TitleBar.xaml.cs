@@ -82,22 +82,22 @@ namespace RenderClient.Control
         {
             pop1.IsOpen = true;
         }
-        private bool ShutDownForm(string mess)
+        private bool ShutDownForm(string message)
         {
 
-            Window wn = Window.GetWindow(this);
-            Point mainPoint = spl.TransformToAncestor(wn).Transform(new Point());
+            Window window = Window.GetWindow(this);
+            Point mainPoint = spl.TransformToAncestor(window).Transform(new Point());
             MessageM messageM = new MessageM
             {
-                messagLbl = mess,
+                messagLbl = message,
                 timerCount = constValue.timerClose,
                 autoClose = false
             };
             WarningWin warningWin = new WarningWin(messageM);
             // Centres the dialog on the host window using that window's Left/Top and Width/Height;
             // e.g. a 1000-wide window at Left 100 with a 400-wide dialog gives Left 400.
-            warningWin.Left = wn.Left + (wn.Width - warningWin.Width) / 2;
-            warningWin.Top = wn.Top + (wn.Height - warningWin.Height) / 2;
+            warningWin.Left = window.Left + (window.Width - warningWin.Width) / 2;
+            warningWin.Top = window.Top + (window.Height - warningWin.Height) / 2;
             // ShowDialog blocks until the dialog closes, so resultValue is read only after the
             // user answers.
             warningWin.ShowDialog();
@@ -117,14 +117,14 @@ namespace RenderClient.Control
 
         private void btnSettings_Click(object sender, RoutedEventArgs e)
         {
-            Window wn = Window.GetWindow(this);
-            Point mainPoint = spl.TransformToAncestor(wn).Transform(new Point());
+            Window window = Window.GetWindow(this);
+            Point mainPoint = spl.TransformToAncestor(window).Transform(new Point());
 
 
             SysUserSet sysUserSet = new SysUserSet
             {
-                Left = wn.Left + mainPoint.X + 27,
-                Top = wn.Top + mainPoint.Y + 70
+                Left = window.Left + mainPoint.X + 27,
+                Top = window.Top + mainPoint.Y + 70
             };
             sysUserSet.ShowDialog();
         }
