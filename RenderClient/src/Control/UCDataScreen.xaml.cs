@@ -39,30 +39,30 @@ namespace RenderClient.Control
         public void Query(int size, int pageIndex, object sender)
         {
             ((DataPager)sender).PageSize = constValue.RequestPagCount;
-            int Index = dgCheckRetroaction.SelectedIndex;
+            int index = dgCheckRetroaction.SelectedIndex;
 
 
             // pageIndex is 1-based: page 2 with size 5 skips 5 items and takes items 6–10.
-            List<CkJgFkMDetails> sqls = ckjgFm[Index].Details.Skip((pageIndex - 1) * size).Take(size).ToList();
+            List<CkJgFkMDetails> pageDetails = ckjgFm[index].Details.Skip((pageIndex - 1) * size).Take(size).ToList();
             // An empty page hides the pager, and nothing here shows it again.
-            if (sqls == null || sqls.Count == 0)
+            if (pageDetails == null || pageDetails.Count == 0)
             {
                 ((DataPager)sender).Visibility = Visibility.Hidden;
             }
 
-            ((DataPager)sender).ItemsSource = ckjgFm[Index]?.Details.Skip((pageIndex - 1) * size).Take(size).ToList();
-            int page = 0;
-            int allcount = ckjgFm[Index].Details.Count;
+            ((DataPager)sender).ItemsSource = ckjgFm[index]?.Details.Skip((pageIndex - 1) * size).Take(size).ToList();
+            int pageTotal = 0;
+            int allcount = ckjgFm[index].Details.Count;
             // Ceiling division: 12 details with RequestPagCount 5 give 3 pages, and 10 give 2.
             if ((allcount % constValue.RequestPagCount) != 0)
             {
-                page = (allcount / constValue.RequestPagCount) + 1;
+                pageTotal = (allcount / constValue.RequestPagCount) + 1;
             }
             else
             {
-                page = (allcount / constValue.RequestPagCount);
+                pageTotal = (allcount / constValue.RequestPagCount);
             }
-            ((DataPager)sender).Total = page;
+            ((DataPager)sender).Total = pageTotal;
         }
     }
 }
