@@ -27,8 +27,8 @@ namespace RenderClient.Control
 
         private void dataPager_PageChanged(object sender, CustomControlLibrary.PageChangedEventArgs args)
         {
-            // The page size sent by the pager is always replaced by 5 before querying.
-            args.PageSize = 5;
+            // The page size sent by the pager is always replaced by RequestPagCount before querying.
+            args.PageSize = constValue.RequestPagCount;
             Query(args.PageSize, args.PageIndex, sender);
         }
 
