@@ -13,15 +13,15 @@ namespace RenderClient.com
         /// </summary>
         public static bool OpenLog = true;
 
-        static object obj = new object();
+        static object fileLock = new object();
 
-        public static void WriteLockLog(object user, bool enable)
+        public static void WriteLockLog(object message, bool enable)
         {
             if (!enable)
             {
                 return;
             }
-            lock (obj)
+            lock (fileLock)
             {
                 var path = Application.StartupPath + "\\app\\";
                 if (!Directory.Exists(path))
@@ -31,7 +31,7 @@ namespace RenderClient.com
                 path = path + "\\" + DateTime.Now.ToString("yyyyMMdd") + ".txt";
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine("----------------------------" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "--------------------------");
-                sb.AppendLine(user.ToString());
+                sb.AppendLine(message.ToString());
                 sb.AppendLine("---------------------------------------------------------------------------------");
                 sb.AppendLine();
                 if (!File.Exists(path))
