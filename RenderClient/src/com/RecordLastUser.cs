@@ -75,8 +75,8 @@ namespace RenderClient.com
                 }
                 if (!File.Exists(filePath))
                 {
-                    FileInfo tmpFilew = new FileInfo(filePath);
-                    tmpFilew.Create();
+                    FileInfo file = new FileInfo(filePath);
+                    file.Create();
                 }
                 return true;
             }
