@@ -141,21 +141,20 @@ namespace RenderClient.com
         /// <returns></returns>
         public static string ConvertBackground(string status)
         {
-            string newStatus = status;
             string backgroundColor = string.Empty;
-            if (newStatus.Equals("2") || newStatus.Equals("完成"))
+            if (status.Equals("2") || status.Equals("完成"))
             {
                 backgroundColor = RenderClient.Module.constValue.start2;
             }
-            else if (newStatus.Equals("1") || newStatus.Equals("下载中"))
+            else if (status.Equals("1") || status.Equals("下载中"))
             {
                 backgroundColor = RenderClient.Module.constValue.start1;
             }
-            else if (newStatus.Equals("0") || newStatus.Equals("暂停"))
+            else if (status.Equals("0") || status.Equals("暂停"))
             {
                 backgroundColor = RenderClient.Module.constValue.startF1;
             }
-            else if (newStatus.Equals("-1") || newStatus.Equals("未下载"))
+            else if (status.Equals("-1") || status.Equals("未下载"))
             {
                 backgroundColor = RenderClient.Module.constValue.startF1;
             }
