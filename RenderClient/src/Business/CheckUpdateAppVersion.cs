@@ -64,8 +64,8 @@ namespace RenderClient.Business
                     }
                 }
                 //下载服务器更新文件版本号文件
-                byte[] buffTemp = webClient.DownloadData(serverVersionUrl);
-                _serverVersion = Encoding.Default.GetString(buffTemp);
+                byte[] versionBytes = webClient.DownloadData(serverVersionUrl);
+                _serverVersion = Encoding.Default.GetString(versionBytes);
                 string localVersion = string.Empty;
                 using (StreamReader sr = new StreamReader(localVersionPath, Encoding.Default))
                 {
@@ -77,8 +77,8 @@ namespace RenderClient.Business
                 {
                     string updateFileUrl = Path.Combine(constValue.RemoteUrl, "UpdateApp/" + _serverVersion.Trim());
                     updateFileUrl = updateFileUrl + @"/update.xml";
-                    WebClient clienUpdateFile = new WebClient();
-                    clienUpdateFile.DownloadDataCompleted += (x, y) =>
+                    WebClient updateXmlClient = new WebClient();
+                    updateXmlClient.DownloadDataCompleted += (x, y) =>
                     {
                         try
                         {
@@ -104,20 +104,20 @@ namespace RenderClient.Business
                             System.Windows.MessageBox.Show("在下载更新APP的时候发异常,错误消息为:" + e.Message);
                         }
                     };
-                    clienUpdateFile.DownloadDataAsync(new Uri(updateFileUrl));
+                    updateXmlClient.DownloadDataAsync(new Uri(updateFileUrl));
                     return;
                 }
                 else
                 {
                     //通知类库执行升级检查
-                    string dir = System.IO.Path.Combine(System.Reflection.Assembly.GetEntryAssembly().Location.Substring(0,
+                    string updaterPath = System.IO.Path.Combine(System.Reflection.Assembly.GetEntryAssembly().Location.Substring(0,
                                         System.Reflection.Assembly.GetEntryAssembly().Location.LastIndexOf(System.IO.Path.DirectorySeparatorChar))) +
                                         @"\" + @"AutoUpdater.exe";
-                    System.Reflection.Assembly loadingType = System.Reflection.Assembly.LoadFile(dir);
-                    Type cc = loadingType.GetType("Lorrario.AutoUpdater.Updater");
-                    object obj = loadingType.CreateInstance("Lorrario.AutoUpdater.Updater");
-                    System.Reflection.MethodInfo method = cc.GetMethod("CheckUpdateStatus");
-                    method.Invoke(obj, new object[] { Convert.ToBoolean(this._Auto) });
+                    System.Reflection.Assembly updaterAssembly = System.Reflection.Assembly.LoadFile(updaterPath);
+                    Type updaterType = updaterAssembly.GetType("Lorrario.AutoUpdater.Updater");
+                    object updater = updaterAssembly.CreateInstance("Lorrario.AutoUpdater.Updater");
+                    System.Reflection.MethodInfo method = updaterType.GetMethod("CheckUpdateStatus");
+                    method.Invoke(updater, new object[] { Convert.ToBoolean(this._Auto) });
                 }
                 return;
             }
