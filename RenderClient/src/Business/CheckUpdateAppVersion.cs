@@ -117,7 +117,7 @@ namespace RenderClient.Business
                     Type updaterType = updaterAssembly.GetType("Lorrario.AutoUpdater.Updater");
                     object updater = updaterAssembly.CreateInstance("Lorrario.AutoUpdater.Updater");
                     System.Reflection.MethodInfo method = updaterType.GetMethod("CheckUpdateStatus");
-                    method.Invoke(updater, new object[] { Convert.ToBoolean(this._Auto) });
+                    method.Invoke(updater, new object[] { this._Auto });
                 }
                 return;
             }
