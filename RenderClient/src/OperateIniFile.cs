@@ -40,10 +40,10 @@ namespace RenderClient
         /// </summary>
         /// <param name="Section">要读取的段落名称</param>
         /// <param name="Key">要读取的键</param>
-        /// <param name="NoText">如果没有指定的键默认返回的值</param>
+        /// <param name="defaultValue">如果没有指定的键默认返回的值</param>
         /// <param name="iniFilePath">ini文件完全路径</param>
         /// <returns></returns>
-        public static string ReadIniData(string Section, string Key, string NoText, string iniFilePath)
+        public static string ReadIniData(string Section, string Key, string defaultValue, string iniFilePath)
         {
             // Relative paths resolve against the application directory; an absolute path passes
             // through Path.Combine unchanged.
@@ -52,13 +52,13 @@ namespace RenderClient
             {
                 // The buffer holds 1024 characters including the terminator, so longer values come
                 // back cut to 1023 characters.
-                StringBuilder temp = new StringBuilder(1024);
-                GetPrivateProfileString(Section, Key, NoText, temp, 1024, iniFilePath);
-                return temp.ToString();
+                StringBuilder buffer = new StringBuilder(1024);
+                GetPrivateProfileString(Section, Key, defaultValue, buffer, 1024, iniFilePath);
+                return buffer.ToString();
             }
             else
             {
-                // A missing file returns an empty string, not NoText.
+                // A missing file returns an empty string, not defaultValue.
                 return String.Empty;
             }
         }
@@ -77,9 +77,9 @@ namespace RenderClient
             // Writing never creates the file; if the file is missing, the method returns false.
             if (File.Exists(iniFilePath))
             {
-                long OpStation = WritePrivateProfileString(Section, Key, Value, iniFilePath);
+                long result = WritePrivateProfileString(Section, Key, Value, iniFilePath);
                 // A zero return from the API means the write failed.
-                if (OpStation == 0)
+                if (result == 0)
                 {
                     return false;
                 }
