@@ -48,8 +48,7 @@ namespace RenderClient
                 System.Array.Copy(hash, 0, signContent, 0, hash.Length);
                 System.Array.Copy(plain, 0, signContent, hash.Length, plain.Length);
                 //base64 编码
-                string sign = Convert.ToBase64String(signContent);
-                return sign;
+                return Convert.ToBase64String(signContent);
             }
         }
 
