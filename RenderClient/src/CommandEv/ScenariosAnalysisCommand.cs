@@ -10,17 +10,17 @@ namespace RenderClient.CommandEv
             {
                 Command = newCmd
             };
-            cmdBinding.CanExecute += CanExecute1;
-            cmdBinding.Executed += Executed1;
+            cmdBinding.CanExecute += OnCanExecute;
+            cmdBinding.Executed += OnExecuted;
             return cmdBinding;
         }
 
-        private void CanExecute1(object sender, CanExecuteRoutedEventArgs e)
+        private void OnCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = true;
         }
 
-        private void Executed1(object sender, ExecutedRoutedEventArgs e)
+        private void OnExecuted(object sender, ExecutedRoutedEventArgs e)
         {
 
         }
