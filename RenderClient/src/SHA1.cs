@@ -11,7 +11,7 @@ namespace RenderClient
     {
         public static string GetSHA1(string filePath)
         {
-            string str = "";
+            string hash = "";
             FileStream stream = null;
             SHA1CryptoServiceProvider sha = new SHA1CryptoServiceProvider();
             try
@@ -19,10 +19,10 @@ namespace RenderClient
                 // Quotes are stripped from the path. ReadWrite sharing lets a file that another
                 // process has open for writing still be hashed.
                 stream = new FileStream(filePath.Replace("\"", ""), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                byte[] buffer = sha.ComputeHash(stream);
+                byte[] hashBytes = sha.ComputeHash(stream);
                 stream.Close();
                 // The 20 hash bytes become 40 uppercase hex characters with no dashes.
-                str = BitConverter.ToString(buffer).Replace("-", "");
+                hash = BitConverter.ToString(hashBytes).Replace("-", "");
             }
             catch (Exception exception)
             {
@@ -32,7 +32,7 @@ namespace RenderClient
             {
                 stream?.Close();
             }
-            return str;
+            return hash;
         }
     }
 }
