@@ -16,19 +16,19 @@ namespace RenderClient
                 return;
             }
             var parent = new DirectoryInfo(path);
-            foreach (FileSystemInfo d in parent.GetFileSystemInfos())
+            foreach (FileSystemInfo entry in parent.GetFileSystemInfos())
             {
                 try
                 {
                     // Attributes are compared for equality, so only entries whose attributes are
                     // exactly Archive or exactly Directory are deleted; others stay.
-                    if (d.Attributes == FileAttributes.Archive)
+                    if (entry.Attributes == FileAttributes.Archive)
                     {
-                        File.Delete(d.FullName);
+                        File.Delete(entry.FullName);
                     }
-                    else if (d.Attributes == FileAttributes.Directory)
+                    else if (entry.Attributes == FileAttributes.Directory)
                     {
-                        System.IO.Directory.Delete(d.FullName, true);
+                        System.IO.Directory.Delete(entry.FullName, true);
                     }
                 }
                 catch (Exception)
@@ -36,16 +36,16 @@ namespace RenderClient
                     try
                     {
                         //如果文件正在使用中，没有权限删除
-                        FileStream fs = new FileStream(d.FullName, FileMode.Open, FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+                        FileStream fs = new FileStream(entry.FullName, FileMode.Open, FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
                         fs.Dispose();//释放文件流;
 
                        DateTime d1 = new DateTime(2037, 1, 1, 0, 0, 0);
-                            File.SetCreationTime(d.FullName, d1);
-                            File.SetLastAccessTime(d.FullName, d1);
-                            File.SetLastWriteTime(d.FullName, d1);
+                            File.SetCreationTime(entry.FullName, d1);
+                            File.SetLastAccessTime(entry.FullName, d1);
+                            File.SetLastWriteTime(entry.FullName, d1);
                       
 
-                        File.Delete(d.FullName);//再删除
+                        File.Delete(entry.FullName);//再删除
                     }
                     catch (Exception)
                     {
