@@ -6,7 +6,7 @@ namespace RenderClient.Control
     /// <summary>
     /// Maps the selected flag to a background image path. Binding back is unsupported.
     /// </summary>
-    public class ScenceSelectStatusToBgPathConverter:IValueConverter
+    public class SceneSelectStatusToBgPathConverter:IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

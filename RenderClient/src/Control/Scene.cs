@@ -2,7 +2,7 @@ using System.ComponentModel;
 
 namespace RenderClient.Control
 {
-    public class Scence : INotifyPropertyChanged
+    public class Scene : INotifyPropertyChanged
     {
         //描述项目是否被选中
         private bool m_isselected;
@@ -22,7 +22,7 @@ namespace RenderClient.Control
                 }
             }
         }
-        public Scence(string imagepath)
+        public Scene(string imagepath)
         {
             ImagePath = imagepath;
             // No handler can be attached yet, so this set notifies nobody.
